@@ -1,0 +1,5 @@
+using Cyrotor;
+using Cyrotor.Test;
+using Cyrotor.Threading;
+using Cyrotor.Xml;
+using Cyrotor.Xml.Serialization;

@@ -1,0 +1,9 @@
+namespace Cyrotor.Path
+{
+	public enum ModifierForwardType
+	{
+		Both,
+		ParentOnly,
+		ChildrenOnly
+	}
+}

@@ -1,0 +1,9 @@
+namespace Cyrotor.Unity.AI.Amas.AVT
+{
+    public enum DeltaManagerDecisionType
+    {
+        IncreaseDelta,
+        DecreaseDelta,
+        SameDelta
+    }
+}

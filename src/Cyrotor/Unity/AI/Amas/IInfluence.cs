@@ -1,0 +1,23 @@
+namespace Cyrotor.Unity.AI.Amas
+{
+    public interface IInfluence
+    {
+        InfluenceDefinition Definition { get; set; }
+
+        Agent Origin { get; set; }
+
+        bool IsEnable();
+
+        float GetValueInit();
+
+        float GetBackpropagationTrend(ICriticity criticity);
+
+        float GetBackpropagationIntensity(ICriticity criticity);
+
+        bool Initialize(Agent agentOrigin, Agent agentDestination, InfluenceDefinition influenceDescription);
+
+        void Release();
+
+        void Reset();
+    }
+}

@@ -1,0 +1,39 @@
+using System.Xml.Serialization;
+using Cyrotor;
+using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Simulation;
+using Cyrotor.Unity.Xml;
+using Path = Cyrotor.Path;
+
+namespace Cyrotor.Unity.AI.Amas.Simulation
+{
+	[XmlRoot("SimulationNormalizedAgent"), XmlType("SimulationNormalizedAgent")]
+	public class SimulationNormalizedAgentDefinition : SimulationAgentDefinition
+	{
+		public SimulationNormalizedAgentDefinition()
+		{
+			this.AssemblyQualifiedName = typeof(SimulationNormalizedAgent).AssemblyQualifiedName;
+		}
+		
+		[XmlElement("MaximumValue")]
+		public SimulationInterpreterValueDefinition MaximumValue
+		{
+			get;
+			private set;
+		}
+		
+		[XmlElement("MinimumValue")]
+		public SimulationInterpreterValueDefinition MinimumValue
+		{
+			get;
+			private set;
+		}
+		
+		[XmlElement("ValueInit")]
+		public SimulationInterpreterValueDefinition ValueInit
+		{
+			get;
+			private set;
+		}
+	}
+}

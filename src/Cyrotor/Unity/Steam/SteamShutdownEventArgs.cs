@@ -1,0 +1,8 @@
+namespace Cyrotor.Unity.Steam
+{
+    using System;
+
+    public class SteamShutdownEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,21 @@
+#region Using Directives
+
+using System.Xml.Serialization;
+
+using Cyrotor.Unity.Framework.Localization;
+
+#endregion Using Directives
+
+namespace Cyrotor.Unity.Video
+{
+    [XmlRoot("Subtitles")]
+    public class VideoSubtitles
+    {
+        #region Properties
+
+        [XmlElement("Subtitle")]
+        public VideoSubtitle[] Subtitles { get; set; }
+
+        #endregion Properties
+    }
+}
