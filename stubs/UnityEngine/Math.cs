@@ -1033,7 +1033,7 @@ namespace UnityEngine
     {
         public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        public Keyframe(float time, float value, float inTangent, float outTangent) : this()
         {
             this.time = time;
             this.value = value;
@@ -1045,6 +1045,7 @@ namespace UnityEngine
         public float value { get; set; }
         public float inTangent { get; set; }
         public float outTangent { get; set; }
+        public int tangentMode { get; set; }
     }
 
     public enum WrapMode
@@ -1164,13 +1165,13 @@ namespace UnityEngine
             Keyframe to = this.keyList[next];
             float span = to.time - from.time;
             float t = (time - from.time) / span;
-            float t2 = t * t;
-            float t3 = t2 * t;
-            float h00 = (2f * t3) - (3f * t2) + 1f;
-            float h10 = t3 - (2f * t2) + t;
-            float h01 = (-2f * t3) + (3f * t2);
-            float h11 = t3 - t2;
-            return (h00 * from.value) + (h10 * span * from.outTangent) + (h01 * to.value) + (h11 * span * to.inTangent);
+            // Hermite spline in Horner form, so a segment whose tangents match its slope stays exactly linear.
+            float m0 = span * from.outTangent;
+            float m1 = span * to.inTangent;
+            float delta = to.value - from.value;
+            float c2 = (3f * delta) - (2f * m0) - m1;
+            float c3 = m0 + m1 - (2f * delta);
+            return from.value + (t * (m0 + (t * (c2 + (t * c3)))));
         }
     }
 }

@@ -3,7 +3,8 @@ namespace Cyrotor.Path
 	public enum PathNavigatorSemantic
 	{
 		CheckValidity,
-		WriteModifier
+		WriteModifier,
+		ReadValue
 	}
 
 }

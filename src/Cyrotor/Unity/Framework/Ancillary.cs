@@ -47,22 +47,16 @@ namespace Cyrotor.Unity.Framework
 		/// </summary>
 		public string LastMessage { get; private set; }
 
-		/// <summary>
-		/// Gets the service container.
-		/// </summary>
-		protected IServiceContainer ServiceContainer { get; private set; }
-
 		#endregion
 
 		#region Events
 
-		public virtual IEnumerator BindServices(IServiceContainer serviceContainer)
+		public virtual IEnumerator BindServices()
 		{
-			this.ServiceContainer = serviceContainer;
 			yield return null;
 		}
 
-		public virtual IEnumerator Ignite(IServiceContainer serviceContainer)
+		public virtual IEnumerator Ignite()
 		{
 			if (this.HasBeenIgnited == true)
 			{
@@ -73,12 +67,7 @@ namespace Cyrotor.Unity.Framework
 
 			if (typeof(IService).IsAssignableFrom(this.GetType()))
 			{
-				if (serviceContainer == null)
-				{
-					this.SetLastError(1, "The service container is null.");
-					yield break;
-				}
-				yield return this.BindServices(serviceContainer);
+				yield return this.BindServices();
 			}
 
 			this.HasBeenIgnited = true;
@@ -114,33 +103,13 @@ namespace Cyrotor.Unity.Framework
 
 		#region Methods
 
-		protected IEnumerator BindService<T>(IServiceProvider serviceProvider) where T : class, IService
+		protected IEnumerator BindService<T>(Action<T> action) where T : class, IService
 		{
-			if (serviceProvider == null)
-			{
-				throw new ArgumentNullException("The specified service provider is null.");
-			}
-
-			T service = serviceProvider.GetService<T>();
+			T service = Services.GetService<T>();
 			while (service == null)
 			{
 				yield return null;
-				service = serviceProvider.GetService<T>();
-			}
-		}
-
-		protected IEnumerator BindService<T>(IServiceProvider serviceProvider, Action<T> action) where T : class, IService
-		{
-			if (serviceProvider == null)
-			{
-				throw new ArgumentNullException("The specified service provider is null.");
-			}
-
-			T service = serviceProvider.GetService<T>();
-			while (service == null)
-			{
-				yield return null;
-				service = serviceProvider.GetService<T>();
+				service = Services.GetService<T>();
 			}
 
 			if (action != null)

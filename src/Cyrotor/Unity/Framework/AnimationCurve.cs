@@ -10,6 +10,8 @@ using UnityEngine;
 
 namespace Cyrotor.Unity.Framework
 {
+	using Math = System.Math;
+
 	[Diagnostics.Tag("UnitTests")]
 	[Serializable]
 	public class AnimationCurve : IDatatableElement

@@ -62,7 +62,7 @@ namespace Cyrotor.Unity.Resources
 			{
 				foreach (string name in listing.Names)
 				{
-					Debug.Log("-- " + name);
+					UnityEngine.Debug.Log("-- " + name);
 				}
 			}
 
@@ -71,7 +71,7 @@ namespace Cyrotor.Unity.Resources
 
 		private IEnumerator LoadAssetBundles()
 		{
-			string applicationPath = Path.GetFullPath(AssetBundlesFolder);
+			string applicationPath = Cyrotor.Unity.Framework.Path.GetFullPath(AssetBundlesFolder);
 
 			string[] files = null;
 			try

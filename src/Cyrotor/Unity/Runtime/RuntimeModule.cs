@@ -28,7 +28,7 @@ namespace Cyrotor.Unity.Runtime
         public string[] Authors { get; set; }
 
         [XmlElement()]
-        public string Description { get; private set; }
+        public string Description { get; set; }
 
         [XmlIgnore()]
         public string DirectoryName { get; set; }
@@ -47,7 +47,7 @@ namespace Cyrotor.Unity.Runtime
         [XmlArrayItem(ElementName = "RuntimeRegistryPlugin", Type = typeof(RuntimeRegistryPlugin))]
         [XmlArrayItem(ElementName = "LocalizationPlugin", Type = typeof(LocalizationPlugin))]
         [XmlArrayItem(ElementName = "DatabasePlugin", Type = typeof(DatabasePlugin))]
-        public RuntimePlugin[] Plugins { get; private set; }
+        public RuntimePlugin[] Plugins { get; set; }
 
         [XmlElement()]
         public string ReleaseNotes { get; set; }
@@ -75,13 +75,13 @@ namespace Cyrotor.Unity.Runtime
         }
 
         [XmlElement(Type = typeof(string), ElementName = "Thumbnail")]
-        public string[] Thumbnails { get; private set; }
+        public string[] Thumbnails { get; set; }
 
         [XmlElement()]
-        public string Title { get; private set; }
+        public string Title { get; set; }
 
         [XmlAttribute()]
-        public RuntimeModuleType Type { get; private set; }
+        public RuntimeModuleType Type { get; set; }
 
         [XmlElement()]
         public Cyrotor.Unity.Framework.Version Version { get; set; }

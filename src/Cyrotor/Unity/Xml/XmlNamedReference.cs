@@ -133,7 +133,7 @@ namespace Cyrotor.Unity.Xml
 		{
 			if (StaticString.IsNullOrEmpty(this.Name))
 			{
-				return String.Empty;
+				return string.Empty;
 			}
 			return this.Name;
 		}
@@ -157,7 +157,7 @@ namespace Cyrotor.Unity.Xml
 			}
 			if (StaticString.IsNullOrEmpty(reference.Name))
 			{
-				return String.Empty;
+				return string.Empty;
 			}
 			return reference.Name;
 		}

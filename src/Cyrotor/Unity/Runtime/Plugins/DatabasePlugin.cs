@@ -26,7 +26,7 @@ namespace Cyrotor.Unity.Runtime.Plugins
 		public XmlExtraType[] ExtraTypes { get; set; }
 
 		[XmlElement("FilePath")]
-		public string[] FilePaths { get; private set; }
+		public string[] FilePaths { get; set; }
 
 		[XmlArray("Overrides")]
 		[XmlArrayItem("Override", Type = typeof(XmlAttributeOverride))]
@@ -79,7 +79,7 @@ namespace Cyrotor.Unity.Runtime.Plugins
 
 			for (int i = 0; i < this.FilePaths.Length; i++)
 			{
-				string path = Path.GetFullPath(this.FilePaths[i]);
+				string path = Cyrotor.Unity.Framework.Path.GetFullPath(this.FilePaths[i]);
 				if (string.IsNullOrEmpty(runtimeModule.DirectoryName) == false)
 				{
 					path = System.IO.Path.Combine(runtimeModule.DirectoryName, this.FilePaths[i]);

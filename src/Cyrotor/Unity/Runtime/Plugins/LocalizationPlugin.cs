@@ -20,7 +20,7 @@ namespace Cyrotor.Unity.Runtime.Plugins
 		{ }
 
 		[XmlElement("Directory")]
-		public string[] Directories { get; private set; }
+		public string[] Directories { get; set; }
 
 		public override void LoadPlugin(RuntimeModule runtimeModule)
 		{

@@ -18,7 +18,7 @@ namespace Cyrotor.Unity.Runtime.Plugins
 		{ }
 
 		[XmlElement("FilePath")]
-		public string[] FilePaths { get; private set; }
+		public string[] FilePaths { get; set; }
 
 		public override void LoadPlugin(RuntimeModule runtimeModule)
 		{

@@ -1,0 +1,7 @@
+namespace Cyrotor.Unity.Runtime
+{
+	public enum RuntimeChangeAction
+	{
+		Reloading,
+	}
+}

@@ -1,0 +1,8 @@
+namespace Cyrotor.Unity.Runtime
+{
+	public enum RuntimeModuleType
+	{
+		Standalone,
+		Extension,
+	}
+}
