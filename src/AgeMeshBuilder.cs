@@ -169,7 +169,7 @@ public class AgeMeshBuilder : MonoBehaviour
 			
 			for (int i=0; i<meshList.Count; i++)
 			{
-				if ((meshList[i].DirtyFlags & (int) AgeMeshDirtyFlags.DirtyStructure) != 0)
+				if ((meshList[i].DirtyFlags & AgeMesh.DirtyStructure) != 0)
 				{
 					bClean = false;
 					break;

@@ -380,7 +380,7 @@ public class AgePrimitiveLabel : AgePrimitive
 			if (Application.isPlaying)
 			{
 				this.AgeMesh = renderInfo.MeshBuilder.CheckMaterialSwitch(this.Font.GetRenderMaterial(), this);
-				if (this.AgeMesh.DirtyFlags != AgeMesh.DirtyType.None)
+				if (this.AgeMesh.DirtyFlags != 0)
 				{
 					this.RenderText(renderInfo, alpha, -z);
 				}
@@ -614,7 +614,7 @@ public class AgePrimitiveLabel : AgePrimitive
 							bottom = renderInfo.RenderArea.height + 1 - bottom;
 							top = renderInfo.RenderArea.height + 1 - top;
 							
-							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Color) != AgeMesh.DirtyType.None)
+							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 							{
 								if (!formatTextWait)
 								{
@@ -653,7 +653,7 @@ public class AgePrimitiveLabel : AgePrimitive
 				                colorList.Add(tintColor);
 			                }
 					
-							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Vertex) != AgeMesh.DirtyType.None)
+							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 							{
 								// Vertices
 								this.RenderVertex(renderInfo, vertexList, left, top, z);
@@ -662,7 +662,7 @@ public class AgePrimitiveLabel : AgePrimitive
 				                this.RenderVertex(renderInfo, vertexList, right, top, z);
 				            }
 
-							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Uv) != AgeMesh.DirtyType.None)
+							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 							{	
 								// Uvs
 								Vector2	textUv = Vector2.zero;
@@ -676,7 +676,7 @@ public class AgePrimitiveLabel : AgePrimitive
 				                uvList.Add(textUv);
 							}
 
-							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Uv2) != AgeMesh.DirtyType.None)
+							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 							{
 								// Uv2
 				                this.RenderUv2(renderInfo, uv2List, left, top);
@@ -685,7 +685,7 @@ public class AgePrimitiveLabel : AgePrimitive
 				                this.RenderUv2(renderInfo, uv2List, right, top);
 							}
 							
-							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Structure) != AgeMesh.DirtyType.None)
+							if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 							{
                 // Quads
 				                int	startIndex = vertexList.Count - 4;
@@ -709,7 +709,7 @@ public class AgePrimitiveLabel : AgePrimitive
 		
 		for (int i = charCount; i < this.capacity; i++)
 		{
-			if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Color) != AgeMesh.DirtyType.None)
+			if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 			{
 				tintColor.a = 0;
 				colorList.Add(tintColor);
@@ -717,7 +717,7 @@ public class AgePrimitiveLabel : AgePrimitive
 			        colorList.Add(tintColor);
 			        colorList.Add(tintColor);
             }
-            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Vertex) != AgeMesh.DirtyType.None)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
             {
 	            // Vertices
 	            Vector3	zero3 = Vector3.zero;
@@ -726,7 +726,7 @@ public class AgePrimitiveLabel : AgePrimitive
 				vertexList.Add(zero3);
 				vertexList.Add(zero3);
             }
-            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Uv) != AgeMesh.DirtyType.None)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
             {
             	// Uvs
 				Vector2	zero2 = Vector2.zero;
@@ -735,7 +735,7 @@ public class AgePrimitiveLabel : AgePrimitive
 	            uvList.Add(zero2);
 	            uvList.Add(zero2);
             }
-            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Uv2) != AgeMesh.DirtyType.None)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
             {
 				// Uv2
 				Vector2	zero2b = Vector2.zero;
@@ -744,7 +744,7 @@ public class AgePrimitiveLabel : AgePrimitive
 				uv2List.Add(zero2b);
 				uv2List.Add(zero2b);
 			}
-			if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Structure) != AgeMesh.DirtyType.None)
+			if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 			{
 	            // Quads
 	            int	startIndex = vertexList.Count - 4;
