@@ -1,7 +1,12 @@
+using Cyrotor.Unity.Audio;
+using Cyrotor.Unity.Debug;
 using Cyrotor.Unity.Event;
+using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Resources;
 using Cyrotor.Unity.Runtime;
 using Cyrotor.Unity.Serialization;
+using Cyrotor.Unity.Video;
+using Cyrotor.Unity.View;
 
 using UnityEngine;
 
@@ -20,6 +25,26 @@ namespace Host
 			BootScene.Add<EventManager>(root);
 			BootScene.Add<ResourceManager>(root);
 			BootScene.Add<SerializationManager>(root);
+			BootScene.Add<VideoManager>(root);
+			BootScene.Add<DebugManager>(root);
+
+			// The camera, with the audio listener; the camera manager's default camera is set before it wakes.
+			GameObject camera = new GameObject("Camera");
+			camera.transform.parent = root.transform;
+			camera.AddComponent<AudioReceiver>().CategoryNames = new string[0];
+			GameObject cameraManager = new GameObject(typeof(CameraManager).Name);
+			cameraManager.SetActive(false);
+			cameraManager.transform.parent = root.transform;
+			cameraManager.AddComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
+			cameraManager.SetActive(true);
+
+			// No audio manager is in this scene: the null one serves the audio services.
+			NullAudioManager audio = new NullAudioManager();
+			Services.AddService<IAudioService>(audio);
+			Services.AddService<IAudioEventService>(audio);
+			Services.AddService<IAudioLayeredMusicService>(audio);
+			Services.AddService<IAudioMusicService>(audio);
+			Services.AddService<IAudioSettingsService>(audio);
 			return root;
 		}
 

@@ -141,7 +141,7 @@ namespace UnityEngine
         public override string ToString() { return string.Format("{0} x {1} @ {2}Hz", this.width, this.height, this.refreshRate); }
     }
 
-    /// <summary>The window's size, which the host sets; the one resolution on offer is the current one.</summary>
+    /// <summary>The window's size and the resolutions on offer, which the host sets.</summary>
     public static partial class Screen
     {
         public static int width { get; set; }
@@ -153,9 +153,13 @@ namespace UnityEngine
             get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
         }
 
+        private static Resolution[] offered;
+
+        /// <summary>The resolutions on offer: those the host sets, else the current one alone.</summary>
         public static Resolution[] resolutions
         {
-            get { return new[] { currentResolution }; }
+            get { return offered ?? new[] { currentResolution }; }
+            set { offered = value; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
@@ -172,6 +176,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            offered = null;
             SetResolution(1024, 768, false);
         }
 

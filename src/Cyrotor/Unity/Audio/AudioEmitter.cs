@@ -154,7 +154,7 @@ namespace Cyrotor.Unity.Audio
                 return;
             }
             FMOD.EventParameter eventParameter = null;
-            this.persistentEventsByName[eventName].FmodEvent.getParameter((string)parameterName, out eventParameter);
+            this.persistentEventsByName[eventName].FmodEvent.getParameter((string)parameterName, ref eventParameter);
             if (eventParameter != null)
             {
                 eventParameter.setValue(value);
@@ -236,7 +236,7 @@ namespace Cyrotor.Unity.Audio
                 return;
             }
             FMOD.EventParameter eventParameter = null;
-            fmodEvent.getParameter((string)parameterName, out eventParameter);
+            fmodEvent.getParameter((string)parameterName, ref eventParameter);
             if (eventParameter != null)
             {
                 Diagnostics.Log("Set parameter <" + parameterName + "> to " + value + ".");
@@ -277,7 +277,7 @@ namespace Cyrotor.Unity.Audio
                 return null;
             }
             FMOD.EVENT_STATE eventState = FMOD.EVENT_STATE.ERROR;
-            fmodEvent.getState(out eventState);
+            fmodEvent.getState(ref eventState);
             if ((eventState & FMOD.EVENT_STATE.ERROR) != 0)
             {
                 Diagnostics.LogWarning("Fmod event <" + eventName + "> can't be loaded.");
@@ -422,7 +422,7 @@ namespace Cyrotor.Unity.Audio
                 if (fmodEvent != null)
                 {
                     FMOD.EVENT_STATE eventState = FMOD.EVENT_STATE.ERROR;
-                    fmodEvent.getState(out eventState);
+                    fmodEvent.getState(ref eventState);
                     if ((eventState & FMOD.EVENT_STATE.CHANNELSACTIVE) != 0)
                     {
                         if (this.Orientation == Vector3.zero)
@@ -475,7 +475,7 @@ namespace Cyrotor.Unity.Audio
                     else
                     {
                         FMOD.EVENT_STATE eventState = FMOD.EVENT_STATE.ERROR;
-                        FMOD.RESULT result = persistantEvent.FmodEvent.getState(out eventState);
+                        FMOD.RESULT result = persistantEvent.FmodEvent.getState(ref eventState);
                         bool isPlaying;
                         if (result == FMOD.RESULT.OK)
                         {

@@ -102,7 +102,7 @@ namespace Cyrotor.Unity.Audio
             Vector3 position = this.ParentTransform.position;
             Vector3 vector = (position - this.lastPosition) / Time.deltaTime;
             float magnitude = vector.magnitude;
-            if (!String.IsNullOrEmpty(this.TeleportEventName) && magnitude > this.MaximumVelocityMagnitude)
+            if (!string.IsNullOrEmpty(this.TeleportEventName) && magnitude > this.MaximumVelocityMagnitude)
             {
                 this.audioService.Play2DEvent((StaticString)this.TeleportEventName);
             }
@@ -187,7 +187,7 @@ namespace Cyrotor.Unity.Audio
                         this.audioListenerState = AudioListenerState.Default;
                     }
 
-                    if (this.categoriesVolume[i] < this.maximumCategoriesVolume[i])
+                    if (this.categoriesVolume[i] <= this.maximumCategoriesVolume[i])
                     {
                         this.categories[i].setVolume(this.categoriesVolume[i]);
                     }

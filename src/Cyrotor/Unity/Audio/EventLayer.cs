@@ -69,7 +69,7 @@ namespace Cyrotor.Unity.Audio
                 return;
             }
 
-            if (Math.Abs(this.parameterValue - this.targetParameterValue) < float.Epsilon)
+            if (System.Math.Abs(this.parameterValue - this.targetParameterValue) < float.Epsilon)
             {
                 return;
             }

@@ -9,13 +9,13 @@ namespace Cyrotor.Unity.Audio
     public class EventLayerDefinition : IDatatableElement
     {
         [XmlAttribute]
-        public float FadeDuration { get; private set; }
+        public float FadeDuration { get; set; }
 
         [XmlAttribute]
-        public float MaximumValue { get; private set; }
+        public float MaximumValue { get; set; }
 
         [XmlAttribute]
-        public float MininumValue { get; private set; }
+        public float MininumValue { get; set; }
 
         [XmlIgnore]
         public StaticString Name { get; private set; }
@@ -28,7 +28,7 @@ namespace Cyrotor.Unity.Audio
         {
             get
             {
-                return Math.Abs(this.MaximumValue - this.MininumValue);
+                return System.Math.Abs(this.MaximumValue - this.MininumValue);
             }
         }
 
@@ -36,14 +36,14 @@ namespace Cyrotor.Unity.Audio
         public string XmlSerializableName
         {
             get { return (string)this.Name; }
-            private set { this.Name = (StaticString)value; }
+            set { this.Name = (StaticString)value; }
         }
 
         [XmlAttribute("ParameterName")]
         public string XmlSerializableParameterName
         {
             get { return (string)this.ParameterName; }
-            private set { this.ParameterName = (StaticString)value; }
+            set { this.ParameterName = (StaticString)value; }
         }
     }
 }

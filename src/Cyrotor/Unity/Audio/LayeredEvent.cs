@@ -228,7 +228,7 @@ namespace Cyrotor.Unity.Audio
                         "Fmod error reported: ",
                         state,
                         " - ",
-                        Error.String(state),
+                        FMOD.Error.String(state),
                         "."
                     }));
                 }

@@ -17,7 +17,7 @@ namespace Cyrotor.Unity.Audio
                 return string.Format("{0},{1}", this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
             }
 
-            private set
+            set
             {
                 this.MinimumEventIntervalDuration = 0f;
                 this.MaximumEventIntervalDuration = 0f;
@@ -50,7 +50,7 @@ namespace Cyrotor.Unity.Audio
         }
 
         [XmlElement("EventLayer")]
-        public EventLayerDefinition[] EventLayers { get; private set; }
+        public EventLayerDefinition[] EventLayers { get; set; }
 
         [XmlIgnore]
         public StaticString[] Events { get; private set; }
@@ -59,13 +59,13 @@ namespace Cyrotor.Unity.Audio
         /// Gets or sets IsRepeat. True to repeat a music indefinitively.
         /// </summary>
         [XmlAttribute("IsRepeat")]
-        public bool IsRepeat { get; private set; }
+        public bool IsRepeat { get; set; }
 
         /// <summary>
         /// Gets or sets AllowEventsToBePlayedTwice. True if an event can be played several times. False if the playlist will be randomized to avoid playing the same event twice in a row.
         /// </summary>
         [XmlAttribute("AllowEventsToBePlayedTwice")]
-        public bool AllowEventsToBePlayedTwice { get; private set; }
+        public bool AllowEventsToBePlayedTwice { get; set; }
 
         [XmlIgnore]
         public float MaximumEventIntervalDuration { get; private set; }
@@ -98,7 +98,7 @@ namespace Cyrotor.Unity.Audio
                 });
             }
 
-            private set
+            set
             {
                 if (value == null)
                 {
@@ -117,7 +117,7 @@ namespace Cyrotor.Unity.Audio
         public string XmlSerializableName
         {
             get { return (string)this.Name; }
-            private set { this.Name = (StaticString)value; }
+            set { this.Name = (StaticString)value; }
         }
     }
 }

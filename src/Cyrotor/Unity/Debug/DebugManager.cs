@@ -17,6 +17,39 @@ namespace Cyrotor.Unity.Debug
         UnityEngineGeometryDebugManager unityEngineGeometryDebugManager;
         public bool TestUnitaire;
 
+        public override System.Collections.IEnumerator BindServices()
+        {
+            yield return base.BindServices();
+            if (this.debugDisplayMethod == DebugDisplayMethod.UnityEngineGizmos)
+            {
+                this.UnityEngineGizmoDebugManager = new UnityEngineGizmoDebugManager();
+                Services.AddService<I3DDebugService>(this.UnityEngineGizmoDebugManager);
+            }
+            else
+            {
+                this.unityEngineGeometryDebugManager = new UnityEngineGeometryDebugManager(this.WireMaterial, this.FilledMaterial, this.transform);
+                Services.AddService<I3DDebugService>(this.unityEngineGeometryDebugManager);
+            }
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (this.unityEngineGeometryDebugManager != null)
+            {
+                this.unityEngineGeometryDebugManager.SetWireMaterialIFN(this.WireMaterial);
+                this.unityEngineGeometryDebugManager.SetFilledMaterialIFN(this.FilledMaterial);
+                this.unityEngineGeometryDebugManager.Draw(this.TestUnitaire);
+            }
+        }
+
+        protected virtual void OnDrawGizmos()
+        {
+            if (this.UnityEngineGizmoDebugManager != null)
+            {
+                this.UnityEngineGizmoDebugManager.DrawGizmos();
+            }
+        }
+
         public enum DebugDisplayMethod
         {
             UnityEngineGizmos,

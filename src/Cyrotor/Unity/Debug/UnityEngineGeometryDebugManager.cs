@@ -9,6 +9,8 @@ using Object = UnityEngine.Object;
 
 namespace Cyrotor.Unity.Debug
 {
+	using Math = System.Math;
+
 	[Diagnostics.Tag("Debug")]
 	public class UnityEngineGeometryDebugManager : I3DDebugService
 	{

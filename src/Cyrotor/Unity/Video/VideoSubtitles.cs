@@ -2,7 +2,6 @@
 
 using System.Xml.Serialization;
 
-using Cyrotor.Unity.Framework.Localization;
 
 #endregion Using Directives
 

@@ -5,7 +5,6 @@ namespace Cyrotor.Unity.View
 	using System.Collections.Generic;
 	using Cyrotor.Unity.Framework;
 	using Cyrotor.Unity.View;
-	using Cyrotor.Unity.Graphics;
 	using UnityEngine;
 	using Debug = Cyrotor.Diagnostics;
 

@@ -1,0 +1,9 @@
+namespace Cyrotor.Unity.Audio
+{
+    public enum AudioListenerState
+    {
+        Default,
+        FadeIn,
+        FadeOut,
+    }
+}

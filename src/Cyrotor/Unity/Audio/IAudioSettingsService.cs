@@ -1,0 +1,8 @@
+using Cyrotor.Unity.Framework;
+
+namespace Cyrotor.Unity.Audio
+{
+    public interface IAudioSettingsService : IService
+    {
+    }
+}

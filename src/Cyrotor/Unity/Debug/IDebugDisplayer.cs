@@ -1,0 +1,7 @@
+namespace Cyrotor.Unity.Debug
+{
+    public interface IDebugDisplayer
+    {
+        void DrawDebug();
+    }
+}

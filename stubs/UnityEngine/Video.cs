@@ -1,0 +1,68 @@
+// Part of the stand-in for the Unity engine: quality levels, the hardware cursor and textures. The
+// quality level is state the host and tests set; nothing is shown.
+namespace UnityEngine
+{
+    public static partial class QualitySettings
+    {
+        public static string[] names = new string[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+
+        public static int vSyncCount = 1;
+
+        private static int qualityLevel = 3;
+
+        public static int GetQualityLevel()
+        {
+            return QualitySettings.qualityLevel;
+        }
+
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
+        {
+            QualitySettings.qualityLevel = Mathf.Clamp(index, 0, QualitySettings.names.Length - 1);
+        }
+    }
+
+    public enum CursorMode
+    {
+        Auto,
+        ForceSoftware,
+    }
+
+    public static partial class Cursor
+    {
+        /// <summary>The hardware cursor is the machine's: nothing is shown.</summary>
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+        }
+    }
+
+    /// <summary>A texture in memory: its pixels, as set.</summary>
+    public partial class Texture2D : Object
+    {
+        private Color[] pixels;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            this.pixels = new Color[width * height];
+        }
+
+        public int width { get; private set; }
+
+        public int height { get; private set; }
+
+        public Color GetPixel(int x, int y)
+        {
+            return this.pixels[(y * this.width) + x];
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            System.Array.Copy(colors, this.pixels, this.pixels.Length);
+        }
+
+        public void Apply()
+        {
+        }
+    }
+}
