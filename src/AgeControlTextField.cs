@@ -140,6 +140,7 @@ public class AgeControlTextField : AgeControlTextArea
                 this.cursorPosition.x = this.AgePrimitiveLabel.AgeTransform.X;
             }
             this.cursorPosition.y = 0.5f * (this.AgeTransform.Height - this.AgePrimitiveLabel.Font.LineHeight - 1f);
+            this.cursorPositionInText = Mathf.Min(this.cursorPositionInText, this.AgePrimitiveLabel.Text.Length);
             if (!string.IsNullOrEmpty(this.AgePrimitiveLabel.Text))
             {
                 string str;

@@ -375,8 +375,8 @@ public class AgeTransform : MonoBehaviour
 
 	private static void Anchor(ref float start, ref float size, float parentSize, bool attachStart, bool attachEnd, float percentStart, float percentEnd, float marginStart, float marginEnd, float offsetStart, float offsetEnd)
 	{
-		float low = marginStart + (parentSize - marginStart) * 0.01f * percentStart + offsetStart;
-		float high = (parentSize - marginEnd) * 0.01f * percentEnd - offsetEnd;
+		float low = marginStart + (parentSize - marginStart) * percentStart / 100f + offsetStart;
+		float high = (parentSize - marginEnd) * percentEnd / 100f - offsetEnd;
 		if (attachStart && attachEnd)
 		{
 			start = low;

@@ -87,9 +87,9 @@ namespace Cyrotor.Tests.AgeGui
 
 		public static void Wheel(float increment)
 		{
-			Input.mouseScrollWheel = increment;
+			Input.mouseScrollDelta = new Vector2(0f, increment);
 			EngineLoop.Frame();
-			Input.mouseScrollWheel = 0f;
+			Input.mouseScrollDelta = Vector2.zero;
 		}
 
 		/// <summary>Presses the keys together for a frame (with the characters they type), then releases them.</summary>

@@ -101,6 +101,7 @@ namespace Cyrotor.Tests.AgeGui
 			Assert.Equal(new Rect(10f, 5f, 100f, 100f), drag.AgeTransform.Position);
 
 			receiver.Calls.Clear();
+			receiver.Arguments.Clear();
 			AgeControlHoverArea hover = AgeGuiScene.Add<AgeControlHoverArea>(root, 200f, 0f, 100f, 100f);
 			hover.OnMouseEnterObject = hover.OnMouseLeaveObject = receiver.gameObject;
 			hover.OnMouseEnterMethod = "OnEnter";
