@@ -97,21 +97,11 @@ public class AgeManager : MonoBehaviour
 			if (hoveredControl != null)
 			{
 				hoveredControl.MouseLeave(cursor);
-				AgeAudio audio = hoveredControl.GetComponent<AgeAudio>();
-				if (audio != null)
-				{
-					audio.MouseLeave(cursor);
-				}
 			}
 			hoveredControl = hovered;
 			if (hovered != null)
 			{
 				hovered.MouseEnter(cursor);
-				AgeAudio audio = hovered.GetComponent<AgeAudio>();
-				if (audio != null)
-				{
-					audio.MouseEnter(cursor);
-				}
 			}
 		}
 
@@ -125,11 +115,6 @@ public class AgeManager : MonoBehaviour
 				if (hovered != null)
 				{
 					hovered.MouseDown(mouseEventData);
-					AgeAudio audio = hovered.GetComponent<AgeAudio>();
-					if (audio != null)
-					{
-						audio.MouseDown(mouseEventData);
-					}
 				}
 			}
 			if (Input.GetMouseButtonUp(button) && pressedControls[button] != null)
@@ -137,11 +122,6 @@ public class AgeManager : MonoBehaviour
 				AgeControl pressed = pressedControls[button];
 				pressedControls[button] = null;
 				pressed.MouseUp(mouseEventData);
-				AgeAudio audio = pressed.GetComponent<AgeAudio>();
-				if (audio != null)
-				{
-					audio.MouseUp(mouseEventData);
-				}
 			}
 		}
 		if (pressedControls[0] != null && offset != Vector2.zero)

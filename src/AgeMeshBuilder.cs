@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.CompilerServices;
 using Cyrotor;
+using String = System.String;
 
 public class AgeMeshBuilder : MonoBehaviour
 {

@@ -3,6 +3,7 @@ using System.Text;
 using System;
 using Cyrotor;
 using UnityEngine;
+using String = System.String;
 
 [ExecuteInEditMode]
 public class AgePrimitiveLabel : AgePrimitive

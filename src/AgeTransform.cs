@@ -137,11 +137,6 @@ public class AgeTransform : MonoBehaviour
 				{
 					modifier.OnVisible(visible);
 				}
-				AgeAudio audio = GetComponent<AgeAudio>();
-				if (audio != null)
-				{
-					audio.OnVisible(visible);
-				}
 			}
 		}
 	}
