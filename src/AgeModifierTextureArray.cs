@@ -24,8 +24,6 @@ public class AgeModifierTextureArray : AgeModifier
 	{
 		if (started)
 		{
-			UpdateTiming();
-
 			// The index is the truncated interpolation from 0 to Length - 1. Example: 4 textures,
 			// Duration 2, LINEAR mode and clock 1 give 1.5, so index 1; index 3 is reached only
 			// when the clock hits Duration.

@@ -56,8 +56,6 @@ public class AgeModifierTypewriter : AgeModifier
 		{
 			if (controlLabel != null)
 			{
-				UpdateTiming();
-
 				if (controlLabel.TextLines.Count > 0 && currentLine < controlLabel.TextLines.Count)
 				{
 					// charsToAdd is the target count minus what is already shown. Example: 40
