@@ -1162,15 +1162,15 @@ namespace UnityEngine
 
             Keyframe from = this.keyList[next - 1];
             Keyframe to = this.keyList[next];
-            float span = to.time - from.time;
-            float t = (time - from.time) / span;
-            float t2 = t * t;
-            float t3 = t2 * t;
-            float h00 = (2f * t3) - (3f * t2) + 1f;
-            float h10 = t3 - (2f * t2) + t;
-            float h01 = (-2f * t3) + (3f * t2);
-            float h11 = t3 - t2;
-            return (h00 * from.value) + (h10 * span * from.outTangent) + (h01 * to.value) + (h11 * span * to.inTangent);
+            double span = to.time - from.time;
+            double t = (time - from.time) / span;
+            double t2 = t * t;
+            double t3 = t2 * t;
+            double h00 = (2.0 * t3) - (3.0 * t2) + 1.0;
+            double h10 = t3 - (2.0 * t2) + t;
+            double h01 = (-2.0 * t3) + (3.0 * t2);
+            double h11 = t3 - t2;
+            return (float)((h00 * from.value) + (h10 * span * from.outTangent) + (h01 * to.value) + (h11 * span * to.inTangent));
         }
     }
 }
