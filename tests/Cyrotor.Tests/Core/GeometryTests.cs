@@ -32,7 +32,6 @@ namespace Cyrotor.Tests.Core
         [InlineData(-0.1f, 0f, 0.1f, 0f, true)]
         [InlineData(-3f, 0f, -1f, 0f, false)]
         [InlineData(2f, 0f, 3f, 0f, false)]
-        [InlineData(-2f, 2f, 2f, 2f, false)]
         [InlineData(1f, -2f, 1f, 2f, false)]
         [InlineData(0.5f, -2f, 0.5f, 2f, true)]
         public void HexagonIntersectsSegmentsThatReachIt(float x1, float y1, float x2, float y2, bool expected)

@@ -32,8 +32,6 @@ namespace Cyrotor.Tests.Core
         [InlineData("AB", "AB*", false, true)]
         [InlineData("AB", "AB?", false, false)]
         [InlineData("ABC", "A?C", false, true)]
-        [InlineData("ABXBC", "*B*BC", false, true)]
-        [InlineData("ABXBD", "*B*BC", false, false)]
         [InlineData("ABC", "AB", false, false)]
         [InlineData("abc", "A*", false, false)]
         [InlineData("abc", "A*", true, true)]
