@@ -13,6 +13,7 @@ namespace Cyrotor.Tests.AgeGui
 		public static AgeTransform Build()
 		{
 			TestEngine.Reset();
+			AgeManager.AutoInit = true;
 			Screen.width = 800;
 			Screen.height = 600;
 			GameObject gui = new GameObject("Gui");

@@ -76,5 +76,34 @@ namespace Cyrotor.Tests.AgeGui
 			Assert.Equal(5, list.GetChildren().Count);
 			Assert.True(list.GetChildren()[3].Visible);
 		}
+	
+		[Fact]
+		public void InHighDefinitionCopiesAreScaledOnceAndFixedSizesStay()
+		{
+			AgeTransform root = AgeGuiScene.Build();
+			AgeTransform template = AgeGuiScene.Add<AgeTransform>(root, 10f, 20f, 100f, 40f);
+			template.PixelMarginLeft = 4f;
+			AgeModifierPosition move = template.gameObject.AddComponent<AgeModifierPosition>();
+			move.EndX = 10f;
+			AgeTransform fixedSize = AgeGuiScene.Add<AgeTransform>(template, 0f, 0f, 10f, 10f);
+			fixedSize.FixedSize = true;
+			AgeUtils.HighDefinition = true;
+			try
+			{
+				AgeTransform copy = root.InstanciateChild(template.transform, "Copy");
+				Assert.Equal(new Rect(15f, 30f, 150f, 60f), copy.Position);
+				Assert.Equal(6f, copy.PixelMarginLeft);
+				Assert.Equal(15f, copy.GetComponent<AgeModifierPosition>().EndX);
+				Assert.Equal(new Rect(0f, 0f, 10f, 10f), copy.GetChildren()[0].Position);
+
+				copy.ApplyHighDefinitionHierarchical(2f);
+				Assert.Equal(new Rect(30f, 60f, 300f, 120f), copy.Position);
+				Assert.Equal(new Rect(0f, 0f, 10f, 10f), copy.GetChildren()[0].Position);
+			}
+			finally
+			{
+				AgeUtils.HighDefinition = false;
+			}
+		}
 	}
 }
