@@ -6,6 +6,7 @@
  * non-null template. The copy is a snapshot, so later template edits do not reach this control.
  */
 using Cyrotor;
+using String = System.String;
 using System;
 using UnityEngine;
 

@@ -12,7 +12,7 @@ using Cyrotor;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class AgeManager : MonoBehaviour
+public partial class AgeManager : MonoBehaviour
 {
 	public static bool AutoInit = true;
 
@@ -44,6 +44,7 @@ public class AgeManager : MonoBehaviour
 	{
 		LastRealtimeSinceStartup = Time.realtimeSinceStartup;
 		GetRoots().ForEach(root => root.Init());
+		BuildAtlas();
 	}
 
 	/// <summary>

@@ -3,6 +3,7 @@ using Cyrotor.Unity.Framework;
 using System;
 using System.Collections;
 using UnityEngine;
+using Application = UnityEngine.Application;
 
 [ExecuteInEditMode]
 public class AgePrimitiveAVProWindowsMediaMovie : AgePrimitiveMovie

@@ -143,7 +143,7 @@ public class AgePrimitiveArc : AgePrimitive
 				{
 					base.AgeMesh = renderInfo.MeshBuilder.CheckMaterialSwitch(renderInfo.MeshBuilder.RegisterDynamicTexture(this.Image, null), this);
 				}
-				if (base.AgeMesh.DirtyFlags != AgeMesh.Dirty.Nothing)
+				if (base.AgeMesh.DirtyFlags != 0)
 				{
 					Rect textureCoords;
 					if (inAtlas)
@@ -232,7 +232,7 @@ public class AgePrimitiveArc : AgePrimitive
 		List<int> quadList = base.AgeMesh.QuadList;
 		for (int i = 0; i < segmentCount; i++)
 		{
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Color) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 			{
 				tintColor.a = this.TintColor.a * alpha;
 				colorList.Add(tintColor);
@@ -240,7 +240,7 @@ public class AgePrimitiveArc : AgePrimitive
 				colorList.Add(tintColor);
 				colorList.Add(tintColor);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Vertex) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 			{
 				angle = 0.0174532924f * (90f - (this.MinAngle + (float)i * segmentAngle));
 				float x = center.x + innerRadius.x * Mathf.Cos(angle);
@@ -257,7 +257,7 @@ public class AgePrimitiveArc : AgePrimitive
 				y = center.y + innerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Uv) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 			{
 				Vector2 uv = Vector2.zero;
 				if (i == 0)
@@ -289,7 +289,7 @@ public class AgePrimitiveArc : AgePrimitive
 					uvList.Add(uv);
 				}
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Uv2) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 			{
 				angle = 0.0174532924f * (90f - (this.MinAngle + (float)i * segmentAngle));
 				float x = center.x + innerRadius.x * Mathf.Cos(angle);
@@ -306,7 +306,7 @@ public class AgePrimitiveArc : AgePrimitive
 				y = center.y + innerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Structure) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 			{
 				int firstVertex = vertexList.Count - 4;
 				quadList.Add(firstVertex);
@@ -318,14 +318,14 @@ public class AgePrimitiveArc : AgePrimitive
 		tintColor.a = 0f;
 		for (int j = segmentCount; j < this.SegmentsPerRevolution; j++)
 		{
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Color) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 			{
 				colorList.Add(tintColor);
 				colorList.Add(tintColor);
 				colorList.Add(tintColor);
 				colorList.Add(tintColor);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Vertex) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 			{
 				Vector3 emptyVertex = Vector3.zero;
 				vertexList.Add(emptyVertex);
@@ -333,7 +333,7 @@ public class AgePrimitiveArc : AgePrimitive
 				vertexList.Add(emptyVertex);
 				vertexList.Add(emptyVertex);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Uv) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 			{
 				Vector2 emptyUv = Vector2.zero;
 				uvList.Add(emptyUv);
@@ -341,7 +341,7 @@ public class AgePrimitiveArc : AgePrimitive
 				uvList.Add(emptyUv);
 				uvList.Add(emptyUv);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Uv2) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 			{
 				Vector2 emptyUv2 = Vector2.zero;
 				uv2List.Add(emptyUv2);
@@ -349,7 +349,7 @@ public class AgePrimitiveArc : AgePrimitive
 				uv2List.Add(emptyUv2);
 				uv2List.Add(emptyUv2);
 			}
-			if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Structure) != AgeMesh.Dirty.Nothing)
+			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 			{
 				int firstVertex = vertexList.Count - 4;
 				quadList.Add(firstVertex);

@@ -70,7 +70,7 @@ public class AgePrimitiveHistogramLinear : AgePrimitiveHistogramBase
 				{
 					base.AgeMesh = renderInfo.MeshBuilder.CheckMaterialSwitch(renderInfo.MeshBuilder.RegisterDynamicTexture(this.Image, null), this);
 				}
-				if (base.AgeMesh.DirtyFlags != AgeMesh.Dirty.Nothing)
+				if (base.AgeMesh.DirtyFlags != 0)
 				{
 					Rect textureCoords;
 					if (inAtlas)
@@ -132,7 +132,7 @@ public class AgePrimitiveHistogramLinear : AgePrimitiveHistogramBase
 				float directionX = normal.x;
 				normal.x = -normal.y * this.Thickness;
 				normal.y = directionX * this.Thickness;
-				if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Color) != AgeMesh.Dirty.Nothing)
+				if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 				{
 					tintColor.a = this.TintColor.a * alpha;
 					colorList.Add(tintColor);
@@ -140,14 +140,14 @@ public class AgePrimitiveHistogramLinear : AgePrimitiveHistogramBase
 					colorList.Add(tintColor);
 					colorList.Add(tintColor);
 				}
-				if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Vertex) != AgeMesh.Dirty.Nothing)
+				if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 				{
 					base.RenderVertex(renderInfo, vertexList, start.x - normal.x, start.y - normal.y, z);
 					base.RenderVertex(renderInfo, vertexList, start.x + normal.x, start.y + normal.y, z);
 					base.RenderVertex(renderInfo, vertexList, end.x + normal.x, end.y + normal.y, z);
 					base.RenderVertex(renderInfo, vertexList, end.x - normal.x, end.y - normal.y, z);
 				}
-				if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Uv) != AgeMesh.Dirty.Nothing)
+				if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 				{
 					Vector2 uv = Vector2.zero;
 					uv.Set(textureCoords.xMin + texelOffset, textureCoords.yMin);
@@ -159,14 +159,14 @@ public class AgePrimitiveHistogramLinear : AgePrimitiveHistogramBase
 					uv.Set(textureCoords.xMax - texelOffset, textureCoords.yMin);
 					uvList.Add(uv);
 				}
-				if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Uv2) != AgeMesh.Dirty.Nothing)
+				if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 				{
 					base.RenderUv2(renderInfo, uv2List, start.x - normal.x, start.y - normal.y);
 					base.RenderUv2(renderInfo, uv2List, start.x + normal.x, start.y + normal.y);
 					base.RenderUv2(renderInfo, uv2List, end.x + normal.x, end.y + normal.y);
 					base.RenderUv2(renderInfo, uv2List, end.x - normal.x, end.y - normal.y);
 				}
-				if ((base.AgeMesh.DirtyFlags & AgeMesh.Dirty.Structure) != AgeMesh.Dirty.Nothing)
+				if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 				{
 					int firstVertex = vertexList.Count - 4;
 					quadList.Add(firstVertex);

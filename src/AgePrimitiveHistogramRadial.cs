@@ -128,7 +128,7 @@ public class AgePrimitiveHistogramRadial : AgePrimitiveHistogramBase
 				offsetNext.y = Values[(i + 1) % Values.Length] * 0.5f * renderInfo.RenderPosition.height;
 
 				float x, y;
-				if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_COLOR) != 0)
+				if ((AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 				{
 					color.a = TintColor.a * alpha;
 					colors.Add(color);
@@ -137,7 +137,7 @@ public class AgePrimitiveHistogramRadial : AgePrimitiveHistogramBase
 					colors.Add(color);
 				}
 
-				if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_VERTEX) != 0)
+				if ((AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 				{
 					// (0,0)
 					radian = Mathf.Deg2Rad * (90.0f - (StartAngle + i * angleOffset));
@@ -162,7 +162,7 @@ public class AgePrimitiveHistogramRadial : AgePrimitiveHistogramBase
 					RenderVertex(renderInfo, vertices, x, y, z);
 				}
 
-				if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_UV) != 0)
+				if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 				{
 					Vector2 uvCoords = Vector2.zero;
 					radian = Mathf.Deg2Rad * (90.0f - (StartAngle + i * angleOffset));
@@ -183,7 +183,7 @@ public class AgePrimitiveHistogramRadial : AgePrimitiveHistogramBase
 					uvs.Add(uvCoords);
 				}
 
-				if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_UV2) != 0)
+				if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 				{
 					// (0,0)
 					radian = Mathf.Deg2Rad * (90.0f - (StartAngle + i * angleOffset));
@@ -208,7 +208,7 @@ public class AgePrimitiveHistogramRadial : AgePrimitiveHistogramBase
 					RenderUv2(renderInfo, uv2s, x, y);
 				}
 
-				if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_TRIANGLE) != 0)
+				if ((AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 				{
 					int triangleIndex = vertices.Count - 4;
 

@@ -261,7 +261,7 @@ public class AgePrimitiveImage : AgePrimitive
 		List<Vector2> uv2s = AgeMesh.Uv2List;
 		List<int> quads = AgeMesh.QuadList;
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_COLOR) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 		{
 			Color color = TintColor;
 			color.a *= alpha;
@@ -283,7 +283,7 @@ public class AgePrimitiveImage : AgePrimitive
 			colors.Add(color);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_VERTEX) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 		{
 			/* 
 				12 *--* 13 *--* 14 *--* 15
@@ -318,7 +318,7 @@ public class AgePrimitiveImage : AgePrimitive
 			RenderVertex(renderInfo, vertices, right2, bottom2, z);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_UV) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 		{
 			Vector2 uvCoords = Vector2.zero;
 
@@ -359,7 +359,7 @@ public class AgePrimitiveImage : AgePrimitive
 			uvs.Add(uvCoords);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_UV2) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 		{
 			/* 
 				12 *--* 13 *--* 14 *--* 15
@@ -394,7 +394,7 @@ public class AgePrimitiveImage : AgePrimitive
 			RenderUv2(renderInfo, uv2s, right2, bottom2);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_TRIANGLE) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 		{
 			int triangleIndex = vertices.Count - 16;
 
@@ -540,7 +540,7 @@ public class AgePrimitiveImage : AgePrimitive
 		List<Vector2> uv2s = AgeMesh.Uv2List;
 		List<int> quads = AgeMesh.QuadList;
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_COLOR) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 		{
 			Color color = TintColor;
 			color.a *= alpha;
@@ -550,7 +550,7 @@ public class AgePrimitiveImage : AgePrimitive
 			colors.Add(color);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_UV) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 		{
 			Vector2 uvCoords = Vector2.zero;
 
@@ -578,7 +578,7 @@ public class AgePrimitiveImage : AgePrimitive
 			}
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_VERTEX) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 		{
 			/*
 				0 *--* 3
@@ -592,7 +592,7 @@ public class AgePrimitiveImage : AgePrimitive
 			RenderVertex(renderInfo, vertices, x2, y2, z);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_UV2) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 		{
 			/*
 				0 *--* 3
@@ -606,7 +606,7 @@ public class AgePrimitiveImage : AgePrimitive
 			RenderUv2(renderInfo, uv2s, x2, y2);
 		}
 
-		if ((AgeMesh.DirtyFlags & (uint)AgeMeshDirtyFlag.DIRTY_TRIANGLE) != 0)
+		if ((AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 		{
 			int triangleIndex = vertices.Count - 4;
 			/*

@@ -94,7 +94,7 @@ public class AgePrimitiveLine : AgePrimitive
 					this.AgeMesh = renderInfo.MeshBuilder.CheckMaterialSwitch(renderInfo.MeshBuilder.RegisterDynamicTexture(this.Image), this);
 				}
 	
-					if (this.AgeMesh.DirtyFlags != AgeMesh.DirtyType.None)
+					if (this.AgeMesh.DirtyFlags != 0)
 					{
 						Rect textureCoords;
 					

@@ -104,7 +104,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		System.Collections.Generic.List<int>		quadList = this.AgeMesh.QuadList;
 
 		// Colors
-		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Color) != AgeMesh.DirtyType.None)
+		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
 		{
 			color.a = this.TintColor.a * alpha;
 			colorList.Add(color);
@@ -114,7 +114,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		}
 		
 		// Vertices
-		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Vertex) != AgeMesh.DirtyType.None)
+		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 		{
 			float	angleRad = 0.0174532925f * (90.0f - this.Angle);
 			float	cosAngle = Mathf.Cos(angleRad);
@@ -141,7 +141,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		}
 
 		// Uvs
-		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Uv) != AgeMesh.DirtyType.None)
+		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
 		{
 			Vector2	uv = Vector2.zero;
 
@@ -159,7 +159,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		}
 
 		// Uv2
-		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Uv2) != AgeMesh.DirtyType.None)
+		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 		{
 			float	angleRad = 0.0174532925f * (90.0f - this.Angle);
 			float	cosAngle = Mathf.Cos(angleRad);
@@ -186,7 +186,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		}
 		
 		// Quads
-		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyType.Structure) != AgeMesh.DirtyType.None)
+		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
 		{
 			int	startIndex = vertexList.Count - 4;
             quadList.Add(startIndex);

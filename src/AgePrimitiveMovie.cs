@@ -5,6 +5,8 @@ using Cyrotor;
 using Cyrotor.Unity.Audio;
 using Cyrotor.Unity.Framework;
 using UnityEngine;
+using Application = UnityEngine.Application;
+using Path = System.IO.Path;
 
 [ExecuteInEditMode]
 public class AgePrimitiveMovie : AgePrimitiveTexture

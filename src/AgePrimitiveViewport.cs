@@ -74,7 +74,7 @@ public class AgePrimitiveViewport : AgePrimitive
                 AgeMesh = renderInfo.MeshBuilder.CheckMaterialSwitch(renderInfo.MeshBuilder.RegisterDynamicTexture(renderTexture, null), this);
                 ageMeshBuilderWhereRenderTextureIsRegistered = renderInfo.MeshBuilder;
 
-                if (AgeMesh.DirtyFlags != MeshDirtyFlags.NoDirty)
+                if (AgeMesh.DirtyFlags != 0)
                 {
                     Rect uvRect = Rect.MinMaxRect(0f, 0f, 1f, 1f);
                     RenderViewport(renderInfo, alpha, -z, uvRect);
@@ -193,7 +193,7 @@ public class AgePrimitiveViewport : AgePrimitive
         var uvs2 = AgeMesh.Uv2List;
         var quads = AgeMesh.QuadList;
 
-        if ((AgeMesh.DirtyFlags & MeshDirtyFlags.ColorDirty) != 0)
+        if ((AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
         {
             Color color = TintColor;
             color.a *= alpha;
@@ -204,7 +204,7 @@ public class AgePrimitiveViewport : AgePrimitive
             colors.Add(color);
         }
 
-        if ((AgeMesh.DirtyFlags & MeshDirtyFlags.UvDirty) != 0)
+        if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
         {
             Vector2 uv = new Vector2();
             uv.Set(textureCoords.xMin, textureCoords.yMin);
@@ -220,7 +220,7 @@ public class AgePrimitiveViewport : AgePrimitive
             uvs.Add(uv);
         }
 
-        if ((AgeMesh.DirtyFlags & MeshDirtyFlags.VertexDirty) != 0)
+        if ((AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
         {
             RenderVertex(renderInfo, vertices, minX, maxY, z);
             RenderVertex(renderInfo, vertices, minX, minY, z);
@@ -228,7 +228,7 @@ public class AgePrimitiveViewport : AgePrimitive
             RenderVertex(renderInfo, vertices, maxX, maxY, z);
         }
 
-        if ((AgeMesh.DirtyFlags & MeshDirtyFlags.Uv2Dirty) != 0)
+        if ((AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
         {
             RenderUv2(renderInfo, uvs2, minX, maxY);
             RenderUv2(renderInfo, uvs2, minX, minY);
@@ -236,7 +236,7 @@ public class AgePrimitiveViewport : AgePrimitive
             RenderUv2(renderInfo, uvs2, maxX, maxY);
         }
 
-        if ((AgeMesh.DirtyFlags & MeshDirtyFlags.QuadDirty) != 0)
+        if ((AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
         {
             int offset = vertices.Count - 4;
             quads.Add(offset);

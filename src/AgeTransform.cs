@@ -16,7 +16,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [ExecuteInEditMode]
-public class AgeTransform : MonoBehaviour
+public partial class AgeTransform : MonoBehaviour
 {
 	[SerializeField] private Rect position;
 	[SerializeField] private bool visible = true;

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace BinkInterface
+namespace Cyrotor.Interop.Bink
 {
     public static class Bink
     {

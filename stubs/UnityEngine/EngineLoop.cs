@@ -38,6 +38,7 @@ namespace UnityEngine
             SendToActive("Update");
             ResumeCoroutines(false);
             SendToActive("LateUpdate");
+            RenderCameras();
             ResumeCoroutines(true);
             foreach (KeyValuePair<Object, float> destroy in PendingDestroys.ToArray())
             {

@@ -6,6 +6,8 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
+        RGB24 = 3,
+        RGBA32 = 4,
         ARGB32 = 5,
     }
 
@@ -159,6 +161,7 @@ namespace UnityEngine
     {
         Triangles = 0,
         Quads = 2,
+        Lines = 3,
     }
 
     public partial class Mesh : Object
@@ -181,6 +184,7 @@ namespace UnityEngine
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {
             this.indices = (int[])indices.Clone();
+            this.topology = topology;
         }
 
         public void Clear()

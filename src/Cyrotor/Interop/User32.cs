@@ -201,7 +201,7 @@ namespace Cyrotor.Interop
         public static extern bool GetMonitorInfoEx(IntPtr hmonitor, ref MONITORINFOEX info);
 
         [DllImport(Dll, CharSet = CharSet.Unicode)]
-        public static extern int MessageBox(IntPtr handle, String text, String caption, uint type);
+        public static extern int MessageBox(IntPtr handle, string text, string caption, uint type);
 
         [DllImport(Dll)]
         public static extern IntPtr MonitorFromWindow(IntPtr hwnd, UInt32 dwFlags);
@@ -214,7 +214,7 @@ namespace Cyrotor.Interop
         /// <param name="lpFileName">Path to the cursor file</param>
         /// <returns>A handle to the cursor</returns>
         [DllImport(Dll, EntryPoint = "LoadCursorFromFile")]
-        public static extern IntPtr LoadCursorFromFile(String lpFileName);
+        public static extern IntPtr LoadCursorFromFile(string lpFileName);
 
         [DllImport(Dll, CharSet = CharSet.Auto, EntryPoint = "SetClassLong", ExactSpelling = true)]
         public static extern IntPtr SetClassLong(HandleRef hWnd, int nIndex, long dwNewLong);

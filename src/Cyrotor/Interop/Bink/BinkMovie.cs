@@ -8,6 +8,10 @@ using UnityEngine;
 
 namespace Cyrotor.Interop.Bink
 {
+using Debug = UnityEngine.Debug;
+using Path = System.IO.Path;
+using String = System.String;
+
 public class BinkMovie : MonoBehaviour
 {
 	internal const string Dll = "bink_unity_plugin64";
