@@ -29,7 +29,7 @@ namespace UnityEngine
             foreach (KeyValuePair<string, AsyncOperation> load in PendingLoads.ToArray())
             {
                 PendingLoads.Remove(load);
-                LoadScene(load.Key, true);
+                LoadScene(load.Key);
                 load.Value.isDone = true;
             }
 
@@ -265,26 +265,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Builds the scene of that name; all objects of the scene are destroyed first unless additive.</summary>
-        internal static bool LoadScene(string name, bool additive)
+        /// <summary>Builds the scene of that name beside the objects already there.</summary>
+        internal static void LoadScene(string name)
         {
             Action build;
-            if (!Scenes.TryGetValue(name, out build))
+            if (Scenes.TryGetValue(name, out build))
+            {
+                build();
+            }
+            else
             {
                 Debug.LogError(string.Format("Level '{0}' couldn't be loaded because it has not been registered.", name));
-                return false;
             }
-
-            if (!additive)
-            {
-                foreach (GameObject gameObject in SceneObjects.Where(gameObject => gameObject.transform.parent == null && !gameObject.IsAsset).ToArray())
-                {
-                    gameObject.DestroyNow();
-                }
-            }
-
-            build();
-            return true;
         }
 
         internal static void LoadSceneNextFrame(string name, AsyncOperation operation)
@@ -312,7 +304,7 @@ namespace UnityEngine
         {
             while (true)
             {
-                MonoBehaviour[] pending = Behaviours.Where(behaviour => !behaviour.Started && behaviour.Awakened && behaviour.isActiveAndEnabled).ToArray();
+                MonoBehaviour[] pending = Behaviours.Where(behaviour => !behaviour.Started && behaviour.Awakened && behaviour.IsActiveAndEnabled).ToArray();
                 if (pending.Length == 0)
                 {
                     return;
@@ -320,7 +312,7 @@ namespace UnityEngine
 
                 foreach (MonoBehaviour behaviour in pending)
                 {
-                    if (behaviour.Started || !behaviour.isActiveAndEnabled)
+                    if (behaviour.Started || !behaviour.IsActiveAndEnabled)
                     {
                         continue;
                     }
@@ -339,7 +331,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour behaviour in Behaviours.ToArray())
             {
-                if (behaviour.Started && behaviour.isActiveAndEnabled && FindMethod(behaviour.GetType(), methodName, 0) != null)
+                if (behaviour.Started && behaviour.IsActiveAndEnabled && FindMethod(behaviour.GetType(), methodName, 0) != null)
                 {
                     Invoke(behaviour, methodName);
                 }
@@ -497,10 +489,5 @@ namespace UnityEngine
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-
-        public float progress
-        {
-            get { return this.isDone ? 1f : 0f; }
-        }
     }
 }

@@ -19,22 +19,18 @@ namespace UnityEngine
             set { step = value; }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return step; }
-        }
-
         public static float timeScale
         {
             get { return scale; }
             set { scale = value; }
         }
 
-        public static float time { get; set; }
+        public static float time { get; private set; }
 
-        public static float realtimeSinceStartup { get; set; }
+        /// <summary>Advances by the unscaled frame step.</summary>
+        public static float realtimeSinceStartup { get; private set; }
 
-        public static int frameCount { get; set; }
+        public static int frameCount { get; private set; }
 
         internal static void Advance()
         {
@@ -55,29 +51,18 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        Delete = 127,
-        KeypadEnter = 271,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        Home = 278,
-        End = 279,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        RightAlt = 307,
-        LeftAlt = 308,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325,
+        Return,
+        Delete,
+        KeypadEnter,
+        RightArrow,
+        LeftArrow,
+        Home,
+        End,
+        RightControl,
+        LeftControl,
+        Mouse0,
+        Mouse1,
+        Mouse2,
     }
 
     /// <summary>Input state the host sets; a press or release reads as Down or Up until the end of the next frame.</summary>
@@ -158,21 +143,16 @@ namespace UnityEngine
             get { return new[] { currentResolution }; }
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen)
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             Screen.width = width;
             Screen.height = height;
             fullScreen = fullscreen;
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
-        }
-
         internal static void Reset()
         {
-            SetResolution(1024, 768, false);
+            SetResolution(1024, 768, false, 60);
         }
 
         static Screen()
@@ -201,29 +181,9 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; }
 
-        public static string dataPath
-        {
-            get { return Path.Combine(Environment.CurrentDirectory, "Data"); }
-        }
-
-        public static string persistentDataPath
-        {
-            get { return Path.Combine(Environment.CurrentDirectory, "PersistentData"); }
-        }
-
         public static string streamingAssetsPath
         {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
-        public static void LoadLevel(string name)
-        {
-            EngineLoop.LoadScene(name, false);
-        }
-
-        public static void LoadLevelAdditive(string name)
-        {
-            EngineLoop.LoadScene(name, true);
+            get { return Path.Combine(Environment.CurrentDirectory, "StreamingAssets"); }
         }
 
         /// <summary>The scene is built at the start of the next frame; the operation is done then.</summary>
@@ -243,11 +203,6 @@ namespace UnityEngine
         }
 
         public string text { get; private set; }
-
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(this.text); }
-        }
     }
 
     /// <summary>Assets by path: objects the host registers (prefabs among them), else text files under Folder as TextAssets.</summary>
@@ -292,11 +247,6 @@ namespace UnityEngine
 
             string file = FindFile(Normalize(path));
             return file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) } : null;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
         }
 
         /// <summary>Every asset of the type in that folder.</summary>
@@ -346,19 +296,9 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
         }
 
         public static void LogError(object message)
@@ -366,27 +306,9 @@ namespace UnityEngine
             Console.WriteLine("Error: " + message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
         public static void LogException(Exception exception)
         {
             Console.WriteLine("Exception: " + exception);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                LogError("Assertion failed");
-            }
         }
 
         public static void Assert(bool condition, object message)
@@ -395,11 +317,6 @@ namespace UnityEngine
             {
                 LogError("Assertion failed: " + message);
             }
-        }
-
-        /// <summary>Draws nothing: there is no renderer.</summary>
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f)
-        {
         }
     }
 
@@ -416,20 +333,15 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>The components AddComponent adds first where the object lacks them.</summary>
+    /// <summary>The component AddComponent adds first where the object lacks it.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed partial class RequireComponent : Attribute
     {
         public RequireComponent(Type requiredComponent)
         {
-            this.Types = new[] { requiredComponent };
+            this.Type = requiredComponent;
         }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            this.Types = new[] { requiredComponent, requiredComponent2 };
-        }
-
-        internal Type[] Types { get; private set; }
+        internal Type Type { get; private set; }
     }
 }

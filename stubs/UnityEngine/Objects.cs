@@ -8,8 +8,8 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1,
+        RequireReceiver,
+        DontRequireReceiver,
     }
 
     /// <summary>Base of every engine object: a destroyed object compares equal to null and converts to false.</summary>
@@ -73,59 +73,29 @@ namespace UnityEngine
             return Cloner.Clone(original);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object clone = Cloner.Clone(original);
-            Transform transform = clone is GameObject ? ((GameObject)clone).transform : (clone is Component ? ((Component)clone).transform : null);
-            if (transform != null)
-            {
-                transform.position = position;
-                transform.rotation = rotation;
-            }
-
-            return clone;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original);
         }
 
+        /// <summary>The first component (or object) of the type on an active object of the scene.</summary>
         public static Object FindObjectOfType(Type type)
         {
-            return FindObjectsOfType(type).FirstOrDefault();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        /// <summary>The components of the given type on active objects of the scene.</summary>
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> found = new List<Object>();
-            foreach (GameObject gameObject in EngineLoop.SceneObjects)
+            foreach (GameObject gameObject in EngineLoop.SceneObjects.Where(gameObject => gameObject.activeInHierarchy))
             {
-                if (!gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-
                 if (type.IsInstanceOfType(gameObject))
                 {
-                    found.Add(gameObject);
+                    return gameObject;
                 }
 
-                found.AddRange(gameObject.Components.Where(component => type.IsInstanceOfType(component)).Cast<Object>());
+                Component found = gameObject.Components.FirstOrDefault(type.IsInstanceOfType);
+                if (found != null)
+                {
+                    return found;
+                }
             }
 
-            return found.ToArray();
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+            return null;
         }
 
         internal static bool IsNull(Object obj)
@@ -144,10 +114,6 @@ namespace UnityEngine
         private readonly List<Component> components = new List<Component>();
         private bool active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -155,27 +121,12 @@ namespace UnityEngine
             EngineLoop.SceneObjects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                this.AddComponent(type);
-            }
-        }
-
         public Transform transform
         {
             get { return (Transform)this.components[0]; }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public int layer { get; set; }
-
-        public string tag { get; set; }
 
         public bool activeSelf
         {
@@ -199,31 +150,23 @@ namespace UnityEngine
             get { return this.components; }
         }
 
-        /// <summary>The active object of the scene with that name, or a path of names separated by '/'.</summary>
+        /// <summary>An active object of the scene with that name, or at that path of names separated by '/' (from a root where it starts with '/').</summary>
         public static GameObject Find(string name)
         {
-            foreach (GameObject gameObject in EngineLoop.SceneObjects.ToArray())
+            string[] path = name.Trim('/').Split('/');
+            foreach (GameObject gameObject in EngineLoop.SceneObjects.Where(gameObject => gameObject.activeInHierarchy))
             {
-                if (gameObject.transform.parent != null || !gameObject.activeInHierarchy)
+                Transform current = gameObject.transform;
+                int index = path.Length - 1;
+                while (index >= 0 && current != null && current.name == path[index])
                 {
-                    continue;
+                    current = current.parent;
+                    index--;
                 }
 
-                Transform found = gameObject.name == name ? gameObject.transform : null;
-                if (found == null && name.Contains("/"))
+                if (index < 0 && (current == null || !name.StartsWith("/")))
                 {
-                    string[] parts = name.Trim('/').Split(new[] { '/' }, 2);
-                    found = parts[0] == gameObject.name ? (parts.Length > 1 ? gameObject.transform.Find(parts[1]) : gameObject.transform) : null;
-                }
-
-                if (found == null)
-                {
-                    found = FindDeep(gameObject.transform, name);
-                }
-
-                if (found != null && found.gameObject.activeInHierarchy)
-                {
-                    return found.gameObject;
+                    return gameObject;
                 }
             }
 
@@ -247,43 +190,9 @@ namespace UnityEngine
             return (T)this.AddComponent(typeof(T));
         }
 
-        /// <summary>Adds the component (and those its [RequireComponent] asks for); Awake and OnEnable run when the object is active.</summary>
-        public Component AddComponent(Type componentType)
-        {
-            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type required in require.Types)
-                {
-                    if (this.GetComponent(required) == null)
-                    {
-                        this.AddComponent(required);
-                    }
-                }
-            }
-
-            Component component = (Component)Activator.CreateInstance(componentType, true);
-            this.Attach(component);
-            if (this.activeInHierarchy)
-            {
-                EngineLoop.Awaken(component);
-            }
-
-            return component;
-        }
-
         public T GetComponent<T>()
         {
             return this.components.OfType<T>().FirstOrDefault();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return this.components.FirstOrDefault(component => type.IsInstanceOfType(component));
-        }
-
-        public Component GetComponent(string type)
-        {
-            return this.components.FirstOrDefault(component => component.GetType().Name == type || component.GetType().FullName == type);
         }
 
         public T[] GetComponents<T>()
@@ -291,30 +200,15 @@ namespace UnityEngine
             return this.components.OfType<T>().ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return this.components.Where(component => type.IsInstanceOfType(component)).ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return this.GetComponentsInChildren<T>(false).FirstOrDefault();
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return this.GetComponentsInChildren(type, false).FirstOrDefault();
-        }
-
-        /// <summary>The object's own components first, then its children's, depth first.</summary>
+        /// <summary>The object's own components first, then its children's, depth first; inactive objects only if asked for.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return this.Descendants(includeInactive).SelectMany(gameObject => gameObject.components.OfType<T>()).ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return this.Descendants(includeInactive).SelectMany(gameObject => gameObject.components.Where(component => type.IsInstanceOfType(component))).ToArray();
         }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -330,33 +224,34 @@ namespace UnityEngine
             this.SendMessage(methodName, null, options);
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        /// <summary>Adds the component (and those its [RequireComponent] asks for); Awake and OnEnable run when the object is active.</summary>
+        internal Component AddComponent(Type componentType)
         {
-            bool received = false;
-            foreach (GameObject gameObject in this.Descendants(false).ToArray())
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                received |= EngineLoop.SendMessage(gameObject, methodName, parameter);
+                if (!this.components.Any(require.Type.IsInstanceOfType))
+                {
+                    this.AddComponent(require.Type);
+                }
             }
 
-            if (!received && options == SendMessageOptions.RequireReceiver && this.activeInHierarchy)
+            Component component = (Component)Activator.CreateInstance(componentType, true);
+            this.Attach(component);
+            if (this.activeInHierarchy)
             {
-                Debug.LogError(string.Format("BroadcastMessage {0} has no receiver!", methodName));
+                EngineLoop.Awaken(component);
             }
-        }
 
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            this.BroadcastMessage(methodName, null, options);
+            return component;
         }
 
         internal void Attach(Component component)
         {
             component.GameObjectOwner = this;
             this.components.Add(component);
-            MonoBehaviour behaviour = component as MonoBehaviour;
-            if (behaviour != null)
+            if (component is MonoBehaviour)
             {
-                EngineLoop.Behaviours.Add(behaviour);
+                EngineLoop.Behaviours.Add((MonoBehaviour)component);
             }
         }
 
@@ -378,6 +273,7 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Destroys the children first; OnDisable, then OnDestroy, on each behaviour.</summary>
         internal override void DestroyNow()
         {
             if (this.IsDestroyed)
@@ -392,10 +288,7 @@ namespace UnityEngine
 
             if (this.activeInHierarchy)
             {
-                foreach (Component component in this.components.ToArray())
-                {
-                    EngineLoop.Disable(component);
-                }
+                this.components.ForEach(EngineLoop.Disable);
             }
 
             foreach (Component component in this.components.ToArray())
@@ -405,22 +298,8 @@ namespace UnityEngine
             }
 
             this.IsDestroyed = true;
-            this.transform.SetParent(null, false);
+            this.transform.parent = null;
             EngineLoop.SceneObjects.Remove(this);
-        }
-
-        private static Transform FindDeep(Transform transform, string name)
-        {
-            foreach (Transform child in transform.Children)
-            {
-                Transform found = child.name == name ? child : FindDeep(child, name);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-
-            return null;
         }
     }
 
@@ -433,12 +312,13 @@ namespace UnityEngine
 
         public Transform transform
         {
-            get { return this.GameObjectOwner != null ? this.GameObjectOwner.transform : null; }
+            get { return this.GameObjectOwner.transform; }
         }
 
+        /// <summary>The name of the component's object.</summary>
         public override string name
         {
-            get { return this.GameObjectOwner != null ? this.GameObjectOwner.name : null; }
+            get { return this.GameObjectOwner.name; }
             set { this.GameObjectOwner.name = value; }
         }
 
@@ -447,33 +327,13 @@ namespace UnityEngine
         internal bool Awakened { get; set; }
 
         public T GetComponent<T>() { return this.gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return this.gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return this.gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return this.gameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return this.gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return this.gameObject.GetComponentInChildren<T>(); }
-        public Component GetComponentInChildren(Type type) { return this.gameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return this.gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return this.gameObject.GetComponentsInChildren(type, includeInactive); }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             this.gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            this.gameObject.SendMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            this.gameObject.BroadcastMessage(methodName, parameter, options);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            this.gameObject.BroadcastMessage(methodName, null, options);
         }
 
         internal override void DestroyNow()
@@ -494,24 +354,23 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Position, rotation and scale relative to the parent, and the tree of objects.</summary>
+    /// <summary>Position, rotation and scale relative to the parent, and the tree of objects; enumerating it gives the children.</summary>
     public partial class Transform : Component, IEnumerable
     {
         private readonly List<Transform> children = new List<Transform>();
         private Transform parentTransform;
-        private Vector3 localPositionValue = Vector3.zero;
-        private Quaternion localRotationValue = Quaternion.identity;
-        private Vector3 localScaleValue = Vector3.one;
 
+        internal Transform()
+        {
+            this.localRotation = Quaternion.identity;
+            this.localScale = Vector3.one;
+        }
+
+        /// <summary>Setting it keeps the object's world position, rotation and scale.</summary>
         public Transform parent
         {
             get { return this.parentTransform; }
             set { this.SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get { return this.parentTransform != null ? this.parentTransform.root : this; }
         }
 
         public int childCount
@@ -519,80 +378,26 @@ namespace UnityEngine
             get { return this.children.Count; }
         }
 
-        public Vector3 localPosition
-        {
-            get { return this.localPositionValue; }
-            set { this.localPositionValue = value; }
-        }
+        public Vector3 localPosition { get; set; }
 
-        public Quaternion localRotation
-        {
-            get { return this.localRotationValue; }
-            set { this.localRotationValue = value; }
-        }
+        public Quaternion localRotation { get; set; }
 
-        public Vector3 localScale
-        {
-            get { return this.localScaleValue; }
-            set { this.localScaleValue = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return this.localRotationValue.eulerAngles; }
-            set { this.localRotationValue = Quaternion.Euler(value); }
-        }
+        public Vector3 localScale { get; set; }
 
         public Vector3 position
         {
-            get { return this.parentTransform != null ? this.parentTransform.localToWorldMatrix.MultiplyPoint3x4(this.localPositionValue) : this.localPositionValue; }
-            set { this.localPositionValue = this.parentTransform != null ? this.parentTransform.worldToLocalMatrix.MultiplyPoint3x4(value) : value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return this.parentTransform != null ? this.parentTransform.rotation * this.localRotationValue : this.localRotationValue; }
-            set { this.localRotationValue = this.parentTransform != null ? Quaternion.Inverse(this.parentTransform.rotation) * value : value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return this.rotation.eulerAngles; }
-            set { this.rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 lossyScale
-        {
-            get { return this.parentTransform != null ? Vector3.Scale(this.parentTransform.lossyScale, this.localScaleValue) : this.localScaleValue; }
+            get { return this.parentTransform != null ? this.parentTransform.LocalToWorld.MultiplyPoint3x4(this.localPosition) : this.localPosition; }
+            set { this.localPosition = this.parentTransform != null ? this.parentTransform.LocalToWorld.inverse.MultiplyPoint3x4(value) : value; }
         }
 
         public Vector3 forward
         {
-            get { return this.rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return this.rotation * Vector3.right; }
+            get { return this.Rotation * Vector3.forward; }
         }
 
         public Vector3 up
         {
-            get { return this.rotation * Vector3.up; }
-        }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(this.localPositionValue, this.localRotationValue, this.localScaleValue);
-                return this.parentTransform != null ? this.parentTransform.localToWorldMatrix * local : local;
-            }
-        }
-
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get { return this.localToWorldMatrix.inverse; }
+            get { return this.Rotation * Vector3.up; }
         }
 
         internal List<Transform> Children
@@ -600,45 +405,26 @@ namespace UnityEngine
             get { return this.children; }
         }
 
-        public void SetParent(Transform parent)
+        private Quaternion Rotation
         {
-            this.SetParent(parent, true);
+            get { return this.parentTransform != null ? this.parentTransform.Rotation * this.localRotation : this.localRotation; }
         }
 
-        /// <summary>Moves the object under <paramref name="parent"/>; its world position, rotation and scale stay if asked.</summary>
-        public void SetParent(Transform parent, bool worldPositionStays)
+        private Vector3 LossyScale
         {
-            if (parent == this.parentTransform)
+            get
             {
-                return;
+                Vector3 parentScale = this.parentTransform != null ? this.parentTransform.LossyScale : Vector3.one;
+                return new Vector3(parentScale.x * this.localScale.x, parentScale.y * this.localScale.y, parentScale.z * this.localScale.z);
             }
+        }
 
-            Vector3 worldPosition = this.position;
-            Quaternion worldRotation = this.rotation;
-            Vector3 worldScale = this.lossyScale;
-            bool wasActive = this.gameObject.activeInHierarchy;
-            if (this.parentTransform != null)
+        private Matrix4x4 LocalToWorld
+        {
+            get
             {
-                this.parentTransform.children.Remove(this);
-            }
-
-            this.parentTransform = Object.IsNull(parent) ? null : parent;
-            if (this.parentTransform != null)
-            {
-                this.parentTransform.children.Add(this);
-            }
-
-            if (worldPositionStays)
-            {
-                this.position = worldPosition;
-                this.rotation = worldRotation;
-                Vector3 parentScale = this.parentTransform != null ? this.parentTransform.lossyScale : Vector3.one;
-                this.localScaleValue = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-            }
-
-            if (!this.gameObject.IsDestroyed)
-            {
-                EngineLoop.OnActivationChanged(this.gameObject, wasActive);
+                Matrix4x4 local = Matrix4x4.TRS(this.localPosition, this.localRotation, this.localScale);
+                return this.parentTransform != null ? this.parentTransform.LocalToWorld * local : local;
             }
         }
 
@@ -647,38 +433,46 @@ namespace UnityEngine
             return this.children[index];
         }
 
-        /// <summary>The child with that name, or a path of names separated by '/'.</summary>
-        public Transform Find(string name)
-        {
-            Transform current = this;
-            foreach (string part in name.Split('/'))
-            {
-                current = current.children.FirstOrDefault(child => child.name == part);
-                if (current == null)
-                {
-                    return null;
-                }
-            }
-
-            return current;
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform current = this; current != null; current = current.parentTransform)
-            {
-                if (current == parent)
-                {
-                    return true;
-                }
-            }
-
-            return false;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return this.children.ToArray().GetEnumerator();
+        }
+
+        /// <summary>Moves the object under <paramref name="parent"/>; its world position, rotation and scale stay if asked.</summary>
+        internal void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (parent == this.parentTransform)
+            {
+                return;
+            }
+
+            Vector3 worldPosition = this.position;
+            Quaternion worldRotation = this.Rotation;
+            Vector3 worldScale = this.LossyScale;
+            bool wasActive = this.gameObject.activeInHierarchy;
+            if (this.parentTransform != null)
+            {
+                this.parentTransform.children.Remove(this);
+            }
+
+            this.parentTransform = IsNull(parent) ? null : parent;
+            if (this.parentTransform != null)
+            {
+                this.parentTransform.children.Add(this);
+            }
+
+            if (worldPositionStays)
+            {
+                Vector3 parentScale = this.parentTransform != null ? this.parentTransform.LossyScale : Vector3.one;
+                this.position = worldPosition;
+                this.localRotation = this.parentTransform != null ? Quaternion.Inverse(this.parentTransform.Rotation) * worldRotation : worldRotation;
+                this.localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+            }
+
+            if (!this.gameObject.IsDestroyed)
+            {
+                EngineLoop.OnActivationChanged(this.gameObject, wasActive);
+            }
         }
 
         private static float Divide(float value, float by)
@@ -721,7 +515,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
+        internal bool IsActiveAndEnabled
         {
             get { return this.enabledValue && !this.IsDestroyed && this.gameObject.activeInHierarchy; }
         }
@@ -733,11 +527,6 @@ namespace UnityEngine
 
         internal bool EnableSent { get; set; }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return EngineLoop.StartCoroutine(this, routine, null);
@@ -746,23 +535,14 @@ namespace UnityEngine
         /// <summary>Starts the coroutine method of that name, which may take one argument.</summary>
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            IEnumerator routine = EngineLoop.Invoke(this, methodName, value == null ? new object[0] : new[] { value }) as IEnumerator;
+            IEnumerator routine = EngineLoop.Invoke(this, methodName, value) as IEnumerator;
             return routine != null ? EngineLoop.StartCoroutine(this, routine, methodName) : null;
         }
 
+        /// <summary>Stops the coroutines started by that method name.</summary>
         public void StopCoroutine(string methodName)
         {
             EngineLoop.StopCoroutines(this, coroutine => coroutine.MethodName == methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutines(this, coroutine => coroutine.Routine == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            EngineLoop.StopCoroutines(this, coroutine => coroutine == routine);
         }
 
         public void StopAllCoroutines()
@@ -773,29 +553,5 @@ namespace UnityEngine
 
     public partial class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
-            instance.name = string.Empty;
-            EngineLoop.Invoke(instance, "Awake");
-            EngineLoop.Invoke(instance, "OnEnable");
-            return instance;
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        internal override void DestroyNow()
-        {
-            if (!this.IsDestroyed)
-            {
-                EngineLoop.Invoke(this, "OnDisable");
-                EngineLoop.Invoke(this, "OnDestroy");
-            }
-
-            base.DestroyNow();
-        }
     }
 }
