@@ -181,9 +181,19 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; }
 
+        public static string dataPath
+        {
+            get { return Path.Combine(Environment.CurrentDirectory, "Data"); }
+        }
+
+        public static string persistentDataPath
+        {
+            get { return Path.Combine(Environment.CurrentDirectory, "PersistentData"); }
+        }
+
         public static string streamingAssetsPath
         {
-            get { return Path.Combine(Environment.CurrentDirectory, "StreamingAssets"); }
+            get { return Path.Combine(dataPath, "StreamingAssets"); }
         }
 
         /// <summary>The scene is built at the start of the next frame; the operation is done then.</summary>
