@@ -331,7 +331,8 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour behaviour in Behaviours.ToArray())
             {
-                if (behaviour.Started && behaviour.IsActiveAndEnabled && FindMethod(behaviour.GetType(), methodName, 0) != null)
+                MethodInfo method = FindMethod(behaviour.GetType(), methodName, 0);
+                if (behaviour.Started && behaviour.IsActiveAndEnabled && method != null && method.GetParameters().Length == 0)
                 {
                     Invoke(behaviour, methodName);
                 }

@@ -312,13 +312,13 @@ namespace UnityEngine
 
         public Transform transform
         {
-            get { return this.GameObjectOwner.transform; }
+            get { return this.GameObjectOwner != null ? this.GameObjectOwner.transform : null; }
         }
 
         /// <summary>The name of the component's object.</summary>
         public override string name
         {
-            get { return this.GameObjectOwner.name; }
+            get { return this.GameObjectOwner != null ? this.GameObjectOwner.name : null; }
             set { this.GameObjectOwner.name = value; }
         }
 
