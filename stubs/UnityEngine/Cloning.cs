@@ -50,6 +50,7 @@ namespace UnityEngine
             GameObject copy = new GameObject(source.name);
             copy.IsAsset = parent == null;
             copy.layer = source.layer;
+            copy.tag = source.tag;
             copy.SetActive(source.activeSelf);
             copy.transform.SetParent(parent, false);
             copy.transform.localPosition = source.transform.localPosition;

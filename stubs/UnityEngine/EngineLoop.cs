@@ -29,7 +29,7 @@ namespace UnityEngine
             foreach (KeyValuePair<string, AsyncOperation> load in PendingLoads.ToArray())
             {
                 PendingLoads.Remove(load);
-                LoadScene(load.Key);
+                LoadScene(load.Key, true);
                 load.Value.isDone = true;
             }
 
@@ -265,18 +265,26 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Builds the scene of that name beside the objects already there.</summary>
-        internal static void LoadScene(string name)
+        /// <summary>Builds the scene of that name; all objects of the scene are destroyed first unless additive.</summary>
+        internal static bool LoadScene(string name, bool additive)
         {
             Action build;
-            if (Scenes.TryGetValue(name, out build))
-            {
-                build();
-            }
-            else
+            if (!Scenes.TryGetValue(name, out build))
             {
                 Debug.LogError(string.Format("Level '{0}' couldn't be loaded because it has not been registered.", name));
+                return false;
             }
+
+            if (!additive)
+            {
+                foreach (GameObject gameObject in SceneObjects.Where(gameObject => gameObject.transform.parent == null && !gameObject.IsAsset).ToArray())
+                {
+                    gameObject.DestroyNow();
+                }
+            }
+
+            build();
+            return true;
         }
 
         internal static void LoadSceneNextFrame(string name, AsyncOperation operation)
@@ -304,7 +312,7 @@ namespace UnityEngine
         {
             while (true)
             {
-                MonoBehaviour[] pending = Behaviours.Where(behaviour => !behaviour.Started && behaviour.Awakened && behaviour.IsActiveAndEnabled).ToArray();
+                MonoBehaviour[] pending = Behaviours.Where(behaviour => !behaviour.Started && behaviour.Awakened && behaviour.isActiveAndEnabled).ToArray();
                 if (pending.Length == 0)
                 {
                     return;
@@ -312,7 +320,7 @@ namespace UnityEngine
 
                 foreach (MonoBehaviour behaviour in pending)
                 {
-                    if (behaviour.Started || !behaviour.IsActiveAndEnabled)
+                    if (behaviour.Started || !behaviour.isActiveAndEnabled)
                     {
                         continue;
                     }
@@ -332,7 +340,7 @@ namespace UnityEngine
             foreach (MonoBehaviour behaviour in Behaviours.ToArray())
             {
                 MethodInfo method = FindMethod(behaviour.GetType(), methodName, 0);
-                if (behaviour.Started && behaviour.IsActiveAndEnabled && method != null && method.GetParameters().Length == 0)
+                if (behaviour.Started && behaviour.isActiveAndEnabled && method != null && method.GetParameters().Length == 0)
                 {
                     Invoke(behaviour, methodName);
                 }
@@ -490,5 +498,10 @@ namespace UnityEngine
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
+
+        public float progress
+        {
+            get { return this.isDone ? 1f : 0f; }
+        }
     }
 }

@@ -19,18 +19,22 @@ namespace UnityEngine
             set { step = value; }
         }
 
+        public static float unscaledDeltaTime
+        {
+            get { return step; }
+        }
+
         public static float timeScale
         {
             get { return scale; }
             set { scale = value; }
         }
 
-        public static float time { get; private set; }
+        public static float time { get; set; }
 
-        /// <summary>Advances by the unscaled frame step.</summary>
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup { get; set; }
 
-        public static int frameCount { get; private set; }
+        public static int frameCount { get; set; }
 
         internal static void Advance()
         {
@@ -51,18 +55,29 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        Return,
-        Delete,
-        KeypadEnter,
-        RightArrow,
-        LeftArrow,
-        Home,
-        End,
-        RightControl,
-        LeftControl,
-        Mouse0,
-        Mouse1,
-        Mouse2,
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Delete = 127,
+        KeypadEnter = 271,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Home = 278,
+        End = 279,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        RightAlt = 307,
+        LeftAlt = 308,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325,
     }
 
     /// <summary>Input state the host sets; a press or release reads as Down or Up until the end of the next frame.</summary>
@@ -143,16 +158,21 @@ namespace UnityEngine
             get { return new[] { currentResolution }; }
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+        public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
             fullScreen = fullscreen;
         }
 
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+        {
+            SetResolution(width, height, fullscreen);
+        }
+
         internal static void Reset()
         {
-            SetResolution(1024, 768, false, 60);
+            SetResolution(1024, 768, false);
         }
 
         static Screen()
@@ -196,6 +216,16 @@ namespace UnityEngine
             get { return Path.Combine(dataPath, "StreamingAssets"); }
         }
 
+        public static void LoadLevel(string name)
+        {
+            EngineLoop.LoadScene(name, false);
+        }
+
+        public static void LoadLevelAdditive(string name)
+        {
+            EngineLoop.LoadScene(name, true);
+        }
+
         /// <summary>The scene is built at the start of the next frame; the operation is done then.</summary>
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
@@ -213,6 +243,11 @@ namespace UnityEngine
         }
 
         public string text { get; private set; }
+
+        public byte[] bytes
+        {
+            get { return System.Text.Encoding.UTF8.GetBytes(this.text); }
+        }
     }
 
     /// <summary>Assets by path: objects the host registers (prefabs among them), else text files under Folder as TextAssets.</summary>
@@ -257,6 +292,11 @@ namespace UnityEngine
 
             string file = FindFile(Normalize(path));
             return file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) } : null;
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
         }
 
         /// <summary>Every asset of the type in that folder.</summary>
@@ -306,9 +346,19 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
+        public static void Log(object message, Object context)
+        {
+            Log(message);
+        }
+
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);
+        }
+
+        public static void LogWarning(object message, Object context)
+        {
+            LogWarning(message);
         }
 
         public static void LogError(object message)
@@ -316,9 +366,27 @@ namespace UnityEngine
             Console.WriteLine("Error: " + message);
         }
 
+        public static void LogError(object message, Object context)
+        {
+            LogError(message);
+        }
+
         public static void LogException(Exception exception)
         {
             Console.WriteLine("Exception: " + exception);
+        }
+
+        public static void LogException(Exception exception, Object context)
+        {
+            LogException(exception);
+        }
+
+        public static void Assert(bool condition)
+        {
+            if (!condition)
+            {
+                LogError("Assertion failed");
+            }
         }
 
         public static void Assert(bool condition, object message)
@@ -327,6 +395,11 @@ namespace UnityEngine
             {
                 LogError("Assertion failed: " + message);
             }
+        }
+
+        /// <summary>Draws nothing: there is no renderer.</summary>
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f)
+        {
         }
     }
 
@@ -343,15 +416,20 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>The component AddComponent adds first where the object lacks it.</summary>
+    /// <summary>The components AddComponent adds first where the object lacks them.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed partial class RequireComponent : Attribute
     {
         public RequireComponent(Type requiredComponent)
         {
-            this.Type = requiredComponent;
+            this.Types = new[] { requiredComponent };
         }
 
-        internal Type Type { get; private set; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2)
+        {
+            this.Types = new[] { requiredComponent, requiredComponent2 };
+        }
+
+        internal Type[] Types { get; private set; }
     }
 }

@@ -8,16 +8,27 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
+        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
+        public const float Epsilon = float.Epsilon;
 
         public static float Abs(float f) { return Math.Abs(f); }
+        public static int Abs(int value) { return Math.Abs(value); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
+        public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
+        public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static float Exp(float power) { return (float)Math.Exp(power); }
+        public static float Log(float f) { return (float)Math.Log(f); }
+        public static float Log(float f, float p) { return (float)Math.Log(f, p); }
+        public static float Log10(float f) { return (float)Math.Log10(f); }
+        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
@@ -53,18 +64,54 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
         public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+        public static float Lerp(float a, float b, float t) { return a + ((b - a) * Clamp01(t)); }
+        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
         public static float Repeat(float t, float length) { return Clamp(t - (Floor(t / length) * length), 0f, length); }
+        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
+        public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), 1E-45f * 8f); }
 
         public static float DeltaAngle(float current, float target)
         {
             float delta = Repeat(target - current, 360f);
             return delta > 180f ? delta - 360f : delta;
         }
+
+        public static float LerpAngle(float a, float b, float t) { return a + (DeltaAngle(a, b) * Clamp01(t)); }
+
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            return Abs(target - current) <= maxDelta ? target : current + (Sign(target - current) * maxDelta);
+        }
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = (-2f * t * t * t) + (3f * t * t);
+            return (to * t) + (from * (1f - t));
+        }
+
+        public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
+
+        public static int NextPowerOfTwo(int value)
+        {
+            int result = 1;
+            while (result < value)
+            {
+                result <<= 1;
+            }
+
+            return result;
+        }
     }
 
     public static partial class Random
     {
         private static System.Random generator = new System.Random();
+
+        public static int seed
+        {
+            set { generator = new System.Random(value); }
+        }
 
         public static float value
         {
@@ -76,6 +123,16 @@ namespace UnityEngine
 
         /// <summary>Float range: both ends included.</summary>
         public static float Range(float min, float max) { return min + ((float)generator.NextDouble() * (max - min)); }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                float angle = Range(0f, 2f * Mathf.PI);
+                float radius = Mathf.Sqrt(value);
+                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
+            }
+        }
     }
 
     [Serializable]
@@ -87,6 +144,9 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+        public static Vector2 one { get { return new Vector2(1f, 1f); } }
+        public static Vector2 up { get { return new Vector2(0f, 1f); } }
+        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float this[int index]
         {
@@ -108,6 +168,19 @@ namespace UnityEngine
 
         public void Normalize() { this = this.normalized; }
         public void Set(float x, float y) { this.x = x; this.y = y; }
+
+        public static float Dot(Vector2 a, Vector2 b) { return (a.x * b.x) + (a.y * b.y); }
+        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + ((b - a) * t); }
+        public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+        public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); }
+        public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); }
+
+        public static float Angle(Vector2 from, Vector2 to)
+        {
+            float denominator = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            return denominator < 1E-15f ? 0f : Mathf.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f)) * Mathf.Rad2Deg;
+        }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -133,15 +206,48 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+        public Vector3(float x, float y) { this.x = x; this.y = y; this.z = 0f; }
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
-        public float sqrMagnitude { get { return Dot(this, this); } }
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return this.x;
+                    case 1: return this.y;
+                    case 2: return this.z;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+
+            set
+            {
+                switch (index)
+                {
+                    case 0: this.x = value; break;
+                    case 1: this.y = value; break;
+                    case 2: this.z = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+
+        public float sqrMagnitude { get { return (this.x * this.x) + (this.y * this.y) + (this.z * this.z); } }
         public float magnitude { get { return Mathf.Sqrt(this.sqrMagnitude); } }
         public Vector3 normalized { get { return Normalize(this); } }
+
+        public void Normalize() { this = Normalize(this); }
+        public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 Normalize(Vector3 value)
         {
@@ -152,8 +258,25 @@ namespace UnityEngine
         public static float Dot(Vector3 a, Vector3 b) { return (a.x * b.x) + (a.y * b.y) + (a.z * b.z); }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3((a.y * b.z) - (a.z * b.y), (a.z * b.x) - (a.x * b.z), (a.x * b.y) - (a.y * b.x)); }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+        public static float Magnitude(Vector3 a) { return a.magnitude; }
+        public static float SqrMagnitude(Vector3 a) { return a.sqrMagnitude; }
+        public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + ((b - a) * t); }
+        public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
+        public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
+        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
+        {
+            float square = Dot(onNormal, onNormal);
+            return square < Mathf.Epsilon ? zero : onNormal * (Dot(vector, onNormal) / square);
+        }
 
-        /// <summary>The angle between the two, in degrees.</summary>
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
+            Vector3 delta = target - current;
+            float length = delta.magnitude;
+            return (length <= maxDistanceDelta || length == 0f) ? target : current + (delta / length * maxDistanceDelta);
+        }
+
         public static float Angle(Vector3 from, Vector3 to)
         {
             float denominator = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
@@ -169,9 +292,82 @@ namespace UnityEngine
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1E-10f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
-        public override bool Equals(object other) { return other is Vector3 && this.x.Equals(((Vector3)other).x) && this.y.Equals(((Vector3)other).y) && this.z.Equals(((Vector3)other).z); }
+        public override bool Equals(object other)
+        {
+            if (!(other is Vector3))
+            {
+                return false;
+            }
+
+            Vector3 vector = (Vector3)other;
+            return this.x.Equals(vector.x) && this.y.Equals(vector.y) && this.z.Equals(vector.z);
+        }
+
         public override int GetHashCode() { return this.x.GetHashCode() ^ (this.y.GetHashCode() << 2) ^ (this.z.GetHashCode() >> 2); }
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", this.x, this.y, this.z); }
+    }
+
+    [Serializable]
+    public partial struct Vector4
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public Vector4(float x, float y, float z) : this(x, y, z, 0f) { }
+
+        public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+        public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
+
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return this.x;
+                    case 1: return this.y;
+                    case 2: return this.z;
+                    case 3: return this.w;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+
+            set
+            {
+                switch (index)
+                {
+                    case 0: this.x = value; break;
+                    case 1: this.y = value; break;
+                    case 2: this.z = value; break;
+                    case 3: this.w = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+
+        public float sqrMagnitude { get { return Dot(this, this); } }
+        public float magnitude { get { return Mathf.Sqrt(this.sqrMagnitude); } }
+
+        public static float Dot(Vector4 a, Vector4 b) { return (a.x * b.x) + (a.y * b.y) + (a.z * b.z) + (a.w * b.w); }
+        public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + ((b - a) * t); }
+
+        public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
+        public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
+        public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
+        public static Vector4 operator /(Vector4 a, float d) { return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d); }
+        public static bool operator ==(Vector4 a, Vector4 b) { return (a - b).sqrMagnitude < 1E-10f; }
+        public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
+        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
+        public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
+        public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
+        public static implicit operator Vector2(Vector4 v) { return new Vector2(v.x, v.y); }
+
+        public override bool Equals(object other) { return other is Vector4 && this == (Vector4)other; }
+        public override int GetHashCode() { return this.x.GetHashCode() ^ (this.y.GetHashCode() << 2) ^ (this.z.GetHashCode() >> 2) ^ (this.w.GetHashCode() >> 1); }
+        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", this.x, this.y, this.z, this.w); }
     }
 
     [Serializable]
@@ -186,7 +382,56 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        /// <summary>The rotation that turns the z axis to <paramref name="forward"/>, the y axis as near to <paramref name="upwards"/> as it can.</summary>
+        /// <summary>Angles in degrees; applied about z, then x, then y.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                // Rotation matrix terms of this quaternion, then the z-x-y decomposition.
+                float sinX = 2f * ((this.w * this.x) - (this.y * this.z));
+                float angleX = Mathf.Abs(sinX) >= 1f ? Mathf.PI / 2f * Mathf.Sign(sinX) : Mathf.Asin(sinX);
+                float angleY = Mathf.Atan2(2f * ((this.w * this.y) + (this.x * this.z)), 1f - (2f * ((this.x * this.x) + (this.y * this.y))));
+                float angleZ = Mathf.Atan2(2f * ((this.w * this.z) + (this.x * this.y)), 1f - (2f * ((this.x * this.x) + (this.z * this.z))));
+                return new Vector3(NormalizeAngle(angleX * Mathf.Rad2Deg), NormalizeAngle(angleY * Mathf.Rad2Deg), NormalizeAngle(angleZ * Mathf.Rad2Deg));
+            }
+
+            set
+            {
+                this = Euler(value);
+            }
+        }
+
+        public static Quaternion Euler(float x, float y, float z)
+        {
+            return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+        }
+
+        public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            Vector3 unit = axis.normalized;
+            float half = angle * Mathf.Deg2Rad * 0.5f;
+            float sine = Mathf.Sin(half);
+            return new Quaternion(unit.x * sine, unit.y * sine, unit.z * sine, Mathf.Cos(half));
+        }
+
+        public static Quaternion Inverse(Quaternion rotation)
+        {
+            float square = Dot(rotation, rotation);
+            return square > 0f ? new Quaternion(-rotation.x / square, -rotation.y / square, -rotation.z / square, rotation.w / square) : identity;
+        }
+
+        public static float Dot(Quaternion a, Quaternion b) { return (a.x * b.x) + (a.y * b.y) + (a.z * b.z) + (a.w * b.w); }
+
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
+            return dot > 0.999999f ? 0f : Mathf.Acos(dot) * 2f * Mathf.Rad2Deg;
+        }
+
+        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
+
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 axisZ = forward.normalized;
@@ -198,12 +443,82 @@ namespace UnityEngine
             Vector3 axisX = Vector3.Cross(upwards, axisZ).normalized;
             if (axisX.sqrMagnitude < 1E-10f)
             {
-                axisX = Vector3.Cross(Mathf.Abs(axisZ.y) < 0.9f ? Vector3.up : Vector3.forward, axisZ).normalized;
+                axisX = Vector3.Cross(Mathf.Abs(axisZ.y) < 0.9f ? Vector3.up : Vector3.right, axisZ).normalized;
             }
 
             Vector3 axisY = Vector3.Cross(axisZ, axisX);
+            return FromAxes(axisX, axisY, axisZ);
+        }
 
-            // The quaternion of the rotation matrix whose columns are the three axes.
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        {
+            float cosine = Dot(a, b);
+            if (cosine < 0f)
+            {
+                cosine = -cosine;
+                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+            }
+
+            float weightA = 1f - t;
+            float weightB = t;
+            if (cosine < 0.9995f)
+            {
+                float angle = Mathf.Acos(cosine);
+                float sine = Mathf.Sin(angle);
+                weightA = Mathf.Sin((1f - t) * angle) / sine;
+                weightB = Mathf.Sin(t * angle) / sine;
+            }
+
+            return Normalize(new Quaternion((a.x * weightA) + (b.x * weightB), (a.y * weightA) + (b.y * weightB), (a.z * weightA) + (b.z * weightB), (a.w * weightA) + (b.w * weightB)));
+        }
+
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float sign = Dot(a, b) < 0f ? -1f : 1f;
+            return Normalize(new Quaternion(a.x + (((sign * b.x) - a.x) * t), a.y + (((sign * b.y) - a.y) * t), a.z + (((sign * b.z) - a.z) * t), a.w + (((sign * b.w) - a.w) * t)));
+        }
+
+        public static Quaternion operator *(Quaternion a, Quaternion b)
+        {
+            return new Quaternion(
+                (a.w * b.x) + (a.x * b.w) + (a.y * b.z) - (a.z * b.y),
+                (a.w * b.y) + (a.y * b.w) + (a.z * b.x) - (a.x * b.z),
+                (a.w * b.z) + (a.z * b.w) + (a.x * b.y) - (a.y * b.x),
+                (a.w * b.w) - (a.x * b.x) - (a.y * b.y) - (a.z * b.z));
+        }
+
+        public static Vector3 operator *(Quaternion rotation, Vector3 point)
+        {
+            Vector3 axis = new Vector3(rotation.x, rotation.y, rotation.z);
+            Vector3 cross = Vector3.Cross(axis, point) * 2f;
+            return point + (cross * rotation.w) + Vector3.Cross(axis, cross);
+        }
+
+        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
+        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+
+        public override bool Equals(object other) { return other is Quaternion && this.x.Equals(((Quaternion)other).x) && this.y.Equals(((Quaternion)other).y) && this.z.Equals(((Quaternion)other).z) && this.w.Equals(((Quaternion)other).w); }
+        public override int GetHashCode() { return this.x.GetHashCode() ^ (this.y.GetHashCode() << 2) ^ (this.z.GetHashCode() >> 2) ^ (this.w.GetHashCode() >> 1); }
+        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", this.x, this.y, this.z, this.w); }
+
+        private static float NormalizeAngle(float degrees)
+        {
+            degrees %= 360f;
+            return degrees < 0f ? degrees + 360f : degrees;
+        }
+
+        private static Quaternion Normalize(Quaternion value)
+        {
+            float length = Mathf.Sqrt(Dot(value, value));
+            return length > 0f ? new Quaternion(value.x / length, value.y / length, value.z / length, value.w / length) : identity;
+        }
+
+        /// <summary>The rotation whose matrix has the given orthonormal columns.</summary>
+        internal static Quaternion FromAxes(Vector3 axisX, Vector3 axisY, Vector3 axisZ)
+        {
             float trace = axisX.x + axisY.y + axisZ.z;
             Quaternion result;
             if (trace > 0f)
@@ -229,67 +544,9 @@ namespace UnityEngine
 
             return Normalize(result);
         }
-
-        /// <summary>Spherical interpolation along the shorter arc; t is clamped to [0, 1].</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float cosine = Dot(a, b);
-            if (cosine < 0f)
-            {
-                cosine = -cosine;
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-
-            float weightA = 1f - t;
-            float weightB = t;
-            if (cosine < 0.9995f)
-            {
-                float angle = Mathf.Acos(cosine);
-                float sine = Mathf.Sqrt(1f - (cosine * cosine));
-                weightA = Mathf.Sin((1f - t) * angle) / sine;
-                weightB = Mathf.Sin(t * angle) / sine;
-            }
-
-            return Normalize(new Quaternion((a.x * weightA) + (b.x * weightB), (a.y * weightA) + (b.y * weightB), (a.z * weightA) + (b.z * weightB), (a.w * weightA) + (b.w * weightB)));
-        }
-
-        public static Quaternion operator *(Quaternion a, Quaternion b)
-        {
-            return new Quaternion(
-                (a.w * b.x) + (a.x * b.w) + (a.y * b.z) - (a.z * b.y),
-                (a.w * b.y) + (a.y * b.w) + (a.z * b.x) - (a.x * b.z),
-                (a.w * b.z) + (a.z * b.w) + (a.x * b.y) - (a.y * b.x),
-                (a.w * b.w) - (a.x * b.x) - (a.y * b.y) - (a.z * b.z));
-        }
-
-        public static Vector3 operator *(Quaternion rotation, Vector3 point)
-        {
-            Vector3 axis = new Vector3(rotation.x, rotation.y, rotation.z);
-            Vector3 cross = Vector3.Cross(axis, point) * 2f;
-            return point + (cross * rotation.w) + Vector3.Cross(axis, cross);
-        }
-
-        public override bool Equals(object other) { return other is Quaternion && this.x.Equals(((Quaternion)other).x) && this.y.Equals(((Quaternion)other).y) && this.z.Equals(((Quaternion)other).z) && this.w.Equals(((Quaternion)other).w); }
-        public override int GetHashCode() { return this.x.GetHashCode() ^ (this.y.GetHashCode() << 2) ^ (this.z.GetHashCode() >> 2) ^ (this.w.GetHashCode() >> 1); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", this.x, this.y, this.z, this.w); }
-
-        internal static Quaternion Inverse(Quaternion rotation)
-        {
-            float square = Dot(rotation, rotation);
-            return square > 0f ? new Quaternion(-rotation.x / square, -rotation.y / square, -rotation.z / square, rotation.w / square) : identity;
-        }
-
-        private static float Dot(Quaternion a, Quaternion b) { return (a.x * b.x) + (a.y * b.y) + (a.z * b.z) + (a.w * b.w); }
-
-        private static Quaternion Normalize(Quaternion value)
-        {
-            float length = Mathf.Sqrt(Dot(value, value));
-            return length > 0f ? new Quaternion(value.x / length, value.y / length, value.z / length, value.w / length) : identity;
-        }
     }
 
-    /// <summary>A 4x4 matrix: this[row, column].</summary>
+    /// <summary>A column-major 4x4 matrix: mRC is row R, column C.</summary>
     [Serializable]
     public partial struct Matrix4x4
     {
@@ -297,6 +554,8 @@ namespace UnityEngine
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
+
+        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
         public static Matrix4x4 identity
         {
@@ -310,9 +569,15 @@ namespace UnityEngine
 
         public float this[int row, int column]
         {
+            get { return this[row + (column * 4)]; }
+            set { this[row + (column * 4)] = value; }
+        }
+
+        public float this[int index]
+        {
             get
             {
-                switch (row + (column * 4))
+                switch (index)
                 {
                     case 0: return this.m00;
                     case 1: return this.m10;
@@ -336,7 +601,7 @@ namespace UnityEngine
 
             set
             {
-                switch (row + (column * 4))
+                switch (index)
                 {
                     case 0: this.m00 = value; break;
                     case 1: this.m10 = value; break;
@@ -359,33 +624,35 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The inverse by cofactors; the zero matrix where this one is singular.</summary>
-        public Matrix4x4 inverse
+        public Vector4 GetColumn(int column) { return new Vector4(this[0, column], this[1, column], this[2, column], this[3, column]); }
+        public Vector4 GetRow(int row) { return new Vector4(this[row, 0], this[row, 1], this[row, 2], this[row, 3]); }
+
+        public void SetColumn(int column, Vector4 value)
+        {
+            this[0, column] = value.x;
+            this[1, column] = value.y;
+            this[2, column] = value.z;
+            this[3, column] = value.w;
+        }
+
+        public void SetRow(int row, Vector4 value)
+        {
+            this[row, 0] = value.x;
+            this[row, 1] = value.y;
+            this[row, 2] = value.z;
+            this[row, 3] = value.w;
+        }
+
+        public Matrix4x4 transpose
         {
             get
             {
-                Matrix4x4 cofactors = new Matrix4x4();
+                Matrix4x4 result = new Matrix4x4();
                 for (int row = 0; row < 4; row++)
                 {
                     for (int column = 0; column < 4; column++)
                     {
-                        float minor = this.Minor(row, column);
-                        cofactors[row, column] = ((row + column) % 2 == 0) ? minor : -minor;
-                    }
-                }
-
-                float determinant = 0f;
-                for (int column = 0; column < 4; column++)
-                {
-                    determinant += this[0, column] * cofactors[0, column];
-                }
-
-                Matrix4x4 result = new Matrix4x4();
-                for (int row = 0; row < 4 && determinant != 0f; row++)
-                {
-                    for (int column = 0; column < 4; column++)
-                    {
-                        result[row, column] = cofactors[column, row] / determinant;
+                        result[row, column] = this[column, row];
                     }
                 }
 
@@ -393,19 +660,104 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Scales, then rotates, then translates.</summary>
+        /// <summary>The inverse by cofactors; the zero matrix where this one is singular.</summary>
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                // m is row-major: m[r * 4 + c] is this[r, c].
+                float[] m = new float[16];
+                for (int row = 0; row < 4; row++)
+                {
+                    for (int column = 0; column < 4; column++)
+                    {
+                        m[(row * 4) + column] = this[row, column];
+                    }
+                }
+
+                float[] cofactors = new float[16];
+                for (int row = 0; row < 4; row++)
+                {
+                    for (int column = 0; column < 4; column++)
+                    {
+                        float minor = Minor3(m, row, column);
+                        cofactors[(row * 4) + column] = ((row + column) % 2 == 0) ? minor : -minor;
+                    }
+                }
+
+                float determinant = 0f;
+                for (int column = 0; column < 4; column++)
+                {
+                    determinant += m[column] * cofactors[column];
+                }
+
+                Matrix4x4 result = new Matrix4x4();
+                if (determinant == 0f)
+                {
+                    return result;
+                }
+
+                for (int row = 0; row < 4; row++)
+                {
+                    for (int column = 0; column < 4; column++)
+                    {
+                        // The inverse is the transposed cofactor matrix over the determinant.
+                        result[row, column] = cofactors[(column * 4) + row] / determinant;
+                    }
+                }
+
+                return result;
+            }
+        }
+
+        public static Matrix4x4 Translate(Vector3 vector)
+        {
+            Matrix4x4 result = identity;
+            result.m03 = vector.x;
+            result.m13 = vector.y;
+            result.m23 = vector.z;
+            return result;
+        }
+
+        public static Matrix4x4 Scale(Vector3 vector)
+        {
+            Matrix4x4 result = identity;
+            result.m00 = vector.x;
+            result.m11 = vector.y;
+            result.m22 = vector.z;
+            return result;
+        }
+
         public static Matrix4x4 TRS(Vector3 position, Quaternion rotation, Vector3 scale)
         {
-            Vector3[] axes = { rotation * new Vector3(scale.x, 0f, 0f), rotation * new Vector3(0f, scale.y, 0f), rotation * new Vector3(0f, 0f, scale.z), position };
+            Vector3 axisX = rotation * new Vector3(scale.x, 0f, 0f);
+            Vector3 axisY = rotation * new Vector3(0f, scale.y, 0f);
+            Vector3 axisZ = rotation * new Vector3(0f, 0f, scale.z);
             Matrix4x4 result = identity;
-            for (int column = 0; column < 4; column++)
-            {
-                result[0, column] = axes[column].x;
-                result[1, column] = axes[column].y;
-                result[2, column] = axes[column].z;
-            }
-
+            result.SetColumn(0, new Vector4(axisX.x, axisX.y, axisX.z, 0f));
+            result.SetColumn(1, new Vector4(axisY.x, axisY.y, axisY.z, 0f));
+            result.SetColumn(2, new Vector4(axisZ.x, axisZ.y, axisZ.z, 0f));
+            result.SetColumn(3, new Vector4(position.x, position.y, position.z, 1f));
             return result;
+        }
+
+        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
+        {
+            Matrix4x4 result = identity;
+            result.m00 = 2f / (right - left);
+            result.m11 = 2f / (top - bottom);
+            result.m22 = -2f / (zFar - zNear);
+            result.m03 = -(right + left) / (right - left);
+            result.m13 = -(top + bottom) / (top - bottom);
+            result.m23 = -(zFar + zNear) / (zFar - zNear);
+            return result;
+        }
+
+        public Vector3 MultiplyPoint(Vector3 point)
+        {
+            Vector3 result = this.MultiplyPoint3x4(point);
+            float w = (this.m30 * point.x) + (this.m31 * point.y) + (this.m32 * point.z) + this.m33;
+            return w != 0f ? result / w : result;
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 point)
@@ -416,6 +768,14 @@ namespace UnityEngine
                 (this.m20 * point.x) + (this.m21 * point.y) + (this.m22 * point.z) + this.m23);
         }
 
+        public Vector3 MultiplyVector(Vector3 vector)
+        {
+            return new Vector3(
+                (this.m00 * vector.x) + (this.m01 * vector.y) + (this.m02 * vector.z),
+                (this.m10 * vector.x) + (this.m11 * vector.y) + (this.m12 * vector.z),
+                (this.m20 * vector.x) + (this.m21 * vector.y) + (this.m22 * vector.z));
+        }
+
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 result = new Matrix4x4();
@@ -423,43 +783,63 @@ namespace UnityEngine
             {
                 for (int column = 0; column < 4; column++)
                 {
+                    float sum = 0f;
                     for (int k = 0; k < 4; k++)
                     {
-                        result[row, column] += a[row, k] * b[k, column];
+                        sum += a[row, k] * b[k, column];
                     }
+
+                    result[row, column] = sum;
                 }
             }
 
             return result;
         }
 
-        public override bool Equals(object other)
+        public static Vector4 operator *(Matrix4x4 a, Vector4 v)
         {
-            for (int index = 0; other is Matrix4x4 && index < 16; index++)
+            return new Vector4(Vector4.Dot(a.GetRow(0), v), Vector4.Dot(a.GetRow(1), v), Vector4.Dot(a.GetRow(2), v), Vector4.Dot(a.GetRow(3), v));
+        }
+
+        public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
+        {
+            for (int index = 0; index < 16; index++)
             {
-                if (this[index % 4, index / 4] != ((Matrix4x4)other)[index % 4, index / 4])
+                if (a[index] != b[index])
                 {
                     return false;
                 }
             }
 
-            return other is Matrix4x4;
+            return true;
         }
 
-        public override int GetHashCode() { return this.m00.GetHashCode() ^ (this.m11.GetHashCode() << 2) ^ (this.m22.GetHashCode() >> 2) ^ (this.m03.GetHashCode() >> 1); }
+        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
 
-        /// <summary>The determinant of the 3x3 matrix left when the row and the column are struck out.</summary>
-        private float Minor(int skipRow, int skipColumn)
+        public override bool Equals(object other) { return other is Matrix4x4 && this == (Matrix4x4)other; }
+        public override int GetHashCode() { return this.GetColumn(0).GetHashCode() ^ (this.GetColumn(1).GetHashCode() << 2) ^ (this.GetColumn(2).GetHashCode() >> 2) ^ (this.GetColumn(3).GetHashCode() >> 1); }
+
+        public override string ToString()
+        {
+            return string.Format("{0}\n{1}\n{2}\n{3}", this.GetRow(0), this.GetRow(1), this.GetRow(2), this.GetRow(3));
+        }
+
+        private static float Minor3(float[] m, int skipRow, int skipColumn)
         {
             float[] sub = new float[9];
             int index = 0;
             for (int row = 0; row < 4; row++)
             {
-                for (int column = 0; column < 4 && row != skipRow; column++)
+                if (row == skipRow)
+                {
+                    continue;
+                }
+
+                for (int column = 0; column < 4; column++)
                 {
                     if (column != skipColumn)
                     {
-                        sub[index++] = this[row, column];
+                        sub[index++] = m[(row * 4) + column];
                     }
                 }
             }
@@ -483,17 +863,65 @@ namespace UnityEngine
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
+        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color grey { get { return gray; } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-        public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
-        public static bool operator !=(Color a, Color b) { return !(a == b); }
+        public float grayscale { get { return (0.299f * this.r) + (0.587f * this.g) + (0.114f * this.b); } }
 
-        public override bool Equals(object other) { return other is Color && this == (Color)other; }
-        public override int GetHashCode() { return this.r.GetHashCode() ^ (this.g.GetHashCode() << 2) ^ (this.b.GetHashCode() >> 2) ^ (this.a.GetHashCode() >> 1); }
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return this.r;
+                    case 1: return this.g;
+                    case 2: return this.b;
+                    case 3: return this.a;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+
+            set
+            {
+                switch (index)
+                {
+                    case 0: this.r = value; break;
+                    case 1: this.g = value; break;
+                    case 2: this.b = value; break;
+                    case 3: this.a = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
+        }
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + ((b.r - a.r) * t), a.g + ((b.g - a.g) * t), a.b + ((b.b - a.b) * t), a.a + ((b.a - a.a) * t));
+        }
+
+        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+        public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
+        public static Color operator *(float d, Color a) { return a * d; }
+        public static Color operator /(Color a, float d) { return new Color(a.r / d, a.g / d, a.b / d, a.a / d); }
+        public static bool operator ==(Color a, Color b) { return (Vector4)a == (Vector4)b; }
+        public static bool operator !=(Color a, Color b) { return !(a == b); }
+        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+        public override bool Equals(object other) { return other is Color && ((Vector4)this).Equals((Vector4)(Color)other); }
+        public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
         public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", this.r, this.g, this.b, this.a); }
     }
 
-    /// <summary>A color of four bytes; it converts to and from Color.</summary>
     [Serializable]
     public partial struct Color32
     {
@@ -504,8 +932,20 @@ namespace UnityEngine
 
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-        public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
+        public static implicit operator Color32(Color c)
+        {
+            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        }
+
         public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+
+        public static Color32 Lerp(Color32 a, Color32 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color32((byte)(a.r + ((b.r - a.r) * t)), (byte)(a.g + ((b.g - a.g) * t)), (byte)(a.b + ((b.b - a.b) * t)), (byte)(a.a + ((b.a - a.a) * t)));
+        }
+
+        public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", this.r, this.g, this.b, this.a); }
 
         private static byte ToByte(float value) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(value) * 255f); }
     }
@@ -519,13 +959,28 @@ namespace UnityEngine
         private float rectHeight;
 
         public Rect(float x, float y, float width, float height) { this.left = x; this.top = y; this.rectWidth = width; this.rectHeight = height; }
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+        public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
+
+        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
         public float x { get { return this.left; } set { this.left = value; } }
         public float y { get { return this.top; } set { this.top = value; } }
         public float width { get { return this.rectWidth; } set { this.rectWidth = value; } }
         public float height { get { return this.rectHeight; } set { this.rectHeight = value; } }
 
-        /// <summary>Setting a minimum edge moves it and keeps the maximum edge where it was.</summary>
+        public Vector2 position { get { return new Vector2(this.left, this.top); } set { this.left = value.x; this.top = value.y; } }
+        public Vector2 size { get { return new Vector2(this.rectWidth, this.rectHeight); } set { this.rectWidth = value.x; this.rectHeight = value.y; } }
+
+        public Vector2 center
+        {
+            get { return new Vector2(this.left + (this.rectWidth / 2f), this.top + (this.rectHeight / 2f)); }
+            set { this.left = value.x - (this.rectWidth / 2f); this.top = value.y - (this.rectHeight / 2f); }
+        }
+
+        public Vector2 min { get { return new Vector2(this.xMin, this.yMin); } }
+        public Vector2 max { get { return new Vector2(this.xMax, this.yMax); } }
+
         public float xMin { get { return Mathf.Min(this.left, this.left + this.rectWidth); } set { float oldMax = this.xMax; this.left = value; this.rectWidth = oldMax - value; } }
         public float yMin { get { return Mathf.Min(this.top, this.top + this.rectHeight); } set { float oldMax = this.yMax; this.top = value; this.rectHeight = oldMax - value; } }
         public float xMax { get { return Mathf.Max(this.left, this.left + this.rectWidth); } set { this.rectWidth = value - this.left; } }
@@ -541,29 +996,36 @@ namespace UnityEngine
 
         public bool Contains(Vector3 point) { return this.Contains((Vector2)point); }
 
-        public override bool Equals(object other)
+        public bool Overlaps(Rect other)
         {
-            return other is Rect && this.x == ((Rect)other).x && this.y == ((Rect)other).y && this.width == ((Rect)other).width && this.height == ((Rect)other).height;
+            return other.xMax > this.xMin && other.xMin < this.xMax && other.yMax > this.yMin && other.yMin < this.yMax;
         }
 
+        public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
+        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+
+        public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
         public override int GetHashCode() { return this.x.GetHashCode() ^ (this.width.GetHashCode() << 2) ^ (this.y.GetHashCode() >> 2) ^ (this.height.GetHashCode() >> 1); }
-        public override string ToString() { return string.Format("(x:{0}, y:{1}, width:{2}, height:{3})", this.x, this.y, this.width, this.height); }
+        public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", this.x, this.y, this.width, this.height); }
     }
 
     [Serializable]
     public partial class RectOffset
     {
-        [field: SerializeField]
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+
         public int left { get; set; }
-
-        [field: SerializeField]
         public int right { get; set; }
-
-        [field: SerializeField]
         public int top { get; set; }
-
-        [field: SerializeField]
         public int bottom { get; set; }
+        public int horizontal { get { return this.left + this.right; } }
+        public int vertical { get { return this.top + this.bottom; } }
+
+        public Rect Add(Rect rect) { return Rect.MinMaxRect(rect.xMin - this.left, rect.yMin - this.top, rect.xMax + this.right, rect.yMax + this.bottom); }
+        public Rect Remove(Rect rect) { return Rect.MinMaxRect(rect.xMin + this.left, rect.yMin + this.top, rect.xMax - this.right, rect.yMax - this.bottom); }
+
+        public override string ToString() { return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", this.left, this.right, this.top, this.bottom); }
     }
 
     [Serializable]
@@ -571,8 +1033,7 @@ namespace UnityEngine
     {
         public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-            : this()
+        public Keyframe(float time, float value, float inTangent, float outTangent) : this()
         {
             this.time = time;
             this.value = value;
@@ -584,22 +1045,31 @@ namespace UnityEngine
         public float value { get; set; }
         public float inTangent { get; set; }
         public float outTangent { get; set; }
-
-        /// <summary>How the editor smooths the tangents; evaluation reads the tangents alone.</summary>
         public int tangentMode { get; set; }
     }
 
-    /// <summary>Keys kept sorted by time; evaluated by cubic Hermite segments with the keys' tangents, clamped at both ends.</summary>
+    public enum WrapMode
+    {
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        Default = 0,
+        ClampForever = 8,
+        Clamp = 1,
+    }
+
+    /// <summary>Keys kept sorted by time; evaluated by cubic Hermite segments with the keys' tangents.</summary>
     [Serializable]
     public partial class AnimationCurve
     {
-        [SerializeField]
-        private List<Keyframe> keyList = new List<Keyframe>();
+        private readonly List<Keyframe> keyList = new List<Keyframe>();
 
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
         }
+
+        public AnimationCurve() { }
 
         public Keyframe[] keys
         {
@@ -610,15 +1080,59 @@ namespace UnityEngine
 
             set
             {
-                this.keyList = new List<Keyframe>(value ?? new Keyframe[0]);
-                this.keyList.Sort((left, right) => left.time.CompareTo(right.time));
+                this.keyList.Clear();
+                if (value != null)
+                {
+                    this.keyList.AddRange(value);
+                    this.keyList.Sort((left, right) => left.time.CompareTo(right.time));
+                }
             }
         }
+
+        public int length { get { return this.keyList.Count; } }
+
+        public Keyframe this[int index] { get { return this.keyList[index]; } }
+
+        public WrapMode preWrapMode { get; set; }
+        public WrapMode postWrapMode { get; set; }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+
+        /// <summary>Adds a key unless one already stands at that time; returns its index, or -1.</summary>
+        public int AddKey(Keyframe key)
+        {
+            int index = 0;
+            while (index < this.keyList.Count && this.keyList[index].time < key.time)
+            {
+                index++;
+            }
+
+            if (index < this.keyList.Count && this.keyList[index].time == key.time)
+            {
+                return -1;
+            }
+
+            this.keyList.Insert(index, key);
+            return index;
+        }
+
+        public int AddKey(float time, float value) { return this.AddKey(new Keyframe(time, value)); }
+
+        public void RemoveKey(int index) { this.keyList.RemoveAt(index); }
+
+        public int MoveKey(int index, Keyframe key)
+        {
+            this.keyList.RemoveAt(index);
+            return this.AddKey(key);
         }
 
         public float Evaluate(float time)
@@ -629,14 +1143,16 @@ namespace UnityEngine
                 return 0f;
             }
 
-            if (count == 1 || time <= this.keyList[0].time)
+            Keyframe first = this.keyList[0];
+            Keyframe last = this.keyList[count - 1];
+            if (count == 1 || time <= first.time)
             {
-                return this.keyList[0].value;
+                return first.value;
             }
 
-            if (time >= this.keyList[count - 1].time)
+            if (time >= last.time)
             {
-                return this.keyList[count - 1].value;
+                return last.value;
             }
 
             int next = 1;

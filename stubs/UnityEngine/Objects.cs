@@ -8,8 +8,8 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver,
+        RequireReceiver = 0,
+        DontRequireReceiver = 1,
     }
 
     /// <summary>Base of every engine object: a destroyed object compares equal to null and converts to false.</summary>
@@ -73,29 +73,59 @@ namespace UnityEngine
             return Cloner.Clone(original);
         }
 
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            Object clone = Cloner.Clone(original);
+            Transform transform = clone is GameObject ? ((GameObject)clone).transform : (clone is Component ? ((Component)clone).transform : null);
+            if (transform != null)
+            {
+                transform.position = position;
+                transform.rotation = rotation;
+            }
+
+            return clone;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original);
         }
 
-        /// <summary>The first component (or object) of the type on an active object of the scene.</summary>
         public static Object FindObjectOfType(Type type)
         {
-            foreach (GameObject gameObject in EngineLoop.SceneObjects.Where(gameObject => gameObject.activeInHierarchy))
+            return FindObjectsOfType(type).FirstOrDefault();
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        /// <summary>The components of the given type on active objects of the scene.</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (GameObject gameObject in EngineLoop.SceneObjects)
             {
+                if (!gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+
                 if (type.IsInstanceOfType(gameObject))
                 {
-                    return gameObject;
+                    found.Add(gameObject);
                 }
 
-                Component found = gameObject.Components.FirstOrDefault(type.IsInstanceOfType);
-                if (found != null)
-                {
-                    return found;
-                }
+                found.AddRange(gameObject.Components.Where(component => type.IsInstanceOfType(component)).Cast<Object>());
             }
 
-            return null;
+            return found.ToArray();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         }
 
         internal static bool IsNull(Object obj)
@@ -114,6 +144,10 @@ namespace UnityEngine
         private readonly List<Component> components = new List<Component>();
         private bool active = true;
 
+        public GameObject() : this("New Game Object")
+        {
+        }
+
         public GameObject(string name)
         {
             this.name = name;
@@ -121,12 +155,27 @@ namespace UnityEngine
             EngineLoop.SceneObjects.Add(this);
         }
 
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type type in components)
+            {
+                this.AddComponent(type);
+            }
+        }
+
         public Transform transform
         {
             get { return (Transform)this.components[0]; }
         }
 
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
         public int layer { get; set; }
+
+        public string tag { get; set; }
 
         public bool activeSelf
         {
@@ -150,23 +199,31 @@ namespace UnityEngine
             get { return this.components; }
         }
 
-        /// <summary>An active object of the scene with that name, or at that path of names separated by '/' (from a root where it starts with '/').</summary>
+        /// <summary>The active object of the scene with that name, or a path of names separated by '/'.</summary>
         public static GameObject Find(string name)
         {
-            string[] path = name.Trim('/').Split('/');
-            foreach (GameObject gameObject in EngineLoop.SceneObjects.Where(gameObject => gameObject.activeInHierarchy))
+            foreach (GameObject gameObject in EngineLoop.SceneObjects.ToArray())
             {
-                Transform current = gameObject.transform;
-                int index = path.Length - 1;
-                while (index >= 0 && current != null && current.name == path[index])
+                if (gameObject.transform.parent != null || !gameObject.activeInHierarchy)
                 {
-                    current = current.parent;
-                    index--;
+                    continue;
                 }
 
-                if (index < 0 && (current == null || !name.StartsWith("/")))
+                Transform found = gameObject.name == name ? gameObject.transform : null;
+                if (found == null && name.Contains("/"))
                 {
-                    return gameObject;
+                    string[] parts = name.Trim('/').Split(new[] { '/' }, 2);
+                    found = parts[0] == gameObject.name ? (parts.Length > 1 ? gameObject.transform.Find(parts[1]) : gameObject.transform) : null;
+                }
+
+                if (found == null)
+                {
+                    found = FindDeep(gameObject.transform, name);
+                }
+
+                if (found != null && found.gameObject.activeInHierarchy)
+                {
+                    return found.gameObject;
                 }
             }
 
@@ -190,9 +247,43 @@ namespace UnityEngine
             return (T)this.AddComponent(typeof(T));
         }
 
+        /// <summary>Adds the component (and those its [RequireComponent] asks for); Awake and OnEnable run when the object is active.</summary>
+        public Component AddComponent(Type componentType)
+        {
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in require.Types)
+                {
+                    if (this.GetComponent(required) == null)
+                    {
+                        this.AddComponent(required);
+                    }
+                }
+            }
+
+            Component component = (Component)Activator.CreateInstance(componentType, true);
+            this.Attach(component);
+            if (this.activeInHierarchy)
+            {
+                EngineLoop.Awaken(component);
+            }
+
+            return component;
+        }
+
         public T GetComponent<T>()
         {
             return this.components.OfType<T>().FirstOrDefault();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return this.components.FirstOrDefault(component => type.IsInstanceOfType(component));
+        }
+
+        public Component GetComponent(string type)
+        {
+            return this.components.FirstOrDefault(component => component.GetType().Name == type || component.GetType().FullName == type);
         }
 
         public T[] GetComponents<T>()
@@ -200,15 +291,30 @@ namespace UnityEngine
             return this.components.OfType<T>().ToArray();
         }
 
+        public Component[] GetComponents(Type type)
+        {
+            return this.components.Where(component => type.IsInstanceOfType(component)).ToArray();
+        }
+
         public T GetComponentInChildren<T>()
         {
             return this.GetComponentsInChildren<T>(false).FirstOrDefault();
         }
 
-        /// <summary>The object's own components first, then its children's, depth first; inactive objects only if asked for.</summary>
+        public Component GetComponentInChildren(Type type)
+        {
+            return this.GetComponentsInChildren(type, false).FirstOrDefault();
+        }
+
+        /// <summary>The object's own components first, then its children's, depth first.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return this.Descendants(includeInactive).SelectMany(gameObject => gameObject.components.OfType<T>()).ToArray();
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            return this.Descendants(includeInactive).SelectMany(gameObject => gameObject.components.Where(component => type.IsInstanceOfType(component))).ToArray();
         }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -224,34 +330,33 @@ namespace UnityEngine
             this.SendMessage(methodName, null, options);
         }
 
-        /// <summary>Adds the component (and those its [RequireComponent] asks for); Awake and OnEnable run when the object is active.</summary>
-        internal Component AddComponent(Type componentType)
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
-            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            bool received = false;
+            foreach (GameObject gameObject in this.Descendants(false).ToArray())
             {
-                if (!this.components.Any(require.Type.IsInstanceOfType))
-                {
-                    this.AddComponent(require.Type);
-                }
+                received |= EngineLoop.SendMessage(gameObject, methodName, parameter);
             }
 
-            Component component = (Component)Activator.CreateInstance(componentType, true);
-            this.Attach(component);
-            if (this.activeInHierarchy)
+            if (!received && options == SendMessageOptions.RequireReceiver && this.activeInHierarchy)
             {
-                EngineLoop.Awaken(component);
+                Debug.LogError(string.Format("BroadcastMessage {0} has no receiver!", methodName));
             }
+        }
 
-            return component;
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            this.BroadcastMessage(methodName, null, options);
         }
 
         internal void Attach(Component component)
         {
             component.GameObjectOwner = this;
             this.components.Add(component);
-            if (component is MonoBehaviour)
+            MonoBehaviour behaviour = component as MonoBehaviour;
+            if (behaviour != null)
             {
-                EngineLoop.Behaviours.Add((MonoBehaviour)component);
+                EngineLoop.Behaviours.Add(behaviour);
             }
         }
 
@@ -273,7 +378,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys the children first; OnDisable, then OnDestroy, on each behaviour.</summary>
         internal override void DestroyNow()
         {
             if (this.IsDestroyed)
@@ -288,7 +392,10 @@ namespace UnityEngine
 
             if (this.activeInHierarchy)
             {
-                this.components.ForEach(EngineLoop.Disable);
+                foreach (Component component in this.components.ToArray())
+                {
+                    EngineLoop.Disable(component);
+                }
             }
 
             foreach (Component component in this.components.ToArray())
@@ -298,8 +405,22 @@ namespace UnityEngine
             }
 
             this.IsDestroyed = true;
-            this.transform.parent = null;
+            this.transform.SetParent(null, false);
             EngineLoop.SceneObjects.Remove(this);
+        }
+
+        private static Transform FindDeep(Transform transform, string name)
+        {
+            foreach (Transform child in transform.Children)
+            {
+                Transform found = child.name == name ? child : FindDeep(child, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
         }
     }
 
@@ -315,7 +436,6 @@ namespace UnityEngine
             get { return this.GameObjectOwner != null ? this.GameObjectOwner.transform : null; }
         }
 
-        /// <summary>The name of the component's object.</summary>
         public override string name
         {
             get { return this.GameObjectOwner != null ? this.GameObjectOwner.name : null; }
@@ -327,13 +447,33 @@ namespace UnityEngine
         internal bool Awakened { get; set; }
 
         public T GetComponent<T>() { return this.gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return this.gameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return this.gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return this.gameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return this.gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return this.gameObject.GetComponentInChildren<T>(); }
+        public Component GetComponentInChildren(Type type) { return this.gameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return this.gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return this.gameObject.GetComponentsInChildren(type, includeInactive); }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             this.gameObject.SendMessage(methodName, value, options);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            this.gameObject.SendMessage(methodName, null, options);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            this.gameObject.BroadcastMessage(methodName, parameter, options);
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            this.gameObject.BroadcastMessage(methodName, null, options);
         }
 
         internal override void DestroyNow()
@@ -354,23 +494,24 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Position, rotation and scale relative to the parent, and the tree of objects; enumerating it gives the children.</summary>
+    /// <summary>Position, rotation and scale relative to the parent, and the tree of objects.</summary>
     public partial class Transform : Component, IEnumerable
     {
         private readonly List<Transform> children = new List<Transform>();
         private Transform parentTransform;
+        private Vector3 localPositionValue = Vector3.zero;
+        private Quaternion localRotationValue = Quaternion.identity;
+        private Vector3 localScaleValue = Vector3.one;
 
-        internal Transform()
-        {
-            this.localRotation = Quaternion.identity;
-            this.localScale = Vector3.one;
-        }
-
-        /// <summary>Setting it keeps the object's world position, rotation and scale.</summary>
         public Transform parent
         {
             get { return this.parentTransform; }
             set { this.SetParent(value, true); }
+        }
+
+        public Transform root
+        {
+            get { return this.parentTransform != null ? this.parentTransform.root : this; }
         }
 
         public int childCount
@@ -378,26 +519,80 @@ namespace UnityEngine
             get { return this.children.Count; }
         }
 
-        public Vector3 localPosition { get; set; }
+        public Vector3 localPosition
+        {
+            get { return this.localPositionValue; }
+            set { this.localPositionValue = value; }
+        }
 
-        public Quaternion localRotation { get; set; }
+        public Quaternion localRotation
+        {
+            get { return this.localRotationValue; }
+            set { this.localRotationValue = value; }
+        }
 
-        public Vector3 localScale { get; set; }
+        public Vector3 localScale
+        {
+            get { return this.localScaleValue; }
+            set { this.localScaleValue = value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return this.localRotationValue.eulerAngles; }
+            set { this.localRotationValue = Quaternion.Euler(value); }
+        }
 
         public Vector3 position
         {
-            get { return this.parentTransform != null ? this.parentTransform.LocalToWorld.MultiplyPoint3x4(this.localPosition) : this.localPosition; }
-            set { this.localPosition = this.parentTransform != null ? this.parentTransform.LocalToWorld.inverse.MultiplyPoint3x4(value) : value; }
+            get { return this.parentTransform != null ? this.parentTransform.localToWorldMatrix.MultiplyPoint3x4(this.localPositionValue) : this.localPositionValue; }
+            set { this.localPositionValue = this.parentTransform != null ? this.parentTransform.worldToLocalMatrix.MultiplyPoint3x4(value) : value; }
+        }
+
+        public Quaternion rotation
+        {
+            get { return this.parentTransform != null ? this.parentTransform.rotation * this.localRotationValue : this.localRotationValue; }
+            set { this.localRotationValue = this.parentTransform != null ? Quaternion.Inverse(this.parentTransform.rotation) * value : value; }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return this.rotation.eulerAngles; }
+            set { this.rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 lossyScale
+        {
+            get { return this.parentTransform != null ? Vector3.Scale(this.parentTransform.lossyScale, this.localScaleValue) : this.localScaleValue; }
         }
 
         public Vector3 forward
         {
-            get { return this.Rotation * Vector3.forward; }
+            get { return this.rotation * Vector3.forward; }
+        }
+
+        public Vector3 right
+        {
+            get { return this.rotation * Vector3.right; }
         }
 
         public Vector3 up
         {
-            get { return this.Rotation * Vector3.up; }
+            get { return this.rotation * Vector3.up; }
+        }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Matrix4x4 local = Matrix4x4.TRS(this.localPositionValue, this.localRotationValue, this.localScaleValue);
+                return this.parentTransform != null ? this.parentTransform.localToWorldMatrix * local : local;
+            }
+        }
+
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get { return this.localToWorldMatrix.inverse; }
         }
 
         internal List<Transform> Children
@@ -405,26 +600,45 @@ namespace UnityEngine
             get { return this.children; }
         }
 
-        private Quaternion Rotation
+        public void SetParent(Transform parent)
         {
-            get { return this.parentTransform != null ? this.parentTransform.Rotation * this.localRotation : this.localRotation; }
+            this.SetParent(parent, true);
         }
 
-        private Vector3 LossyScale
+        /// <summary>Moves the object under <paramref name="parent"/>; its world position, rotation and scale stay if asked.</summary>
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
-            get
+            if (parent == this.parentTransform)
             {
-                Vector3 parentScale = this.parentTransform != null ? this.parentTransform.LossyScale : Vector3.one;
-                return new Vector3(parentScale.x * this.localScale.x, parentScale.y * this.localScale.y, parentScale.z * this.localScale.z);
+                return;
             }
-        }
 
-        private Matrix4x4 LocalToWorld
-        {
-            get
+            Vector3 worldPosition = this.position;
+            Quaternion worldRotation = this.rotation;
+            Vector3 worldScale = this.lossyScale;
+            bool wasActive = this.gameObject.activeInHierarchy;
+            if (this.parentTransform != null)
             {
-                Matrix4x4 local = Matrix4x4.TRS(this.localPosition, this.localRotation, this.localScale);
-                return this.parentTransform != null ? this.parentTransform.LocalToWorld * local : local;
+                this.parentTransform.children.Remove(this);
+            }
+
+            this.parentTransform = Object.IsNull(parent) ? null : parent;
+            if (this.parentTransform != null)
+            {
+                this.parentTransform.children.Add(this);
+            }
+
+            if (worldPositionStays)
+            {
+                this.position = worldPosition;
+                this.rotation = worldRotation;
+                Vector3 parentScale = this.parentTransform != null ? this.parentTransform.lossyScale : Vector3.one;
+                this.localScaleValue = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+            }
+
+            if (!this.gameObject.IsDestroyed)
+            {
+                EngineLoop.OnActivationChanged(this.gameObject, wasActive);
             }
         }
 
@@ -433,46 +647,38 @@ namespace UnityEngine
             return this.children[index];
         }
 
+        /// <summary>The child with that name, or a path of names separated by '/'.</summary>
+        public Transform Find(string name)
+        {
+            Transform current = this;
+            foreach (string part in name.Split('/'))
+            {
+                current = current.children.FirstOrDefault(child => child.name == part);
+                if (current == null)
+                {
+                    return null;
+                }
+            }
+
+            return current;
+        }
+
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform current = this; current != null; current = current.parentTransform)
+            {
+                if (current == parent)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         public IEnumerator GetEnumerator()
         {
             return this.children.ToArray().GetEnumerator();
-        }
-
-        /// <summary>Moves the object under <paramref name="parent"/>; its world position, rotation and scale stay if asked.</summary>
-        internal void SetParent(Transform parent, bool worldPositionStays)
-        {
-            if (parent == this.parentTransform)
-            {
-                return;
-            }
-
-            Vector3 worldPosition = this.position;
-            Quaternion worldRotation = this.Rotation;
-            Vector3 worldScale = this.LossyScale;
-            bool wasActive = this.gameObject.activeInHierarchy;
-            if (this.parentTransform != null)
-            {
-                this.parentTransform.children.Remove(this);
-            }
-
-            this.parentTransform = IsNull(parent) ? null : parent;
-            if (this.parentTransform != null)
-            {
-                this.parentTransform.children.Add(this);
-            }
-
-            if (worldPositionStays)
-            {
-                Vector3 parentScale = this.parentTransform != null ? this.parentTransform.LossyScale : Vector3.one;
-                this.position = worldPosition;
-                this.localRotation = this.parentTransform != null ? Quaternion.Inverse(this.parentTransform.Rotation) * worldRotation : worldRotation;
-                this.localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-            }
-
-            if (!this.gameObject.IsDestroyed)
-            {
-                EngineLoop.OnActivationChanged(this.gameObject, wasActive);
-            }
         }
 
         private static float Divide(float value, float by)
@@ -515,7 +721,7 @@ namespace UnityEngine
             }
         }
 
-        internal bool IsActiveAndEnabled
+        public bool isActiveAndEnabled
         {
             get { return this.enabledValue && !this.IsDestroyed && this.gameObject.activeInHierarchy; }
         }
@@ -527,6 +733,11 @@ namespace UnityEngine
 
         internal bool EnableSent { get; set; }
 
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return EngineLoop.StartCoroutine(this, routine, null);
@@ -535,14 +746,23 @@ namespace UnityEngine
         /// <summary>Starts the coroutine method of that name, which may take one argument.</summary>
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            IEnumerator routine = EngineLoop.Invoke(this, methodName, value) as IEnumerator;
+            IEnumerator routine = EngineLoop.Invoke(this, methodName, value == null ? new object[0] : new[] { value }) as IEnumerator;
             return routine != null ? EngineLoop.StartCoroutine(this, routine, methodName) : null;
         }
 
-        /// <summary>Stops the coroutines started by that method name.</summary>
         public void StopCoroutine(string methodName)
         {
             EngineLoop.StopCoroutines(this, coroutine => coroutine.MethodName == methodName);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            EngineLoop.StopCoroutines(this, coroutine => coroutine.Routine == routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            EngineLoop.StopCoroutines(this, coroutine => coroutine == routine);
         }
 
         public void StopAllCoroutines()
@@ -553,5 +773,29 @@ namespace UnityEngine
 
     public partial class ScriptableObject : Object
     {
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = string.Empty;
+            EngineLoop.Invoke(instance, "Awake");
+            EngineLoop.Invoke(instance, "OnEnable");
+            return instance;
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        internal override void DestroyNow()
+        {
+            if (!this.IsDestroyed)
+            {
+                EngineLoop.Invoke(this, "OnDisable");
+                EngineLoop.Invoke(this, "OnDestroy");
+            }
+
+            base.DestroyNow();
+        }
     }
 }
