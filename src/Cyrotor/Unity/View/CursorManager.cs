@@ -3,6 +3,7 @@ namespace Cyrotor.Unity.View
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using System.Linq;
 	using Cyrotor.Unity.Framework;
 	using Cyrotor.Unity.View;
 	using UnityEngine;
@@ -173,7 +174,7 @@ namespace Cyrotor.Unity.View
 				if (cursor.IsStatic)
 				{
 					int stackIndex = 0;
-					foreach (Operation operation in this.stack)
+					foreach (Operation operation in this.stack.Reverse())
 					{
 						if (object.ReferenceEquals(operation.CursorType, cursorType))
 						{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using Cyrotor.Unity.Framework;
 using UnityEngine;
@@ -190,7 +191,7 @@ namespace Cyrotor.Unity.View
 				if (target.Static)
 				{
 					int index = 0;
-					foreach (Operation operationInStack in this.stack)
+					foreach (Operation operationInStack in this.stack.Reverse())
 					{
 						if (operationInStack.ViewType == target.GetType())
 						{
