@@ -4,38 +4,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum MeshTopology
-    {
-        Triangles = 0,
-        Lines = 3,
-    }
-
     public partial class Material : Object
     {
     }
 
     public partial class Mesh : Object
     {
-        private int[] indices = new int[0];
-
-        public Vector3[] vertices { get; set; }
-
         public Vector3[] normals { get; set; }
-
-        public Vector2[] uv { get; set; }
-
-        public Color[] colors { get; set; }
 
         public MeshTopology topology { get; private set; }
 
         public void MarkDynamic()
         {
-        }
-
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh)
-        {
-            this.indices = (int[])indices.Clone();
-            this.topology = topology;
         }
 
         public int[] GetIndices(int submesh)

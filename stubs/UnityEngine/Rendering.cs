@@ -159,6 +159,7 @@ namespace UnityEngine
     {
         Triangles = 0,
         Quads = 2,
+        Lines = 3,
     }
 
     public partial class Mesh : Object
@@ -181,6 +182,7 @@ namespace UnityEngine
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {
             this.indices = (int[])indices.Clone();
+            this.topology = topology;
         }
 
         public void Clear()

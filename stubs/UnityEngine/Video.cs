@@ -35,34 +35,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A texture in memory: its pixels, as set.</summary>
-    public partial class Texture2D : Object
+    public partial class Texture2D
     {
-        private Color[] pixels;
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-            this.pixels = new Color[width * height];
-        }
-
-        public int width { get; private set; }
-
-        public int height { get; private set; }
-
         public Color GetPixel(int x, int y)
         {
             return this.pixels[(y * this.width) + x];
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            System.Array.Copy(colors, this.pixels, this.pixels.Length);
-        }
-
-        public void Apply()
-        {
         }
     }
 }
