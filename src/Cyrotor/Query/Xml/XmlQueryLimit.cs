@@ -4,6 +4,8 @@ using System.Xml.Serialization;
 
 
 namespace Cyrotor.Query.Xml {
+    using Math = System.Math;
+
 
     public class XmlQueryLimit : IQuery {
 

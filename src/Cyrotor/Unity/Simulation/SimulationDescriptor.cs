@@ -24,7 +24,7 @@ namespace Cyrotor.Unity.Simulation
 		public bool IsSerializable
 		{
 			get;
-			private set;
+			set;
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Cyrotor.Unity.Simulation
 		public SimulationModifierDescriptor[] SimulationModifierDescriptors
 		{
 			get;
-			private set;
+			set;
 		}
 
 		[XmlIgnore]
@@ -55,7 +55,7 @@ namespace Cyrotor.Unity.Simulation
 		public SimulationPropertyDescriptor[] SimulationPropertyDescriptors
 		{
 			get;
-			private set;
+			set;
 		}
 
 		[XmlIgnore]
@@ -76,7 +76,7 @@ namespace Cyrotor.Unity.Simulation
 			{
 				return this.Name.ToString();
 			}
-			private set
+			set
 			{
 				this.Name = new StaticString(value);
 			}
@@ -89,7 +89,7 @@ namespace Cyrotor.Unity.Simulation
 			{
 				return this.Type.ToString();
 			}
-			private set
+			set
 			{
 				this.Type = new StaticString(value);
 			}

@@ -1,11 +1,8 @@
 using System;
 using Cyrotor;
-using Cyrotor.IO;
 using Cyrotor.Unity.Framework;
-using Cyrotor.Unity.IO;
 using Cyrotor.Unity.Runtime;
 using Cyrotor.Xml;
-using Cyrotor.Xml.Activator;
 using Cyrotor.Xml.Serialization;
 using UnityEngine;
 
@@ -25,7 +22,7 @@ namespace Cyrotor.Unity.Simulation
 
         #region Constructor
 
-        public SimulationModifierProvider(SimulationDescriptorHolder descriptorHolder, SimulationModifierDescriptor modifierDescriptor, int pathIndex)
+        public SimulationModifierProvider(SimulationDescriptorHolder descriptorHolder, SimulationModifierDescriptor modifierDescriptor, int pathIndex = 0)
         {
             this.DescriptorHolder = descriptorHolder;
             this.ModifierDescriptor = modifierDescriptor;

@@ -39,29 +39,29 @@ namespace Cyrotor.Unity.Simulation
         /// property serializable.
         /// </summary>
         [XmlAttribute]
-        public virtual float BaseValue { get; private set; }
+        public virtual float BaseValue { get; set; }
 
         /// <summary>
         /// Gets the composition function used to compute the overall value of this property.
         /// </summary>
         [XmlAttribute(AttributeName = "Composition")]
-        public SimulationPropertyComposition Composition { get; private set; }
+        public SimulationPropertyComposition Composition { get; set; }
 
         /// <summary>
         /// Gets the rounding function used to compute the overall value of this property.
         /// </summary>
         [XmlAttribute(AttributeName = "RoundingFunction")]
-        public SimulationPropertyRoundingFunction RoundingFunction { get; private set; }
+        public SimulationPropertyRoundingFunction RoundingFunction { get; set; }
 
         /// <summary>
         /// Gets a value indicating whether this <see cref="SimulationPropertyDescriptor"/>
         /// is sealed (non refreshable).
         /// </summary>
         [XmlAttribute]
-        public virtual bool IsSealed { get; private set; }
+        public virtual bool IsSealed { get; set; }
 
         [XmlAttribute]
-        public bool IsSerializable { get; private set; }
+        public bool IsSerializable { get; set; }
 
         [XmlIgnore]
         public virtual float MaxValue { get; private set; }
@@ -82,7 +82,7 @@ namespace Cyrotor.Unity.Simulation
         public string XmlSerializableName
         {
             get { return this.Name.ToString(); }
-            private set { this.Name = new StaticString(value); }
+            set { this.Name = new StaticString(value); }
         }
 
         /// <summary>

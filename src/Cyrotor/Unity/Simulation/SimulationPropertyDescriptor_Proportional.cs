@@ -43,7 +43,7 @@ namespace Cyrotor.Unity.Simulation
                 return this.PrecomputedMaximum.ToString();
             }
 
-            private set
+            set
             {
                 // The result is either a float or a StaticString; those are the two kinds
                 // SimulationProperty_Proportional reads.
@@ -63,7 +63,7 @@ namespace Cyrotor.Unity.Simulation
                 return this.PrecomputedMinimum.ToString();
             }
 
-            private set
+            set
             {
                 this.PrecomputedMinimum = SimulationHelpers.Evaluate(value);
             }

@@ -152,14 +152,6 @@ namespace Cyrotor.Unity.Simulation
                     {
                         forEachModifierProvider(property.ModifierProviders[i], addValue);
                     }
-
-                    // After an Add, currentPriority moves one past its priority. With providers at
-                    // 0 (Add), 0 (Multiply) and 1 (Multiply), the second is skipped, and the third
-                    // does not reset PercentBaseValue because the priority already equals 1.
-                    if (property.ModifierProviders[i].ModifierDescriptor.Operation == SimulationModifierOperation.Add)
-                    {
-                        currentPriority++;
-                    }
                 }
 
                 // Rounding comes after every modifier, so modifiers work on unrounded intermediate

@@ -3,7 +3,6 @@ using System;
 using Cyrotor;
 using Cyrotor.Collections;
 using Cyrotor.Unity;
-using Cyrotor.Unity.Session;
 using Cyrotor.Unity.Simulation;
 #endregion
 

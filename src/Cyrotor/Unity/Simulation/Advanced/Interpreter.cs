@@ -33,10 +33,10 @@ namespace Cyrotor.Unity.Simulation.Advanced
             { (StaticString)"eq", 3 },
             { (StaticString)"ne", 3 },
             { (StaticString)"not", 3 },
-            { (StaticString)"andnot", 0 },
-            { (StaticString)"and", 0 },
-            { (StaticString)"or", 1 },
-            { (StaticString)"ornot", 1 },
+            { (StaticString)"andnot", 1 },
+            { (StaticString)"and", 1 },
+            { (StaticString)"or", 0 },
+            { (StaticString)"ornot", 0 },
         };
 
         private static Dictionary<StaticString, Operator> operators = new Dictionary<StaticString, Operator>();
@@ -283,7 +283,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
                         }
 
                         float fResult;
-                        if (float.TryParse(result.ToString(), out fResult))
+                        if (float.TryParse(result.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
                         {
                             return fResult;
                         }
@@ -345,7 +345,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
                     {
                         while (operators.Count != 0 && operatorsByPrecedence.ContainsKey(operators.Peek()))
                         {
-                            if ((operators.Count > 0 && (operatorsByPrecedence[op] < operatorsByPrecedence[operators.Peek()])))
+                            if ((operators.Count > 0 && op != (StaticString)"not" && (operatorsByPrecedence[op] <= operatorsByPrecedence[operators.Peek()])))
                             {
                                 StaticString o2 = (StaticString)operators.Pop();
                                 output.Enqueue((object)o2);
@@ -558,12 +558,12 @@ namespace Cyrotor.Unity.Simulation.Advanced
             // but on the other hand can't make a comparison between floats and strings...
             if ((left is float) || (right is float))
             {
-                return (float)Convert.ChangeType(left, typeof(float)) == (float)Convert.ChangeType(right, typeof(float));
+                return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) == (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
             }
 
             if ((left is int) || (right is int))
             {
-                return (int)Convert.ChangeType(left, typeof(int)) == (int)Convert.ChangeType(right, typeof(int));
+                return (int)Convert.ChangeType(left, typeof(int), CultureInfo.InvariantCulture) == (int)Convert.ChangeType(right, typeof(int), CultureInfo.InvariantCulture);
             }
 
             return left.Equals(right);
@@ -571,22 +571,22 @@ namespace Cyrotor.Unity.Simulation.Advanced
 
         private static object OperatorGe(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) >= (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) >= (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorGt(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) > (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) > (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorLe(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) <= (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) <= (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorLt(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) < (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) < (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorNe(object left, object right)
@@ -595,48 +595,48 @@ namespace Cyrotor.Unity.Simulation.Advanced
             // but on the other hand can't make a comparison between floats and strings...
             if ((left is float) || (right is float))
             {
-                return (float)Convert.ChangeType(left, typeof(float)) != (float)Convert.ChangeType(right, typeof(float));
+                return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) != (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
             }
             if ((left is int) || (right is int))
             {
-                return (int)Convert.ChangeType(left, typeof(int)) != (int)Convert.ChangeType(right, typeof(int));
+                return (int)Convert.ChangeType(left, typeof(int), CultureInfo.InvariantCulture) != (int)Convert.ChangeType(right, typeof(int), CultureInfo.InvariantCulture);
             }
             return !left.Equals(right);
         }
 
         private static object OperatorAdd(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) + (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) + (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorSub(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) - (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) - (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorMult(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) * (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) * (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorDiv(object left, object right)
         {
-            return (float)Convert.ChangeType(left, typeof(float)) / (float)Convert.ChangeType(right, typeof(float));
+            return (float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture) / (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture);
         }
 
         private static object OperatorPow(object left, object right)
         {
-            return Mathf.Pow((float)Convert.ChangeType(left, typeof(float)), (float)Convert.ChangeType(right, typeof(float)));
+            return Mathf.Pow((float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture), (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture));
         }
 
         private static object OperatorMin(object left, object right)
         {
-            return Math.Min((float)Convert.ChangeType(left, typeof(float)), (float)Convert.ChangeType(right, typeof(float)));
+            return Math.Min((float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture), (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture));
         }
 
         private static object OperatorMax(object left, object right)
         {
-            return Math.Max((float)Convert.ChangeType(left, typeof(float)), (float)Convert.ChangeType(right, typeof(float)));
+            return Math.Max((float)Convert.ChangeType(left, typeof(float), CultureInfo.InvariantCulture), (float)Convert.ChangeType(right, typeof(float), CultureInfo.InvariantCulture));
         }
 
         public class Variable
@@ -669,7 +669,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
             /// <param name="token">The token.</param>
             public FunctionCount(string token)
             {
-                if (String.IsNullOrEmpty(token))
+                if (string.IsNullOrEmpty(token))
                 {
                     throw new ArgumentNullException(token);
                 }
@@ -701,7 +701,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
             /// <param name="token">The token.</param>
             public FunctionPath(string token)
             {
-                if (String.IsNullOrEmpty(token))
+                if (string.IsNullOrEmpty(token))
                 {
                     throw new ArgumentNullException(token);
                 }
@@ -735,7 +735,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
             /// <param name="token">The token.</param>
             public FunctionDescriptor(string token)
             {
-                if (String.IsNullOrEmpty(token))
+                if (string.IsNullOrEmpty(token))
                 {
                     throw new ArgumentNullException(token);
                 }

@@ -62,7 +62,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
 		/// deserialization.
 		/// </summary>
 		[XmlAttribute]
-		public bool Inverted { get; private set; }
+		public bool Inverted { get; set; }
 
 		[XmlAttribute("Flags")]
 		public string XmlSerializableFlags

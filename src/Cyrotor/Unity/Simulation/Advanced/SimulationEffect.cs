@@ -46,10 +46,10 @@ namespace Cyrotor.Unity.Simulation.Advanced
 		/// </summary>
 		[XmlElement(Type = typeof(PathPrerequisite), ElementName = "PathPrerequisite")]
 		[XmlElement(Type = typeof(InterpreterPrerequisite), ElementName = "InterpreterPrerequisite")]
-		public Prerequisite[] Prerequisites { get; private set; }
+		public Prerequisite[] Prerequisites { get; set; }
 
 		[XmlElement(Type = typeof(SimulationDescriptorReference), ElementName = "SimulationDescriptorReference")]
-		public SimulationDescriptorReference[] SimulationDescriptorReferences { get; private set; }
+		public SimulationDescriptorReference[] SimulationDescriptorReferences { get; set; }
 		#endregion
 
 		#region Methods

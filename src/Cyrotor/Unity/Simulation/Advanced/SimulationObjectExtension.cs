@@ -7,15 +7,14 @@
  * check pass that logs properties whose copied value still differs by more than Epsilon.
  */
 #region Using Directives
-using Cyrotor.Unity.Localization;
-using Cyrotor.Unity.Reporting;
 
-using Cyrotor.Unity.Xml.Serialize;
 using System;
 #endregion
 
 namespace Cyrotor.Unity.Simulation.Advanced
 {
+	using Math = System.Math;
+
 	public static class SimulationObjectExtension
 	{
 		#region constant
@@ -181,7 +180,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					{
 						// Only properties whose composition is Unknown are logged here; a mismatch
 						// on any other composition passes silently.
-						if (simulationPropertyModel.PropertyDescriptor.Composition == PropertyComposition.Unknown)
+						if (simulationPropertyModel.PropertyDescriptor.Composition == SimulationPropertyComposition.None)
 						{
 							Diagnostics.LogError("Simulation object {0} flat copy failed for property {1}: copied value={2} origin value={3}.", simulationObjectModel.Name, propertyName, simValue, modelValue);
 						}
@@ -302,7 +301,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
 
 					if ((Math.Abs(modelValue - simValue) > Epsilon))
 					{
-						if (simulationPropertyModel.PropertyDescriptor.Composition == PropertyComposition.Unknown)
+						if (simulationPropertyModel.PropertyDescriptor.Composition == SimulationPropertyComposition.None)
 						{
 							Diagnostics.LogError("Simulation object flat duplication failed for property {0}: copied value={1} origin value={2}.", propertyName, simValue, modelValue);
 						}

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using Cyrotor.Unity.Framework;
-using Cyrotor.Unity.Game;
 using Cyrotor.Unity.Simulation;
 
 namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
@@ -46,7 +45,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
                 }
                 return this.leftPrecomputedValue.ToString();
             }
-            private set
+            set
             {
                 this.leftPrecomputedValue = SimulationHelpers.Evaluate(value);
             }
@@ -65,7 +64,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
                 }
                 return this.rightPrecomputedValue.ToString();
             }
-            private set
+            set
             {
                 this.rightPrecomputedValue = SimulationHelpers.Evaluate(value);
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using Cyrotor.Unity.Framework;
-using Cyrotor.Unity.Game;
 using Cyrotor.Unity.Simulation;
 
 namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
@@ -34,7 +33,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
 
                 return this.valuePrecomputedValue.ToString();
             }
-            private set
+            set
             {
                 this.valuePrecomputedValue = SimulationHelpers.Evaluate(value);
             }
@@ -47,7 +46,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
             {
                 return this.CountPath.ToString();
             }
-            private set
+            set
             {
                 this.CountPath = new SimulationPath(value);
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using Cyrotor.Unity.Framework;
-using Cyrotor.Unity.Game;
 using Cyrotor.Unity.Simulation;
 
 namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
@@ -32,7 +31,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors
 
                 return this.precomputedValue.ToString();
             }
-            private set
+            set
             {
                 this.precomputedValue = SimulationHelpers.Evaluate(value);
             }

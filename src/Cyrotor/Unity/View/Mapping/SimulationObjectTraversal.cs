@@ -1,4 +1,3 @@
-using Cyrotor.Unity.Game;
 using Cyrotor.Unity.Simulation;
 using Cyrotor.Unity.Simulation.Advanced;
 using Cyrotor.Unity.View.Mapping.AddIns;

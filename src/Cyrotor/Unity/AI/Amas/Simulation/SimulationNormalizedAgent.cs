@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Cyrotor;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game;
-using Cyrotor.Unity.Interpreter;
 using Cyrotor.Unity.Persistence;
 using Cyrotor.Unity.Runtime;
 using Cyrotor.Unity.Simulation;

@@ -1,7 +1,7 @@
 namespace Cyrotor.Unity.View.Mapping.AddIns
 {
 	using System;
-	using Cyrotor.IO;
+	using System.Collections.Generic;
 	using Cyrotor.Unity.View.Mapping.Xml;
 	using Cyrotor.Unity.View.Mapping.Xml.Advanced;
 	using UnityEngine;
@@ -30,11 +30,17 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 
 		private GameObject root;
 
+		/// <summary>
+		/// The object each open node was entered under; nested nodes share this one add-in.
+		/// </summary>
+		private Stack<GameObject> roots = new Stack<GameObject>();
+
 		private GameObject gameObject;
 
 		public override void OnEnter(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal)
 		{
 			root = gameObject;
+			this.roots.Push(root);
 			string objectName = (string.IsNullOrEmpty(node.Name) ? "GameObject" : traversal.InterpreterContext.Evaluate(node.Name).ToString());
 
 			this.gameObject = null;
@@ -113,10 +119,10 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 
 		public override void OnLeave(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal)
 		{
-			gameObject = this.root;
-			if (gameObject == null)
+			GameObject parent = this.roots.Pop();
+			if (parent != null)
 			{
-				gameObject = this.gameObject;
+				gameObject = parent;
 			}
 		}
 	}

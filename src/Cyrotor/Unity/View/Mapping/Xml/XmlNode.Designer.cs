@@ -10,10 +10,10 @@ namespace Cyrotor.Unity.View.Mapping.Xml
 		private object[] infixTransformedCondition;
 
 		[XmlAttribute("Name")]
-		public string Name { get; internal set; }
+		public string Name { get; set; }
 
 		[XmlAttribute("Type")]
-		public string Type { get; internal set; }
+		public string Type { get; set; }
 
 		[XmlIgnore]
 		public object[] InfixTransformedCondition
@@ -33,7 +33,7 @@ namespace Cyrotor.Unity.View.Mapping.Xml
 		}
 
 		[XmlAttribute("Condition")]
-		public string Condition { get; internal set; }
+		public string Condition { get; set; }
 
 		[XmlElement(Type = typeof(Cyrotor.Unity.View.Mapping.Xml.Advanced.XmlVariationNode), ElementName = "Variation"), XmlElement(Type = typeof(Cyrotor.Unity.View.Mapping.Xml.Advanced.XmlGameObjectTransformNode), ElementName = "Transform"), XmlElement(Type = typeof(Cyrotor.Unity.View.Mapping.Xml.Advanced.XmlFallbackNode), ElementName = "Fallback"), XmlElement(Type = typeof(Cyrotor.Unity.View.Mapping.Xml.Advanced.XmlGameObjectNode), ElementName = "GameObject"), XmlElement(Type = typeof(Cyrotor.Unity.View.Mapping.Xml.Advanced.XmlGameObjectMaterialNode), ElementName = "Material"), XmlElement(Type = typeof(XmlNode), ElementName = "Node")]
 		public XmlNode[] Nodes { get; set; }

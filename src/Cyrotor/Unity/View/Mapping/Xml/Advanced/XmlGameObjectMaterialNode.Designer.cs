@@ -17,15 +17,15 @@ namespace Cyrotor.Unity.View.Mapping.Xml.Advanced
 		public XmlNode[] Nodes { get; set; }
 
 		[XmlAttribute("Path")]
-		public string Path { get; private set; }
+		public string Path { get; set; }
 
 		[XmlAttribute("Shader")]
-		public string ShaderName { get; private set; }
+		public string ShaderName { get; set; }
 
 		[XmlAttribute("Prefix")]
-		public string Prefix { get; private set; }
+		public string Prefix { get; set; }
 
 		[XmlAttribute("Suffix")]
-		public string Suffix { get; internal set; }
+		public string Suffix { get; set; }
 	}
 }

@@ -13,6 +13,6 @@ namespace Cyrotor.Unity.View.Mapping.Xml.Advanced
 		}
 
 		[XmlAttribute("Prefab")]
-		public string Prefab { get; internal set; }
+		public string Prefab { get; set; }
 	}
 }

@@ -13,6 +13,6 @@ namespace Cyrotor.Unity.View.Mapping.Xml.Advanced
 		}
 
 		[XmlAttribute("UniformScale")]
-		public float UniformScale { get; internal set; }
+		public float UniformScale { get; set; }
 	}
 }

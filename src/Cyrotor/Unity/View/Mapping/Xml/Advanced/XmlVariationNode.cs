@@ -33,7 +33,7 @@ namespace Cyrotor.Unity.View.Mapping.Xml.Advanced
 			{
 				return this.xmlSerializableValues;
 			}
-			private set
+			set
 			{
 				this.xmlSerializableValues = value;
 				if (!string.IsNullOrEmpty(xmlSerializableValues))
@@ -54,7 +54,7 @@ namespace Cyrotor.Unity.View.Mapping.Xml.Advanced
 			{
 				return this.xmlSerializableWeights;
 			}
-			private set
+			set
 			{
 				this.xmlSerializableWeights = value;
 				if (!string.IsNullOrEmpty(this.xmlSerializableWeights))
