@@ -1,7 +1,5 @@
 namespace Cyrotor.Tests.Mapping
 {
-    using System;
-    using System.IO;
     using Cyrotor.Tests.Simulation;
     using Cyrotor.Unity.Framework;
     using Cyrotor.Unity.Simulation;
@@ -14,13 +12,8 @@ namespace Cyrotor.Tests.Mapping
     {
         private static GameObject Build(SimulationObject simulationObject)
         {
-            if (Databases.GetDatabase<XmlMapping>(false) == null)
-            {
-                Databases.LoadDatabase<XmlMapping>(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Public/View/XmlMappings.xml"));
-            }
-
             XmlMapping mapping;
-            Databases.GetDatabase<XmlMapping>(false).TryGetValue("City", out mapping);
+            Databases.GetDatabase<XmlMapping>().TryGetValue("City", out mapping);
             var traversal = new SimulationObjectTraversal { SimulationObject = simulationObject };
             traversal.Traverse(mapping.Nodes);
             return traversal.GameObject;
@@ -29,6 +22,7 @@ namespace Cyrotor.Tests.Mapping
         [Fact]
         public void TraversalBuildsTheMappedGameObjectWithItsAddIns()
         {
+            SimulationData.Boot();
             var prefab = new GameObject("City");
             prefab.AddComponent<Renderer>().materials = new[] { new Material((Shader)null) { name = "City-base_Roof" } };
             Resources.Register("Prefabs/City", prefab);

@@ -78,10 +78,7 @@ namespace Cyrotor.Tests.Simulation
         public void FunctionsReadTheSimulationTree()
         {
             SimulationObject cityA, cityB;
-            var empire = SimulationData.Empire(out cityA, out cityB);
-            cityB.AddDescriptor(SimulationData.Descriptor("CityImprovementWalls"));
-            cityB.SetPropertyBaseValue("Population", 5f);
-            empire.Refresh();
+            var empire = SimulationData.WalledEmpire(out cityA, out cityB);
 
             var context = new InterpreterContext(empire);
             context.Register("Target", cityB);

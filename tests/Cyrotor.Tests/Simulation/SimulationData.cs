@@ -1,21 +1,28 @@
 namespace Cyrotor.Tests.Simulation
 {
-    using System;
-    using System.IO;
     using Cyrotor.Unity.Framework;
     using Cyrotor.Unity.Simulation;
+    using UnityEngine;
 
     /// <summary>
-    /// The shipped simulation descriptors, loaded into the SimulationDescriptor database as the
-    /// runtime's database plug-in loads them, and small trees built from them.
+    /// The shipped simulation descriptors, loaded by the host's start, and small trees built from
+    /// them.
     /// </summary>
     internal static class SimulationData
     {
+        /// <summary>Starts the host, whose runtime loads the shipped databases.</summary>
+        public static void Boot()
+        {
+            TestEngine.Reset();
+            Host.BootScene.Build();
+            EngineLoop.Run(10);
+        }
+
         public static SimulationDescriptor Descriptor(string name)
         {
             if (Databases.GetDatabase<SimulationDescriptor>(false) == null)
             {
-                Databases.LoadDatabase<SimulationDescriptor>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Public/Simulation/SimulationDescriptors.xml"));
+                SimulationData.Boot();
             }
 
             SimulationDescriptor descriptor;
@@ -42,6 +49,16 @@ namespace Cyrotor.Tests.Simulation
             cityB = Object("CityB", "ClassCity");
             empire.AddChild(cityA);
             empire.AddChild(cityB);
+            empire.Refresh();
+            return empire;
+        }
+
+        /// <summary>The same empire, its second city walled and of population 5.</summary>
+        public static SimulationObject WalledEmpire(out SimulationObject cityA, out SimulationObject cityB)
+        {
+            var empire = Empire(out cityA, out cityB);
+            cityB.AddDescriptor(Descriptor("CityImprovementWalls"));
+            cityB.SetPropertyBaseValue("Population", 5f);
             empire.Refresh();
             return empire;
         }

@@ -9,10 +9,7 @@ namespace Cyrotor.Tests.Simulation
         public void TreeComposesChildrenAndAppliesModifiersAlongTheirPaths()
         {
             SimulationObject cityA, cityB;
-            var empire = SimulationData.Empire(out cityA, out cityB);
-            cityB.AddDescriptor(SimulationData.Descriptor("CityImprovementWalls"));
-            cityB.SetPropertyBaseValue("Population", 5f);
-            empire.Refresh();
+            var empire = SimulationData.WalledEmpire(out cityA, out cityB);
 
             Assert.Equal(8f, empire.GetPropertyValue("Population"));   // sum of the cities
             Assert.Equal(10f, empire.GetPropertyValue("Defense"));     // maximum: (2 + 3) * 2

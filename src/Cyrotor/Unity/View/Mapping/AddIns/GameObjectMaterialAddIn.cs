@@ -34,7 +34,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 				if (!string.IsNullOrEmpty(xmlGameObjectMaterialNode.ShaderName))
 				{
 					string text = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.ShaderName).ToString();
-					Shader shader = Resources.Load(text) as Shader;
+					Shader shader = UnityEngine.Resources.Load(text) as Shader;
 					if (shader != null)
 					{
 						for (int i = 0; i < materials.Length; i++)
@@ -100,7 +100,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 		{
 			if (material.HasProperty(materialProperty))
 			{
-				Texture2D texture2D = Resources.Load(path) as Texture2D;
+				Texture2D texture2D = UnityEngine.Resources.Load(path) as Texture2D;
 				if (texture2D != null)
 				{
 					material.SetTexture(materialProperty, texture2D);
