@@ -64,7 +64,9 @@ namespace Cyrotor.Tests.Query
             Assert.Equal("CityC", Names(new XmlQueryFirst { Query = query }.Execute(engine)));
             Assert.Equal("CityA", Names(new XmlQueryLast { Query = query }.Execute(engine)));
             Assert.Single(new XmlQueryAny { Query = query }.Execute(engine));
-            Assert.Equal("CityB,CityC", Names(new XmlQueryLimit { Query = new XmlQuery { XmlSerializableSource = "Empires.Cities" }, LimitMin = 1, LimitMax = 3 }.Execute(engine)));
+            var all = new XmlQuery { XmlSerializableSource = "Empires.Cities" };
+            Assert.Equal("CityA,CityB", Names(new XmlQueryLimit { Query = all, LimitMax = 2 }.Execute(engine)));
+            Assert.Equal("CityB,CityC", Names(new XmlQueryLimit { Query = all, LimitMin = 1 }.Execute(engine)));
         }
     }
 }

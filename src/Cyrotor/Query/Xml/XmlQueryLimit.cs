@@ -59,7 +59,7 @@ namespace Cyrotor.Query.Xml {
                             beginIndex = 0;
                         }
                         if (endIndex < 0) {
-                            endIndex = results.Count - 1;
+                            endIndex = results.Count;
                         }
                     } else {
                         if (endIndex < 0) {
