@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.CompilerServices;
 using Cyrotor;
+using String = System.String;
 
 public class AgeMeshBuilder : MonoBehaviour
 {
@@ -169,7 +170,7 @@ public class AgeMeshBuilder : MonoBehaviour
 			
 			for (int i=0; i<meshList.Count; i++)
 			{
-				if ((meshList[i].DirtyFlags & (int) AgeMeshDirtyFlags.DirtyStructure) != 0)
+				if ((meshList[i].DirtyFlags & AgeMesh.DirtyStructure) != 0)
 				{
 					bClean = false;
 					break;
