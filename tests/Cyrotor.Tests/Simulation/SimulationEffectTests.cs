@@ -2,6 +2,7 @@ namespace Cyrotor.Tests.Simulation
 {
     using System.IO;
     using System.Xml.Serialization;
+    using Cyrotor.Unity.Gui.SimulationEffect;
     using Cyrotor.Unity.Simulation;
     using Cyrotor.Unity.Simulation.Advanced;
     using Xunit;
@@ -60,6 +61,16 @@ namespace Cyrotor.Tests.Simulation
             Assert.False(prerequisite.Check(context));
             Assert.Equal("TooBig", (string)prerequisite.Flags[0]);
             Assert.True(Read<InterpreterPrerequisite>("<InterpreterPrerequisite>$Property(Population) eq 3</InterpreterPrerequisite>").Check(city));
+        }
+
+        [Fact]
+        public void EffectDescriptionGivesTheEffectsText()
+        {
+            var food = new EffectDescription { Operator = "+", Value = "5", ValueFloat = 5f, Symbol = "Food" };
+            Assert.Equal("+5 Food", food.ToString());
+            Assert.Equal("Harvest of 5 in Paris", new EffectDescription { Format = "Harvest of $(Input) in $(On)", Value = "5", On = "Paris" }.ToString());
+            Assert.Equal("No effect", new EffectDescription("No effect") { Format = "ignored" }.ToString());
+            Assert.True(food.CanBeOptimizedWith(new EffectDescription { Operator = "+", Value = "2", ValueFloat = 2f, Symbol = "Food" }));
         }
     }
 }
