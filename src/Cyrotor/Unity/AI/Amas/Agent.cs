@@ -294,7 +294,7 @@ namespace Cyrotor.Unity.AI.Amas
             Diagnostics.Assert(influenceDescription != null);
             Diagnostics.Assert(agentDestination == this);
 
-            if (String.IsNullOrEmpty(influenceDescription.AssemblyQualifiedName))
+            if (string.IsNullOrEmpty(influenceDescription.AssemblyQualifiedName))
             {
                 Diagnostics.LogError("Assembly qualified name is null for influence {0}.", influenceDescription.GetType().ToString());
                 return;
@@ -493,7 +493,7 @@ namespace Cyrotor.Unity.AI.Amas
             if (curve == null)
             {
                 Diagnostics.LogWarning("Agent {0} has no curve defined. A default flat curve will be setted.", Path);
-                curve = new AnimationCurve((StaticString)"DefaultFlatCurve", new Keyframe(0, 0), new Keyframe(1, 0));
+                curve = new AnimationCurve((StaticString)"DefaultFlatCurve", new Keyframe[] { new Keyframe(0, 0), new Keyframe(1, 0) });
             }
 
             ConstraintCurve = curve;
@@ -785,7 +785,7 @@ namespace Cyrotor.Unity.AI.Amas
                 }
             }
 
-            if (Math.Abs(this.CriticityMax.Intensity) < float.Epsilon)
+            if (System.Math.Abs(this.CriticityMax.Intensity) < float.Epsilon)
             {
                 this.CriticityMax.Reset();
             }

@@ -29,7 +29,7 @@ namespace Cyrotor.Unity.AI.Amas
             [XmlText]
             public string XmlSerializableValue
             {
-                get { return this.Value == null ? String.Empty : this.Value.ToString(); }
+                get { return this.Value == null ? string.Empty : this.Value.ToString(); }
                 set
                 {
                     // const
@@ -59,7 +59,7 @@ namespace Cyrotor.Unity.AI.Amas
         /// </summary>
         /// <value>The animation curve reference.</value>
         [XmlElement("CurveReference")]
-        public XmlNamedReference AnimationCurveReference { get; protected set; }
+        public XmlNamedReference AnimationCurveReference { get; set; }
 
         [XmlAttribute]
         public string AssemblyQualifiedName { get; set; }

@@ -20,14 +20,14 @@ namespace Cyrotor.Unity.AI.Amas
         public string SerializableAgentReference
         {
             get { return this.AgentReference; }
-            private set { this.AgentReference = value; }
+            set { this.AgentReference = value; }
         }
 
         [XmlText]
         public string SerializablePath
         {
             get { return this.initialPath; }
-            private set
+            set
             {
                 this.initialPath = value;
 				if (string.IsNullOrEmpty(value))

@@ -11,6 +11,6 @@ namespace Cyrotor.Unity.AI.Amas
 		}
 
 		[XmlAttribute]
-		public int IterationCount { get; private set; }
+		public int IterationCount { get; set; }
 	}
 }

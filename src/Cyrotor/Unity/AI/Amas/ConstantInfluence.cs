@@ -18,7 +18,7 @@ namespace Cyrotor.Unity.AI.Amas
 				ConstantInfluenceDefinition constantInfluenceDefinition = influenceDescription as ConstantInfluenceDefinition;
 
 				// No constant influence definitions equal to 0
-				if (Math.Abs(constantInfluenceDefinition.Value) < float.Epsilon)
+				if (System.Math.Abs(constantInfluenceDefinition.Value) < float.Epsilon)
 				{
 					Diagnostics.LogError("Influence with value == 0  not created.");
 					return false;

@@ -33,7 +33,7 @@ namespace Cyrotor.Unity.AI.Amas
 				FunctionInfluenceDefinition functionInfluenceDefinition = influenceDescription as FunctionInfluenceDefinition;
 
 				// No function influence definitions equal to 0
-				if (Math.Abs(functionInfluenceDefinition.Value) < float.Epsilon)
+				if (System.Math.Abs(functionInfluenceDefinition.Value) < float.Epsilon)
 				{
 					Diagnostics.LogError("Influence with value == 0 not created.");
 					return false;

@@ -58,7 +58,7 @@ namespace Cyrotor.Unity.AI.Amas
 		/// </summary>
 		public virtual float GetBackpropagationIntensity(ICriticity criticity)
 		{
-			float bpValue = criticity.Intensity * Math.Abs(GetValueInit()) / 100f;
+			float bpValue = criticity.Intensity * System.Math.Abs(GetValueInit()) / 100f;
 			return UnityEngine.Mathf.Max(0f, UnityEngine.Mathf.Min(1f, bpValue));
 		}
 

@@ -1,7 +1,6 @@
 #region Using
 using System.Xml.Serialization;
 
-using Cyrotor.Unity.Xml.Serialization;
 #endregion
 namespace Cyrotor.Unity.AI.Amas
 {
@@ -41,7 +40,7 @@ namespace Cyrotor.Unity.AI.Amas
 		public string SerializableOriginAgentReference
 		{
 			get { return this.OriginAgentReference; }
-			private set { this.OriginAgentReference = value; }
+			set { this.OriginAgentReference = value; }
 		}
 		#endregion
 	}

@@ -82,7 +82,7 @@ namespace Cyrotor.Unity.AI.BehaviourTree
                     this.RunningNodes = new bool[this.Children.Length];
                     for (int i = 0; i < this.RunningNodes.Length; i++)
                     {
-                        this.RunningNodes[i] = false;
+                        this.RunningNodes[i] = true;
                     }
                 }
             }

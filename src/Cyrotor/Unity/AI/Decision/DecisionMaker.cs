@@ -233,7 +233,7 @@ namespace Cyrotor.Unity.AI.Decision
 				if (this.outputAIParameters.Contains(aiParameter.Name))
 				{
 					float modifierValue = this.ParameterContextModifierDelegate != null ? this.ParameterContextModifierDelegate(element, aiParameter.Name) : 1.0f;
-					if (Math.Abs(modifierValue) > float.Epsilon)
+					if (System.Math.Abs(modifierValue) > float.Epsilon)
 					{
 						float normalizedValue = this.NormalizeValue(aiParameter.Name, rawValue);
 						float finalValue = normalizedValue * modifierValue;
@@ -266,7 +266,7 @@ namespace Cyrotor.Unity.AI.Decision
 					}
 
 					float modifierValue = this.ParameterContextModifierDelegate != null ? this.ParameterContextModifierDelegate(element, aiParameterConverter.OutputAIParameterName) : 1.0f;
-					if (Math.Abs(modifierValue) > float.Epsilon)
+					if (System.Math.Abs(modifierValue) > float.Epsilon)
 					{
 						float rawConvertedValue = aiParameterConverter.GetValue(this.Context);
 						float normalizedConvertedValue = this.NormalizeValue(aiParameterConverter.OutputAIParameterName, rawConvertedValue);

@@ -268,7 +268,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 			{
 				throw new InvalidProgramException("lowerBound >= upperBound");
 			}
-			if (double.IsNaN(this.startValue))
+			if (!double.IsNaN(this.startValue))
 			{
 				if (this.lowerBound > this.startValue)
 				{
@@ -279,13 +279,13 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 					throw new InvalidOperationException("startValue > upperBound");
 				}
 			}
-			if (double.IsNaN(this.deltaMin))
+			if (!double.IsNaN(this.deltaMin))
 			{
 				if (this.deltaMin < 0.0)
 				{
 					throw new InvalidOperationException("deltaMin < 0");
 				}
-				if (double.IsNaN(this.deltaMax) && this.deltaMin > this.deltaMax)
+				if (!double.IsNaN(this.deltaMax) && this.deltaMin > this.deltaMax)
 				{
 					throw new InvalidOperationException("deltaMin > deltaMax");
 				}

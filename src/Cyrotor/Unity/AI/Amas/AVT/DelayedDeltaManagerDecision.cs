@@ -2,7 +2,7 @@ using System;
 
 namespace Cyrotor.Unity.AI.Amas.AVT
 {
-	public class DelayedDeltaManagerDecision : ForwardingDeltaManagerDecision
+	public class DelayedDeltaManagerDecision : ForwardingDeltaManagerDecision, IDeltaManagerDecision
 	{
 		private readonly int decreaseDelay;
 

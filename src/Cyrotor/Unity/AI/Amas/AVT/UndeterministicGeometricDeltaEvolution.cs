@@ -2,7 +2,7 @@ using System;
 
 namespace Cyrotor.Unity.AI.Amas.AVT
 {
-	public class UndeterministicGeometricDeltaEvolution : DeterministicGeometricDeltaEvolution
+	public class UndeterministicGeometricDeltaEvolution : DeterministicGeometricDeltaEvolution, IGeometricDeltaEvolution
 	{
 		private readonly double decreaseNoise;
 		
@@ -33,7 +33,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 				throw new ArgumentException("delta isNaN");
 			}
 			float num = (float)(this.DecreaseFactor - this.decreaseNoise + this.random.NextDouble() * this.decreaseNoise * 2.0);
-			return delta / Math.Max(1f, num);
+			return delta / System.Math.Max(1f, num);
 		}
 	}
 }

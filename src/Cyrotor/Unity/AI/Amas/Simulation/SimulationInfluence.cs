@@ -47,7 +47,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 				SimulationInfluenceDefinition simulationInfluenceDefinition = influenceDescription as SimulationInfluenceDefinition;
 
 				// No simulation influence definitions equal to 0
-				if (Math.Abs(simulationInfluenceDefinition.Value) < float.Epsilon)
+				if (System.Math.Abs(simulationInfluenceDefinition.Value) < float.Epsilon)
 				{
 					Diagnostics.LogError("Influence with value == 0  not created.");
 					return false;

@@ -27,7 +27,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 		#region XmlIgnore
 
 		[XmlElement("AmasPath")]
-		public AgentGroupPathDefinition AgentGroupPathDefinition { get; private set; }
+		public AgentGroupPathDefinition AgentGroupPathDefinition { get; set; }
 
 		[XmlIgnore]
 		public object[] InterpreterTokensValue { get; private set; }
@@ -48,7 +48,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 		public string SerializableInterpreterValue
 		{
 			get { return this.initialValue; }
-			private set
+			set
 			{
 				this.initialValue = value;
 				this.InterpreterTokensValue = string.IsNullOrEmpty(value) ? null : Interpreter.InfixTransform(value);
@@ -61,7 +61,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 		public string SerializableSimulationPath
 		{
 			get { return this.initialSimulationPath; }
-			private set
+			set
 			{
 				this.initialSimulationPath = value;
 				this.SimulationPath = string.IsNullOrEmpty(value) ? null : new SimulationPath(value);

@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Cyrotor;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game;
-using Cyrotor.Unity.Interpreter;
-using Cyrotor.Unity.Persistence;
 using Cyrotor.Unity.Runtime;
 using Cyrotor.Unity.Simulation;
 using Cyrotor.Unity.Simulation.Advanced;
@@ -80,7 +78,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			{
 				return;
 			}
-			if (Math.Abs(this.MaximumValue - this.MinimumValue) <= float.Epsilon)
+			if (System.Math.Abs(this.MaximumValue - this.MinimumValue) <= float.Epsilon)
 			{
 				this.Enable = false;
 				Diagnostics.LogWarning("The range value need to be positive for agent {0} (simulation object {1}).", new object[]
@@ -110,7 +108,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			float num4 = num2 - num3;
 			this.MinimumValue = num3;
 			this.MaximumValue = num2;
-			if (Math.Abs(num4) <= float.Epsilon)
+			if (System.Math.Abs(num4) <= float.Epsilon)
 			{
 				this.ValueInit = this.MinimumValue;
 				return;

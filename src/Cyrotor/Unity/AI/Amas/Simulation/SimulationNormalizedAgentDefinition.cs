@@ -19,21 +19,21 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 		public SimulationInterpreterValueDefinition MaximumValue
 		{
 			get;
-			private set;
+			set;
 		}
 		
 		[XmlElement("MinimumValue")]
 		public SimulationInterpreterValueDefinition MinimumValue
 		{
 			get;
-			private set;
+			set;
 		}
 		
 		[XmlElement("ValueInit")]
 		public SimulationInterpreterValueDefinition ValueInit
 		{
 			get;
-			private set;
+			set;
 		}
 	}
 }

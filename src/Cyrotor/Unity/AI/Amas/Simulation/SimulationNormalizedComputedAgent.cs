@@ -34,7 +34,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			Diagnostics.Assert(this.agentDefinition != null);
 			float num = this.ComputeValue(this.interpreterContext, this.agentDefinition.Value);
 			float num2 = this.MaximumValue - this.MinimumValue;
-			if (Math.Abs(num2) <= float.Epsilon)
+			if (System.Math.Abs(num2) <= float.Epsilon)
 			{
 				this.Value = this.ValueInit;
 				return;

@@ -19,7 +19,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 		public SimulationInterpreterValueDefinition Value
 		{
 			get;
-			private set;
+			set;
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			{
 				return;
 			}
-			if (Math.Abs(this.MaximumValue - this.MinimumValue) <= float.Epsilon)
+			if (System.Math.Abs(this.MaximumValue - this.MinimumValue) <= float.Epsilon)
 			{
 				this.Enable = false;
 				return;

@@ -19,14 +19,14 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 		public XmlNamedReference[] LinkedAgentReferences
 		{
 			get;
-			protected set;
+			set;
 		}
 		
 		[XmlElement("LinkedAgentValueSum")]
 		public SimulationInterpreterValueDefinition LinkedAgentValueSum
 		{
 			get;
-			private set;
+			set;
 		}
 	}
 }

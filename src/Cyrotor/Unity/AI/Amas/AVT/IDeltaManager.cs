@@ -1,0 +1,11 @@
+namespace Cyrotor.Unity.AI.Amas.AVT
+{
+	public interface IDeltaManager
+	{
+		IAdvancedDeltaManager AdvancedDeltaManager { get; }
+
+		double Delta { get; }
+
+		void AdjustDelta(DeltaManagerDirection? direction);
+	}
+}

@@ -1,0 +1,11 @@
+namespace Cyrotor.Unity.AI.Amas.AVT
+{
+	public interface IDeltaManagerDecision
+	{
+		DeltaManagerDecisionType? GetNextDecision(DeltaManagerDirection? direction);
+
+		DeltaManagerDecisionType? GetNextDecisionIf(DeltaManagerDirection? direction);
+
+		void ResetState();
+	}
+}

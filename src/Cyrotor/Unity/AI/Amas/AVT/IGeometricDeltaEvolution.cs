@@ -1,0 +1,7 @@
+namespace Cyrotor.Unity.AI.Amas.AVT
+{
+	public interface IGeometricDeltaEvolution : IDeltaEvolution
+	{
+		double IncreaseFactor { get; }
+	}
+}

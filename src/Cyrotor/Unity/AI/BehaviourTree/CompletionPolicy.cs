@@ -1,0 +1,8 @@
+namespace Cyrotor.Unity.AI.BehaviourTree
+{
+    public enum CompletionPolicy
+    {
+        One,
+        All
+    }
+}

@@ -1,0 +1,9 @@
+namespace Cyrotor.Unity.AI.BehaviourTree
+{
+    public enum State
+    {
+        Success,
+        Failure,
+        Running
+    }
+}

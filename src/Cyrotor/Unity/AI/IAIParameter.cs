@@ -1,0 +1,6 @@
+namespace Cyrotor.Unity.AI
+{
+    public interface IAIParameter
+    {
+    }
+}
