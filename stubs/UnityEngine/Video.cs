@@ -35,8 +35,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A texture in memory: its pixels, as set (the rest is in Rendering.cs).</summary>
-    public partial class Texture2D : Texture
+    public partial class Texture2D
     {
         public Color GetPixel(int x, int y)
         {

@@ -4,6 +4,8 @@ using System.Xml.Serialization;
 
 
 namespace Cyrotor.Query.Xml {
+    using Math = System.Math;
+
 
     public class XmlQueryLimit : IQuery {
 
@@ -57,7 +59,7 @@ namespace Cyrotor.Query.Xml {
                             beginIndex = 0;
                         }
                         if (endIndex < 0) {
-                            endIndex = results.Count - 1;
+                            endIndex = results.Count;
                         }
                     } else {
                         if (endIndex < 0) {
