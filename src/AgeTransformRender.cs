@@ -1,7 +1,7 @@
 /*
  * The render pass of the Age GUI tree. Render draws a visible element and then its visible
  * children, in order, each at its Position from its parent's render position. An element is
- * clipped to the clip rectangle it inherits and to its own rectangle, which its children inherit;
+ * clipped to the clip rectangle it inherits, and its children to that clip and its own rectangle;
  * an OverrideClip element leaves its parent's clip and takes the whole render area instead. The
  * alpha multiplies down the tree and the depth adds up. A LocalMatrix element tilts and scales
  * its subtree about its centre by TiltAngle and UniformScale. StartNewMesh makes the element's
@@ -22,9 +22,9 @@ public partial class AgeTransform
 		Rect renderPosition = new Rect(offset.x + position.x, offset.y + position.y, position.width, position.height);
 		Rect parentClip = renderInfo.Clip;
 		Rect clip = OverrideClip ? renderInfo.RenderArea : parentClip;
-		clip = Rect.MinMaxRect(Mathf.Max(clip.xMin, renderPosition.xMin), Mathf.Max(clip.yMin, renderPosition.yMin), Mathf.Min(clip.xMax, renderPosition.xMax), Mathf.Min(clip.yMax, renderPosition.yMax));
-		clip.width = Mathf.Max(0f, clip.width);
-		clip.height = Mathf.Max(0f, clip.height);
+		Rect childClip = Rect.MinMaxRect(Mathf.Max(clip.xMin, renderPosition.xMin), Mathf.Max(clip.yMin, renderPosition.yMin), Mathf.Min(clip.xMax, renderPosition.xMax), Mathf.Min(clip.yMax, renderPosition.yMax));
+		childClip.width = Mathf.Max(0f, childClip.width);
+		childClip.height = Mathf.Max(0f, childClip.height);
 		if (LocalMatrix)
 		{
 			Vector3 centre = new Vector3(renderPosition.center.x, renderInfo.RenderArea.height + 1f - renderPosition.center.y, 0f);
@@ -51,7 +51,7 @@ public partial class AgeTransform
 		}
 		foreach (AgeTransform child in GetChildren())
 		{
-			renderInfo.Clip = clip;
+			renderInfo.Clip = childClip;
 			child.Render(renderInfo, renderPosition.position, alpha, z, zBias);
 		}
 		if (LocalMatrix)

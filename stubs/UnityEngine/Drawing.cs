@@ -153,26 +153,14 @@ namespace UnityEngine
         }
     }
 
-    public partial class Material : Object
-    {
-        private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
-        public Shader shader { get; set; }
-
-        public void SetTexture(string propertyName, Texture texture)
-        {
-            this.textures[propertyName] = texture;
-        }
-    }
-
     public partial class Renderer : Component
     {
-        public Material material { get; set; }
+        /// <summary>The first of the materials.</summary>
+        public Material material
+        {
+            get { return this.materials.Length > 0 ? this.materials[0] : null; }
+            set { this.materials = new[] { value }; }
+        }
     }
 
     public static partial class GL
