@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 using Cyrotor.Tests.AgeGui;
@@ -39,6 +41,28 @@ namespace Cyrotor.Tests.Rendering
 			AgePrimitiveImage primitive = AgeGuiScene.Add<AgePrimitiveImage>(parent, x, y, width, height);
 			primitive.Image = image;
 			return primitive;
+		}
+
+		/// <summary>
+		/// Writes a movie file of the stand-ins' plain format under StreamingAssets: frame i is filled with the red
+		/// value 10 * (i + 1).
+		/// </summary>
+		public static void Movie(string name, int width, int height, int frames)
+		{
+			Directory.CreateDirectory(UnityEngine.Application.streamingAssetsPath);
+			using (BinaryWriter writer = new BinaryWriter(File.Create(System.IO.Path.Combine(UnityEngine.Application.streamingAssetsPath, name))))
+			{
+				writer.Write(width);
+				writer.Write(height);
+				writer.Write(frames);
+				for (int frame = 0; frame < frames; frame++)
+				{
+					for (int pixel = 0; pixel < width * height; pixel++)
+					{
+						writer.Write(new byte[] { (byte)(10 * (frame + 1)), 0, 0, 255 });
+					}
+				}
+			}
 		}
 
 		/// <summary>The meshes drawn by the last pass.</summary>

@@ -12,7 +12,7 @@ namespace Cyrotor.Unity.Framework
 
 		public static string MakeRelativeToAssetPath(string path)
 		{
-			string root = System.IO.Path.GetFullPath(UnityEngine.Application.dataPath).TrimEnd('/', '\\') + System.IO.Path.DirectorySeparatorChar;
+			string root = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(UnityEngine.Application.dataPath).TrimEnd('/', '\\')) + System.IO.Path.DirectorySeparatorChar;
 			string fullPath = System.IO.Path.GetFullPath(path);
 			return fullPath.StartsWith(root) ? fullPath.Substring(root.Length) : path;
 		}
