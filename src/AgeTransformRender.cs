@@ -6,16 +6,104 @@
  * alpha multiplies down the tree and the depth adds up. A LocalMatrix element tilts and scales
  * its subtree about its centre by TiltAngle and UniformScale. StartNewMesh makes the element's
  * primitives begin a new mesh. The atlas builds send their message down the whole tree.
+ *
+ * A mesh is only rebuilt where it is marked dirty, and marks made while it is being built would be
+ * lost, so the pass notes what changed since the last one and marks it for the next: an element
+ * that is shown, hidden or newly drawn rebuilds the meshes of its renderer, and one whose alpha,
+ * place or matrix changed rebuilds the colours or vertices of its meshes.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 public partial class AgeTransform
 {
+	private static readonly Dictionary<AgeMesh, int> PendingMarks = new Dictionary<AgeMesh, int>();
+	private static readonly HashSet<AgeMeshBuilder> PendingRebuilds = new HashSet<AgeMeshBuilder>();
+	private static int renderDepth;
+
+	private bool rendered;
+	private float renderedAlpha;
+	private Rect renderedPosition;
+	private Matrix4x4 renderedMatrix;
+
 	public void Render(AgeRenderInfo renderInfo, Vector2 offset, float alpha, float z, float zBias)
+	{
+		if (renderDepth == 0 && Application.isPlaying)
+		{
+			ApplyPendingMarks(renderInfo.MeshBuilder);
+		}
+		renderDepth++;
+		try
+		{
+			RenderTree(renderInfo, offset, alpha, z, zBias);
+		}
+		finally
+		{
+			renderDepth--;
+		}
+	}
+
+	private static void ApplyPendingMarks(AgeMeshBuilder meshBuilder)
+	{
+		if (PendingRebuilds.Remove(meshBuilder))
+		{
+			meshBuilder.NotifyStructureChange();
+		}
+		foreach (KeyValuePair<AgeMesh, int> mark in PendingMarks)
+		{
+			if ((mark.Value & AgeMesh.DirtyColor) != 0)
+			{
+				mark.Key.MarkDirtyColor();
+			}
+			if ((mark.Value & AgeMesh.DirtyVertex) != 0)
+			{
+				mark.Key.MarkDirtyVertex();
+			}
+		}
+		PendingMarks.Clear();
+	}
+
+	/// <summary>
+	/// Notes the marks the primitive's mesh lacked in this pass, for the next one.
+	/// </summary>
+	private static void Defer(AgeRenderInfo renderInfo, AgePrimitive primitive, int marks)
+	{
+		if (primitive.AgeMesh == null || (marks & ~primitive.AgeMesh.DirtyFlags) == 0)
+		{
+			return;
+		}
+		if ((marks & AgeMesh.DirtyStructure) != 0)
+		{
+			PendingRebuilds.Add(renderInfo.MeshBuilder);
+		}
+		int pending;
+		PendingMarks.TryGetValue(primitive.AgeMesh, out pending);
+		PendingMarks[primitive.AgeMesh] = pending | marks;
+	}
+
+	/// <summary>
+	/// The subtree drawn in the last pass is gone from this one: its meshes are rebuilt.
+	/// </summary>
+	private void Hide(AgeRenderInfo renderInfo)
+	{
+		if (!rendered)
+		{
+			return;
+		}
+		rendered = false;
+		foreach (AgePrimitive primitive in GetComponents<AgePrimitive>())
+		{
+			Defer(renderInfo, primitive, AgeMesh.DirtyStructure);
+		}
+		GetChildren().ForEach(child => child.Hide(renderInfo));
+	}
+
+	private void RenderTree(AgeRenderInfo renderInfo, Vector2 offset, float alpha, float z, float zBias)
 	{
 		alpha *= Alpha;
 		if (!Visible || alpha <= 0f || !gameObject.activeInHierarchy)
 		{
+			Hide(renderInfo);
 			return;
 		}
 		Rect position = Position;
@@ -27,8 +115,17 @@ public partial class AgeTransform
 		childClip.height = Mathf.Max(0f, childClip.height);
 		if (LocalMatrix)
 		{
-			Vector3 centre = new Vector3(renderPosition.center.x, renderInfo.RenderArea.height + 1f - renderPosition.center.y, 0f);
-			renderInfo.MatrixList.Add(Matrix4x4.TRS(centre, Quaternion.Euler(0f, 0f, TiltAngle), Vector3.one * UniformScale) * Matrix4x4.Translate(-centre));
+			// A 2D affine step, its translation in column 2 as the primitives read it.
+			Vector2 centre = new Vector2(renderPosition.center.x, renderInfo.RenderArea.height + 1f - renderPosition.center.y);
+			float cos = Mathf.Cos(TiltAngle * Mathf.Deg2Rad) * UniformScale, sin = Mathf.Sin(TiltAngle * Mathf.Deg2Rad) * UniformScale;
+			Matrix4x4 step = Matrix4x4.identity;
+			step[0, 0] = cos;
+			step[0, 1] = -sin;
+			step[0, 2] = centre.x - (cos * centre.x) + (sin * centre.y);
+			step[1, 0] = sin;
+			step[1, 1] = cos;
+			step[1, 2] = centre.y - (sin * centre.x) - (cos * centre.y);
+			renderInfo.MatrixList.Add(step);
 			renderInfo.LocalMatrix = true;
 		}
 		if (StartNewMesh && Application.isPlaying)
@@ -40,6 +137,13 @@ public partial class AgeTransform
 		{
 			AgeControl.EditorRender(renderInfo, alpha, z, zBias);
 		}
+		Matrix4x4 matrix = Matrix4x4.identity;
+		renderInfo.MatrixList.ForEach(step => matrix = matrix * step);
+		int marks = (rendered ? 0 : AgeMesh.DirtyStructure) | (alpha != renderedAlpha ? AgeMesh.DirtyColor : 0) | (renderPosition != renderedPosition || matrix != renderedMatrix ? AgeMesh.DirtyVertex : 0);
+		rendered = Application.isPlaying;
+		renderedAlpha = alpha;
+		renderedPosition = renderPosition;
+		renderedMatrix = matrix;
 		foreach (AgePrimitive primitive in GetComponents<AgePrimitive>())
 		{
 			if (primitive.enabled)
@@ -47,6 +151,10 @@ public partial class AgeTransform
 				renderInfo.RenderPosition = renderPosition;
 				renderInfo.Clip = clip;
 				primitive.Render(renderInfo, alpha, z, zBias);
+				if (Application.isPlaying)
+				{
+					Defer(renderInfo, primitive, marks);
+				}
 			}
 		}
 		foreach (AgeTransform child in GetChildren())

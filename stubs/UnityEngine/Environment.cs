@@ -194,10 +194,8 @@ namespace UnityEngine
             targetFrameRate = -1;
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
+        /// <summary>True as in a player; the host sets it false to run the loop as the editor does outside play mode.</summary>
+        public static bool isPlaying { get; set; } = true;
 
         public static bool isEditor
         {

@@ -210,6 +210,8 @@ namespace UnityEngine
     {
         public const int QUADS = 7;
 
+        public static readonly System.Collections.Generic.List<Vector3> Vertices = new System.Collections.Generic.List<Vector3>();
+
         public static void Begin(int mode)
         {
         }
@@ -226,8 +228,10 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>Nothing is drawn: the vertex is kept in Vertices, which the host may read and clear.</summary>
         public static void Vertex3(float x, float y, float z)
         {
+            Vertices.Add(new Vector3(x, y, z));
         }
     }
 }

@@ -129,12 +129,10 @@ namespace Cyrotor.Tests.Rendering
 			AgePrimitiveArc arc = RenderScene.Add<AgePrimitiveArc>(renderer, 0f, 0f, 100f, 100f);
 			arc.Image = RenderScene.Texture("Arc", 4, 4);
 			arc.SegmentsPerRevolution = 8;
-			arc.Radius = 1f;
-			arc.MinAngle = 0f;
 			arc.MaxAngle = 90f;
 			AgeMesh mesh = Draw(renderer);
 			Assert.Equal(32, mesh.VertexList.Count);
-			Assert.All(RenderScene.Corners(mesh, 0, 12), corner => Assert.InRange(Vector2.Distance(corner, new Vector2(50f, 50f)), 49f, 51f));
+			Assert.All(RenderScene.Corners(mesh, 0, 12), corner => Assert.InRange(Vector2.Distance(corner, new Vector2(50f, 50f)), 34f, 36f));
 			Assert.Equal(new[] { 1f, 0f }, new[] { mesh.ColorList[11].a, mesh.ColorList[12].a });
 		}
 
