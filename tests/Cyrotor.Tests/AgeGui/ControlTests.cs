@@ -55,7 +55,7 @@ namespace Cyrotor.Tests.AgeGui
 		}
 
 		[Fact]
-		public void TogglesFlipTheirStateAndARadialOneOnlyInsideItsSector()
+		public void TogglesFlipTheirStateAndRadialControlsReactOnlyInsideTheirSector()
 		{
 			AgeControlToggle toggle = AgeGuiScene.Add<AgeControlToggle>(root, 0f, 0f, 50f, 50f);
 			AgeControlToggleOnMouseUp onMouseUp = AgeGuiScene.Add<AgeControlToggleOnMouseUp>(root, 0f, 400f, 50f, 50f);
@@ -82,6 +82,18 @@ namespace Cyrotor.Tests.AgeGui
 			Assert.False(radial.State);
 			AgeGuiScene.Click(250f, 150f);
 			Assert.True(radial.State);
+
+			AgeControlButtonRadial button = AgeGuiScene.Add<AgeControlButtonRadial>(root, 400f, 100f, 200f, 200f);
+			button.ReferenceSector = AgeGuiScene.Add<AgePrimitiveSector>(button.AgeTransform, 0f, 0f, 200f, 200f);
+			button.ReferenceSector.MinRadius = 0.5f;
+			button.ReferenceSector.MaxRadius = 1f;
+			button.ReferenceSector.MinAngle = 180f;
+			button.ReferenceSector.MaxAngle = 270f;
+			button.OnActivateObject = receiver.gameObject;
+			button.OnActivateMethod = "OnActivate";
+			AgeGuiScene.Click(550f, 150f);
+			AgeGuiScene.Click(450f, 250f);
+			Assert.Equal(new[] { "OnSwitch", "OnSwitch", "OnActivate" }, receiver.Calls);
 		}
 
 		[Fact]
