@@ -8,6 +8,7 @@
 using Cyrotor;
 using System;
 using UnityEngine;
+using String = System.String;
 
 public class AgeAudio : MonoBehaviour
 {

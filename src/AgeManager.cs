@@ -3,9 +3,9 @@
  * the cursor and hands the mouse, the keyboard and the focus to the controls, then steps the
  * running modifiers. The cursor is in screen coordinates with y down. A press focuses the control
  * under the cursor (or none) and is remembered, so that the release and the drags go to the
- * pressed control even after the cursor left it; the wheel goes to the hovered control. The
- * focused control gets KeyDown when a key or button goes down, KeyInput when characters are typed
- * and UpdateFocused every frame. With AutoInit, Start calls Init; the GUI manager turns it off to
+ * pressed control even after the cursor left it; the wheel goes to the hovered control, and the
+ * control's sound cues (AgeAudio) hear the mouse too. The focused control gets KeyDown when a key
+ * or button goes down, KeyInput when characters are typed and UpdateFocused every frame. With AutoInit, Start calls Init; the GUI manager turns it off to
  * call Init itself.
  */
 using Cyrotor;
@@ -97,11 +97,13 @@ public class AgeManager : MonoBehaviour
 			if (hoveredControl != null)
 			{
 				hoveredControl.MouseLeave(cursor);
+				hoveredControl.GetComponent<AgeAudio>()?.MouseLeave(cursor);
 			}
 			hoveredControl = hovered;
 			if (hovered != null)
 			{
 				hovered.MouseEnter(cursor);
+				hovered.GetComponent<AgeAudio>()?.MouseEnter(cursor);
 			}
 		}
 
@@ -115,6 +117,7 @@ public class AgeManager : MonoBehaviour
 				if (hovered != null)
 				{
 					hovered.MouseDown(mouseEventData);
+					hovered.GetComponent<AgeAudio>()?.MouseDown(mouseEventData);
 				}
 			}
 			if (Input.GetMouseButtonUp(button) && pressedControls[button] != null)
@@ -122,6 +125,7 @@ public class AgeManager : MonoBehaviour
 				AgeControl pressed = pressedControls[button];
 				pressedControls[button] = null;
 				pressed.MouseUp(mouseEventData);
+				pressed.GetComponent<AgeAudio>()?.MouseUp(mouseEventData);
 			}
 		}
 		if (pressedControls[0] != null && offset != Vector2.zero)

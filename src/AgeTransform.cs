@@ -137,6 +137,7 @@ public class AgeTransform : MonoBehaviour
 				{
 					modifier.OnVisible(visible);
 				}
+				GetComponent<AgeAudio>()?.OnVisible(visible);
 			}
 		}
 	}

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 using UnityEngine;
 using Xunit;
 
@@ -165,6 +167,55 @@ namespace Cyrotor.Tests.AgeGui
 			AgeGuiScene.MoveTo(250f, 180f);
 			AgeGuiScene.Click(120f, 120f);
 			Assert.Single(receiver.Calls);
+		}
+	
+		[Fact]
+		public void AControlsSoundCuesPlayOnEnterDownUpLeaveAndHiding()
+		{
+			AgeControlButton button = AgeGuiScene.Add<AgeControlButton>(root, 0f, 0f, 100f, 100f);
+			AgeAudio audio = button.gameObject.AddComponent<AgeAudio>();
+			audio.MouseEnterTag = "Enter";
+			audio.MouseDownTag = "Down";
+			audio.MouseUpTag = "Up";
+			audio.MouseLeaveTag = "Leave";
+			audio.OnInvisibleTag = "Hidden";
+			Sounds sounds = new Sounds();
+			AgeAudio.AgeAudioInterface = sounds;
+			try
+			{
+				AgeGuiScene.Click(50f, 50f, 1);
+				AgeGuiScene.Click(50f, 50f);
+				AgeGuiScene.MoveTo(300f, 300f);
+				button.AgeTransform.Visible = false;
+				Assert.Equal(new[] { "Enter", "Down", "Up", "Leave", "Hidden" }, sounds.Played);
+			}
+			finally
+			{
+				AgeAudio.AgeAudioInterface = null;
+			}
+		}
+
+		private class Sounds : AgeAudioInterface
+		{
+			public readonly List<string> Played = new List<string>();
+
+			public override FMOD.Event PlaySound(StaticString eventName)
+			{
+				Played.Add(eventName);
+				return null;
+			}
+
+			public override void StopSound(FMOD.Event fmodEvent, bool immediate)
+			{
+			}
+
+			public override void PlayLayeredMusic(StaticString layeredMusicDefinitionReference, StaticString musicName, int priority)
+			{
+			}
+
+			public override void StopLayeredMusic(StaticString musicName)
+			{
+			}
 		}
 	}
 }
