@@ -1,12 +1,13 @@
 /*
  * Drives the Age GUI each frame: lays out the dirty transforms under it, finds the element under
- * the cursor and hands the mouse, the keyboard and the focus to the controls, then steps the
- * running modifiers. The cursor is in screen coordinates with y down. A press focuses the control
- * under the cursor (or none) and is remembered, so that the release and the drags go to the
- * pressed control even after the cursor left it; the wheel goes to the hovered control, and the
- * control's sound cues (AgeAudio) hear the mouse too. The focused control gets KeyDown when a key
- * or button goes down, KeyInput when characters are typed and UpdateFocused every frame. With AutoInit, Start calls Init; the GUI manager turns it off to
- * call Init itself.
+ * the cursor (the mouse is covered over a control, a tooltip or a drawn element) and hands the
+ * mouse, the keyboard and the focus to the controls, then steps the running modifiers. The cursor
+ * is in screen coordinates with y down. A press focuses the control under the cursor (or none)
+ * and is remembered, so that the release and the drags go to the pressed control even after the
+ * cursor left it; the wheel goes to the hovered control, and the control's sound cues (AgeAudio)
+ * hear the mouse too. The focused control gets KeyDown when a key or button goes down, KeyInput
+ * when characters are typed and UpdateFocused every frame. With AutoInit, Start calls Init; the
+ * GUI manager turns it off to call Init itself.
  */
 using Cyrotor;
 using System.Collections.Generic;
@@ -82,11 +83,12 @@ public class AgeManager : MonoBehaviour
 		Vector2 offset = cursor - Cursor;
 		Cursor = cursor;
 		OverrolledTransform = null;
+		bool covered = false;
 		for (int index = roots.Count - 1; index >= 0 && OverrolledTransform == null; index--)
 		{
-			OverrolledTransform = roots[index].Pick(cursor);
+			OverrolledTransform = roots[index].Pick(cursor, ref covered);
 		}
-		MouseCovered = OverrolledTransform != null;
+		MouseCovered = covered || OverrolledTransform != null;
 		AgeControl hovered = null;
 		for (AgeTransform element = OverrolledTransform; element != null && hovered == null; element = element.GetParent())
 		{

@@ -311,9 +311,10 @@ public class AgeTransform : MonoBehaviour
 	/// <summary>
 	/// Finds the deepest visible and enabled element under the cursor, given in the parent's
 	/// coordinates, that holds a control or a tooltip. The children are searched last first, and
-	/// only inside this element's rectangle unless they override the clip.
+	/// only inside this element's rectangle unless they override the clip. An element that draws
+	/// (has a primitive) under the cursor covers it.
 	/// </summary>
-	internal AgeTransform Pick(Vector2 cursor)
+	internal AgeTransform Pick(Vector2 cursor, ref bool covered)
 	{
 		if (!Visible || !Enable || !gameObject.activeInHierarchy)
 		{
@@ -321,10 +322,11 @@ public class AgeTransform : MonoBehaviour
 		}
 		Rect rect = Position;
 		bool inside = rect.Contains(cursor);
+		covered |= inside && GetComponent<AgePrimitive>() != null;
 		List<AgeTransform> children = GetChildren();
 		for (int index = children.Count - 1; index >= 0; index--)
 		{
-			AgeTransform picked = (inside || children[index].OverrideClip) ? children[index].Pick(new Vector2(cursor.x - rect.x, cursor.y - rect.y)) : null;
+			AgeTransform picked = (inside || children[index].OverrideClip) ? children[index].Pick(new Vector2(cursor.x - rect.x, cursor.y - rect.y), ref covered) : null;
 			if (picked != null)
 			{
 				return picked;

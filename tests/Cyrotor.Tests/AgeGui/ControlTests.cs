@@ -167,6 +167,13 @@ namespace Cyrotor.Tests.AgeGui
 			AgeGuiScene.MoveTo(250f, 180f);
 			AgeGuiScene.Click(120f, 120f);
 			Assert.Single(receiver.Calls);
+
+			AgeGuiScene.Add<AgePrimitive>(root, 500f, 0f, 100f, 100f);
+			AgeGuiScene.MoveTo(550f, 50f);
+			Assert.True(AgeManager.IsMouseCovered);
+			Assert.Null(AgeManager.Instance.OverrolledTransform);
+			AgeGuiScene.MoveTo(700f, 50f);
+			Assert.False(AgeManager.Instance.MouseCovered);
 		}
 	
 		[Fact]
