@@ -10,7 +10,7 @@ public class KeyBindingTextField : AgeControlTextField
     private bool firstInput;
     private KeyCode[] unityKeyCodes;
 
-    public float KeyMapStartTime { get; set; }
+    public float KeyMapStartTime { get; set; } = int.MaxValue;
 
     public bool AnyKeyUp()
     {

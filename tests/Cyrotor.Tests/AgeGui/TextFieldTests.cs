@@ -83,6 +83,7 @@ namespace Cyrotor.Tests.AgeGui
 			field.OnKeyDownObject = field.OnKeyUpObject = receiver.gameObject;
 			field.OnKeyDownMethod = "OnKeyDown";
 			field.OnKeyUpMethod = "OnKeyUp";
+			Time.time = 5f;
 			AgeGuiScene.Click(150f, 110f);
 			Assert.Empty(receiver.Calls);
 
