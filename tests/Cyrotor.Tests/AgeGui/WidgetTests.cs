@@ -8,14 +8,14 @@ namespace Cyrotor.Tests.AgeGui
 		private readonly AgeTransform root = AgeGuiScene.Build();
 		private readonly Receiver receiver = AgeGuiScene.Receiver();
 
-		[Fact]
-		public void ADropListOpensItsPopupWithTheItemsAndAClickSelectsOne()
+		/// <summary>A drop list at (100, 100) showing its selection in a label, with a popup of toggles 20 pixels high.</summary>
+		private AgeControlDropList DropList(out AgePrimitiveLabel selection, out AgeControlPopup popup)
 		{
 			AgeControlDropList dropList = AgeGuiScene.Add<AgeControlDropList>(root, 100f, 100f, 120f, 20f);
 			dropList.OnSelectionObject = receiver.gameObject;
 			dropList.OnSelectionMethod = "OnSelection";
-			AgePrimitiveLabel selection = AgeGuiScene.Label(dropList.AgeTransform, 120f);
-			AgeControlPopup popup = AgeGuiScene.Add<AgeControlPopup>(dropList.AgeTransform, 0f, 20f, 120f, 0f);
+			selection = AgeGuiScene.Label(dropList.AgeTransform, 120f);
+			popup = AgeGuiScene.Add<AgeControlPopup>(dropList.AgeTransform, 0f, 20f, 120f, 0f);
 			popup.AgeTransform.Enable = false;
 			popup.AgeTransform.TableArrangement = true;
 			popup.AgeTransform.ChildWidth = 120f;
@@ -25,6 +25,15 @@ namespace Cyrotor.Tests.AgeGui
 			item.OnSwitchMethod = "OnItemClick";
 			AgeGuiScene.Label(item.AgeTransform, 120f);
 			EngineLoop.Frame();
+			return dropList;
+		}
+
+		[Fact]
+		public void ADropListOpensItsPopupWithTheItemsAndAClickSelectsOne()
+		{
+			AgePrimitiveLabel selection;
+			AgeControlPopup popup;
+			AgeControlDropList dropList = DropList(out selection, out popup);
 
 			dropList.ItemTable = new[] { "Red", "Green", "Blue" };
 			Assert.Equal(60f, popup.AgeTransform.Height);
@@ -43,6 +52,21 @@ namespace Cyrotor.Tests.AgeGui
 			Assert.False(popup.AgeTransform.Enable);
 			Assert.True(popup.AgeTransform.GetChildren()[1].GetComponent<AgeControlToggle>().State);
 			Assert.False(popup.AgeTransform.GetChildren()[0].GetComponent<AgeControlToggle>().State);
+		}
+
+		[Fact]
+		public void AColourDropListSelectsTheColourClicked()
+		{
+			AgePrimitiveLabel selection;
+			AgeControlPopup popup;
+			AgeControlDropList dropList = DropList(out selection, out popup);
+			dropList.ColorTable = new[] { Color.red, Color.blue };
+			Assert.Equal("#0000FF#", popup.AgeTransform.GetChildren()[1].GetComponent<AgeControlToggle>().OnSwitchData);
+
+			AgeGuiScene.Click(110f, 110f);
+			AgeGuiScene.Click(110f, 150f);
+			Assert.Equal(1, dropList.SelectedItem);
+			Assert.Equal(new[] { "OnSelection" }, receiver.Calls);
 		}
 
 		[Fact]
