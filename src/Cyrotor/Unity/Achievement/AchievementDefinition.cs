@@ -7,7 +7,6 @@ namespace Cyrotor.Unity.Achievement
 	using System.Xml.Serialization;
 
 	using Cyrotor;
-	using Cyrotor.Serialization;
 	using Cyrotor.Unity.Framework;
 
 	public class AchievementDefinition : IDatatableElement

@@ -8,7 +8,6 @@ namespace Cyrotor.Unity.Achievement
 	using System.Xml.Serialization;
 
 	using Cyrotor;
-	using Cyrotor.Serialization;
 	using Cyrotor.Unity.Framework;
 
 	public class AchievementStatisticDefinition : IDatatableElement
@@ -34,6 +33,6 @@ namespace Cyrotor.Unity.Achievement
 		}
 
 		[XmlAttribute("StatisticType")]
-		public AchievementStatistic.StatisticType StatisticType { get; private set; }
+		public AchievementStatistic.StatisticType StatisticType { get; set; }
 	}
 }

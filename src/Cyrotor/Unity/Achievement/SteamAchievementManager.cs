@@ -1,6 +1,6 @@
 using System.Collections;
 using System;
-using Cyrotor.Interop;
+using Steamworks = Cyrotor.Interop.Steamworks;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Steam;
 namespace Cyrotor.Unity.Achievement
@@ -39,21 +39,21 @@ namespace Cyrotor.Unity.Achievement
         {
             if (this.steamService != null && this.steamService.IsSteamRunning)
             {
-                AchievementManager.SetLastError(0, "Initializing the steam client callbacks...");
+                this.SetLastError(0, "Initializing the steam client callbacks...");
                 this.SteamCallbacks = new Steamworks.Callbacks();
                 SteamClientCallbacks.UserStatsReceived = new Steamworks.UserStatsReceivedCallback(this.SteamClientCallbacks_UserStatsReceivedCallback);
                 try
                 {
-                    this.SteamCallbacks.Bind(Steamworks.SteamAPI_RegisterUserStatsReceivedDelegate(SteamClientCallbacks.UserStatsReceived, false));
+                    this.SteamCallbacks.Bind(Steamworks.SteamAPI.RegisterUserStatsReceivedDelegate(SteamClientCallbacks.UserStatsReceived, false));
                 }
                 catch (DllNotFoundException exception)
                 {
-                    AchievementManager.SetLastError(-1, "Exception caught! check with the console log for details.");
+                    this.SetLastError(-1, "Exception caught! check with the console log for details.");
                     throw exception;
                 }
                 catch
                 {
-                    AchievementManager.SetLastError(-1);
+                    this.SetLastError(-1);
                     throw;
                 }
             }
@@ -74,7 +74,7 @@ namespace Cyrotor.Unity.Achievement
             yield return base.BindServices();
             this.SteamStatsAndAchievementsRequested = false;
             this.SteamStatsAndAchievementsReceived = false;
-            AchievementManager.SetLastError(0, "Waiting for service dependencies...");
+            this.SetLastError(0, "Waiting for service dependencies...");
             yield return this.BindService<ISteamService>(delegate(ISteamService service)
             {
                 this.steamService = service;

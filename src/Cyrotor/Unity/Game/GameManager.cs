@@ -6,7 +6,6 @@ namespace Cyrotor.Unity.Game
 
 	using Cyrotor;
 	using Cyrotor.Unity;
-	using Cyrotor.Unity.Diagnostics;
 	using Cyrotor.Unity.Framework;
 
 	using UnityEngine;
@@ -141,6 +140,7 @@ namespace Cyrotor.Unity.Game
 		private IEnumerator CreateGameAsync()
 		{
 			yield return OnCreateGameAsync();
+			OnCreateGameProgress(new CreateGameProgressChangeEventArgs(1f, this.game));
 			OnCreateGameComplete(new CreateGameCompleteEventArgs(this.game, null, false));
 			OnGameChange(new GameChangeEventArgs(GameChangeAction.Created, this.game));
 		}

@@ -5,8 +5,6 @@ namespace Cyrotor.Unity.Game.Orders
 	using System.Collections;
 	using System.Reflection;
 
-	using Cyrotor.Unity.Diagnostics;
-
 	using UnityEngine;
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

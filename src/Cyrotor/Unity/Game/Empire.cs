@@ -1,0 +1,6 @@
+namespace Cyrotor.Unity.Game
+{
+	public class Empire
+	{
+	}
+}

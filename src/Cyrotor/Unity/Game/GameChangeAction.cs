@@ -1,0 +1,9 @@
+namespace Cyrotor.Unity.Game
+{
+	public enum GameChangeAction
+	{
+		Created,
+		Releasing,
+		Released,
+	}
+}

@@ -1,0 +1,6 @@
+namespace Cyrotor.Unity.Messaging
+{
+    public interface IMessage
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Cyrotor.Unity.Networking
+{
+	using Cyrotor.Unity.Framework;
+
+	public interface ITimeSynchronizationService : IService
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Cyrotor.Unity.Session
+{
+    public enum SessionMode
+    {
+        Single,
+        Public,
+        Protected,
+        Private,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Cyrotor.Unity.Steam
+{
+    using Cyrotor.Unity.Framework;
+
+    public interface ISteamServerService : IService
+    {
+    }
+}
