@@ -1,7 +1,12 @@
+using Cyrotor.Unity.Achievement;
 using Cyrotor.Unity.Event;
+using Cyrotor.Unity.Game;
+using Cyrotor.Unity.Networking;
 using Cyrotor.Unity.Resources;
 using Cyrotor.Unity.Runtime;
 using Cyrotor.Unity.Serialization;
+using Cyrotor.Unity.Session;
+using Cyrotor.Unity.Steam;
 
 using UnityEngine;
 
@@ -20,6 +25,12 @@ namespace Host
 			BootScene.Add<EventManager>(root);
 			BootScene.Add<ResourceManager>(root);
 			BootScene.Add<SerializationManager>(root);
+			BootScene.Add<SteamManager>(root);
+			BootScene.Add<SteamNetworkingManager>(root);
+			BootScene.Add<SessionManager>(root);
+			BootScene.Add<NetworkManager>(root);
+			BootScene.Add<GameManager>(root).GamePrefab = new GameObject("Game", typeof(Game));
+			BootScene.Add<SteamAchievementManager>(root);
 			return root;
 		}
 

@@ -1,9 +1,11 @@
 namespace Cyrotor.Unity.Achievement
 {
+	using System.Collections;
 	using System.Collections.Generic;
 
 	using Cyrotor;
 	using Cyrotor.Unity.Framework;
+	using Cyrotor.Unity.Runtime;
 
 	/// <summary>
 	/// Keeps the achievements and statistics that the achievement databases define; a subclass reads and writes them on the network.
@@ -14,7 +16,21 @@ namespace Cyrotor.Unity.Achievement
 
 		private readonly Dictionary<StaticString, AchievementStatistic> statistics = new Dictionary<StaticString, AchievementStatistic>();
 
+		private bool hasRuntimeBeenLoaded;
+
 		public bool IsDisabled { get; protected set; }
+
+		public override IEnumerator BindServices()
+		{
+			yield return base.BindServices();
+
+			// The definitions come with the runtime's databases: wait until the runtime has loaded them.
+			yield return this.BindService<IRuntimeService>(service => service.RuntimeChange += this.RuntimeService_RuntimeChange);
+			while (!this.hasRuntimeBeenLoaded)
+			{
+				yield return null;
+			}
+		}
 
 		public void Commit()
 		{
@@ -116,5 +132,10 @@ namespace Cyrotor.Unity.Achievement
 		protected abstract bool SetNetworkStatisticFloat(StaticString statisticName, float value);
 
 		protected abstract bool SetNetworkStatisticInteger(StaticString statisticName, int value);
+
+		private void RuntimeService_RuntimeChange(object sender, RuntimeChangeEventArgs e)
+		{
+			this.hasRuntimeBeenLoaded |= e.Action == RuntimeChangeAction.Reloading;
+		}
 	}
 }

@@ -81,6 +81,7 @@ namespace Cyrotor.Unity.Achievement
             });
             yield return this.InitializeSteam();
             yield return this.InitializeSteamCallbacks();
+            this.Load();
         }
         public double GetNetworkGlobalStatisticFloat(StaticString statisticName)
         {

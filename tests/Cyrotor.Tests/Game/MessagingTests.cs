@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+
+using Cyrotor.Interop.Steamworks;
+using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Messaging;
+using Cyrotor.Unity.Steam;
+
+using Xunit;
+
+namespace Cyrotor.Tests.Game
+{
+	public class MessagingTests
+	{
+		[Fact]
+		public void AMessagePacksBigEndianAndUnpacksWithTheDebugNetworkMarkerWhenSet()
+		{
+			Message message = new TimeSynchronizationResponseMessage(1.0, -2.0);
+			Assert.Equal(new byte[] { 0x01, 0x91, 0x3F, 0xF0, 0, 0, 0, 0, 0, 0, 0xC0, 0, 0, 0, 0, 0, 0, 0 }, message.Pack());
+
+			Cyrotor.Unity.Framework.Application.DebugNetwork = true;
+			try
+			{
+				byte[] bytes = message.Pack();
+				TimeSynchronizationResponseMessage unpacked = Message.TranslateMessage<TimeSynchronizationResponseMessage>(ref bytes);
+
+				Assert.Equal(new byte[] { 0x01, 0x91, 0xEF, 0xEF, 0xEF, 0xEF }, new List<byte>(bytes).GetRange(0, 6));
+				Assert.Equal(401, unpacked.ID);
+				Assert.Equal(1.0, unpacked.SendTime);
+				Assert.Equal(-2.0, unpacked.ReplyTime);
+			}
+			finally
+			{
+				Cyrotor.Unity.Framework.Application.DebugNetwork = false;
+			}
+		}
+
+		[Fact]
+		public void AMessageBoxDeliversThroughItsMessagePipeLocally()
+		{
+			SteamBoot.Boot<SteamNetworkingManager>(false);
+			MessageBox messageBox = new MessageBox(new SteamNetworkingProxy(SteamAPI.SteamNetworking, false));
+			SteamID steamIDRemote = new SteamID(7UL);
+			messageBox.Connect(steamIDRemote, messageBox.MessagePipe);
+			Message message = new TimeSynchronizationRequestMessage(3.0);
+
+			messageBox.SendMessage(ref message, steamIDRemote);
+
+			IMessage received;
+			SteamID steamIDSender;
+			Assert.True(messageBox.TryReceiveMessage(out received, out steamIDSender));
+			Assert.Same(message, received);
+			Assert.Equal(steamIDRemote, steamIDSender);
+			Assert.False(messageBox.TryReceiveMessage(out received, out steamIDSender));
+		}
+
+		[Fact]
+		public void TheSteamNetworkingManagerRaisesARegisteredMessageSentThroughTheProxyWithItsSender()
+		{
+			SteamNetworkingManager steamNetworkingManager = SteamBoot.Boot<SteamNetworkingManager>(true);
+			List<SteamNetworkingMessageReceivedEventArgs> received = new List<SteamNetworkingMessageReceivedEventArgs>();
+			steamNetworkingManager.MessageReceived += (sender, e) => received.Add(e);
+			SteamID steamIDUser = Services.GetService<ISteamService>().SteamUser.SteamID;
+
+			steamNetworkingManager.RegisterMessageClass<ChatMessage>();
+			Assert.True(new SteamNetworkingProxy(SteamAPI.SteamNetworking, false).SendP2PMessage(steamIDUser, new ChatMessage { Text = "hello" }));
+			Assert.True(SteamBoot.RunUntil(() => received.Count > 0));
+
+			ChatMessage message = Assert.IsType<ChatMessage>(Assert.Single(received).Message);
+			Assert.Equal("hello", message.Text);
+			Assert.Equal(steamIDUser, received[0].SteamIDRemote);
+		}
+
+		[Fact]
+		public void AMessageClassWithoutAnIDIsLoggedAndAnUnregisteredMessageIsNotRaised()
+		{
+			SteamNetworkingManager steamNetworkingManager = SteamBoot.Boot<SteamNetworkingManager>(true);
+			List<string> log = SteamBoot.CaptureLog();
+			int received = 0;
+			steamNetworkingManager.MessageReceived += (sender, e) => received++;
+
+			steamNetworkingManager.RegisterMessageClass<NoIDMessage>();
+			new SteamNetworkingProxy(SteamAPI.SteamNetworking, false).SendP2PMessage(Services.GetService<ISteamService>().SteamUser.SteamID, new ChatMessage());
+			UnityEngine.EngineLoop.Run(5);
+
+			Assert.Contains("Exception caught: Cannot register a message class when the message id is left at zero.", log);
+			Assert.Equal(0, received);
+		}
+
+		public class ChatMessage : Message
+		{
+			public ChatMessage()
+				: base(77)
+			{
+			}
+
+			public string Text { get; set; }
+
+			protected override void Pack(BinaryWriter writer)
+			{
+				base.Pack(writer);
+				writer.Write(this.Text);
+			}
+
+			protected override void Unpack(BinaryReader reader)
+			{
+				base.Unpack(reader);
+				this.Text = reader.ReadString();
+			}
+		}
+
+		public class NoIDMessage : Message
+		{
+			public NoIDMessage()
+				: base(0)
+			{
+			}
+		}
+	}
+}
