@@ -1,5 +1,8 @@
 using Cyrotor.Unity.Achievement;
+using Cyrotor.Unity.Audio;
+using Cyrotor.Unity.Debug;
 using Cyrotor.Unity.Event;
+using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game;
 using Cyrotor.Unity.Networking;
 using Cyrotor.Unity.Resources;
@@ -7,6 +10,8 @@ using Cyrotor.Unity.Runtime;
 using Cyrotor.Unity.Serialization;
 using Cyrotor.Unity.Session;
 using Cyrotor.Unity.Steam;
+using Cyrotor.Unity.Video;
+using Cyrotor.Unity.View;
 
 using UnityEngine;
 
@@ -31,6 +36,26 @@ namespace Host
 			BootScene.Add<NetworkManager>(root);
 			BootScene.Add<GameManager>(root).GamePrefab = new GameObject("Game", typeof(Game));
 			BootScene.Add<SteamAchievementManager>(root);
+			BootScene.Add<VideoManager>(root);
+			BootScene.Add<DebugManager>(root);
+
+			// The camera, with the audio listener; the camera manager's default camera is set before it wakes.
+			GameObject camera = new GameObject("Camera");
+			camera.transform.parent = root.transform;
+			camera.AddComponent<AudioReceiver>().CategoryNames = new string[0];
+			GameObject cameraManager = new GameObject(typeof(CameraManager).Name);
+			cameraManager.SetActive(false);
+			cameraManager.transform.parent = root.transform;
+			cameraManager.AddComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
+			cameraManager.SetActive(true);
+
+			// No audio manager is in this scene: the null one serves the audio services.
+			NullAudioManager audio = new NullAudioManager();
+			Services.AddService<IAudioService>(audio);
+			Services.AddService<IAudioEventService>(audio);
+			Services.AddService<IAudioLayeredMusicService>(audio);
+			Services.AddService<IAudioMusicService>(audio);
+			Services.AddService<IAudioSettingsService>(audio);
 			return root;
 		}
 
