@@ -31,7 +31,7 @@ namespace Cyrotor.Tests.Mapping
             Resources.Register("Prefabs/Ruins", new GameObject("Ruins"));
             var shader = new Shader { properties = new[] { "_MainTex", "_BumpMap" } };
             Resources.Register("Shaders/Diffuse", shader);
-            var texture = new Texture2D();
+            var texture = new Texture2D(1, 1);
             Resources.Register("Textures/CityNorth_Roof_DIFF", texture);
 
             GameObject city = Build(SimulationData.Object("City", "ClassCity", "CityImprovementWalls"));
