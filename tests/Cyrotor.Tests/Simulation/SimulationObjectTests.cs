@@ -61,6 +61,11 @@ namespace Cyrotor.Tests.Simulation
             empire.Refresh();
             Assert.False(cityA.ContainsProperty("Population"));
             Assert.Equal(10f, empire.GetPropertyValue("Gold"));
+            Assert.Equal(0f, empire.GetPropertyValue("CityCount"));
+
+            cityA.AddDescriptor(SimulationData.Descriptor("ClassCity"));
+            empire.Refresh();
+            Assert.Equal(1f, empire.GetPropertyValue("CityCount"));
         }
 
         [Fact]
