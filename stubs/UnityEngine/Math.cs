@@ -87,6 +87,8 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+        public static Vector2 up { get { return new Vector2(0f, 1f); } }
+        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float this[int index]
         {
@@ -137,6 +139,7 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 
         public float sqrMagnitude { get { return Dot(this, this); } }
@@ -596,6 +599,11 @@ namespace UnityEngine
         [SerializeField]
         private List<Keyframe> keyList = new List<Keyframe>();
 
+        /// <summary>An empty curve; XML serialization needs this constructor.</summary>
+        public AnimationCurve()
+        {
+        }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
@@ -619,6 +627,14 @@ namespace UnityEngine
         {
             float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+        }
+
+        /// <summary>Replaces the key at that index; the keys are sorted again. Returns the key's new index.</summary>
+        public int MoveKey(int index, Keyframe key)
+        {
+            this.keyList[index] = key;
+            this.keys = this.keyList.ToArray();
+            return this.keyList.IndexOf(key);
         }
 
         public float Evaluate(float time)
