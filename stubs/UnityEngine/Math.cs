@@ -1015,10 +1015,11 @@ namespace UnityEngine
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
+        // Serialized, so that Instantiate copies them.
+        [field: SerializeField] public int left { get; set; }
+        [field: SerializeField] public int right { get; set; }
+        [field: SerializeField] public int top { get; set; }
+        [field: SerializeField] public int bottom { get; set; }
         public int horizontal { get { return this.left + this.right; } }
         public int vertical { get { return this.top + this.bottom; } }
 
@@ -1062,7 +1063,8 @@ namespace UnityEngine
     [Serializable]
     public partial class AnimationCurve
     {
-        private readonly List<Keyframe> keyList = new List<Keyframe>();
+        [SerializeField]
+        private List<Keyframe> keyList = new List<Keyframe>();
 
         public AnimationCurve(params Keyframe[] keys)
         {
