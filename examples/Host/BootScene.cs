@@ -37,6 +37,7 @@ namespace Host
 			cameraManager.transform.parent = root.transform;
 			cameraManager.AddComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
 			cameraManager.SetActive(true);
+			BootScene.Add<CursorManager>(root);
 
 			// No audio manager is in this scene: the null one serves the audio services.
 			NullAudioManager audio = new NullAudioManager();
