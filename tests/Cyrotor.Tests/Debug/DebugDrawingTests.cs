@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 
 using Cyrotor.Unity.Debug;
 using Cyrotor.Unity.Framework;
@@ -36,14 +37,18 @@ namespace Cyrotor.Tests.Debug
 		[Fact]
 		public void TheGeometryManagerBatchesLinesCubesAndSpheresIntoMeshes()
 		{
+			// The debug manager of the boot scene, set to draw with geometry as a scene would set it.
 			TestEngine.Reset();
-			GameObject parent = new GameObject("Debug");
-			UnityEngineGeometryDebugManager geometry = new UnityEngineGeometryDebugManager(null, null, parent.transform);
+			DebugManager debugManager = Host.BootScene.Build().GetComponentInChildren<DebugManager>();
+			typeof(DebugManager).GetField("debugDisplayMethod", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(debugManager, DebugManager.DebugDisplayMethod.UnityEngineGeometry);
+			EngineLoop.Run(3);
+			GameObject parent = debugManager.gameObject;
+			UnityEngineGeometryDebugManager geometry = (UnityEngineGeometryDebugManager)Services.GetService<I3DDebugService>();
 			geometry.DrawLine(Vector3.zero, Vector3.up, Color.red);
 			geometry.DrawWireCube(Vector3.zero, new Vector3(2f, 4f, 6f), Color.green);
 			geometry.DrawSphere(Vector3.one, 2f, Color.blue);
 
-			geometry.Draw(false);
+			EngineLoop.Run(1);
 
 			Mesh wire = Mesh(parent, "Wire");
 			int[] indices = wire.GetIndices(0);
@@ -64,7 +69,7 @@ namespace Cyrotor.Tests.Debug
 			Assert.All(triangles.Skip(5 * 5 * 6), index => Assert.Equal(0, index));
 			Assert.Equal(2f, (filled.vertices[7] - Vector3.one).magnitude, 3);
 
-			geometry.Draw(false);
+			EngineLoop.Run(1);
 			Assert.All(parent.GetComponentsInChildren<MeshFilter>(true), filter => Assert.False(filter.gameObject.activeSelf));
 		}
 
