@@ -4,10 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class Material : Object
-    {
-    }
-
     public partial class Mesh : Object
     {
         public Vector3[] normals { get; set; }

@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: quality levels, the hardware cursor and textures. The
+// Part of the stand-in for the Unity engine: quality levels and the hardware cursor. The
 // quality level is state the host and tests set; nothing is shown.
 namespace UnityEngine
 {
@@ -32,14 +32,6 @@ namespace UnityEngine
         /// <summary>The hardware cursor is the machine's: nothing is shown.</summary>
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
-        }
-    }
-
-    public partial class Texture2D
-    {
-        public Color GetPixel(int x, int y)
-        {
-            return this.pixels[(y * this.width) + x];
         }
     }
 }
