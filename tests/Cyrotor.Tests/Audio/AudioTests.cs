@@ -129,6 +129,23 @@ namespace Cyrotor.Tests.Audio
 		}
 
 		[Fact]
+		public void AnInsertedThemeCutsInAndIsFollowedByItsOwnSilence()
+		{
+			LayeredEvent music = new LayeredEvent(Definition("IsRepeat=\"true\""), "Music", 1f);
+			TestAudioService audio = new TestAudioService();
+			music.Update(audio, 0f, 0f);
+
+			music.InsertTheme(-1, "Fanfare", 0.5f);
+			music.Update(audio, 0.5f, 0.5f);
+			music.Update(audio, 3f, 2.5f);
+
+			Assert.Equal(new[] { audio.Played[0], "Fanfare" }, audio.Played);
+			Assert.False(IsPlaying(audio.Events[0]));
+			music.Update(audio, 3.5f, 0.5f);
+			Assert.Equal(3, audio.Played.Count);
+		}
+
+		[Fact]
 		public void ALayerFadesItsParameterAndThePrimaryParameterIsKeyedOff()
 		{
 			LayeredEvent music = new LayeredEvent(Definition("IsRepeat=\"true\""), "Music", 1f);
