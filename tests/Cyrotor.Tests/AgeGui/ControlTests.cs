@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 using UnityEngine;
 using Xunit;
 
@@ -55,7 +57,7 @@ namespace Cyrotor.Tests.AgeGui
 		}
 
 		[Fact]
-		public void TogglesFlipTheirStateAndARadialOneOnlyInsideItsSector()
+		public void TogglesFlipTheirStateAndRadialControlsReactOnlyInsideTheirSector()
 		{
 			AgeControlToggle toggle = AgeGuiScene.Add<AgeControlToggle>(root, 0f, 0f, 50f, 50f);
 			AgeControlToggleOnMouseUp onMouseUp = AgeGuiScene.Add<AgeControlToggleOnMouseUp>(root, 0f, 400f, 50f, 50f);
@@ -82,6 +84,18 @@ namespace Cyrotor.Tests.AgeGui
 			Assert.False(radial.State);
 			AgeGuiScene.Click(250f, 150f);
 			Assert.True(radial.State);
+
+			AgeControlButtonRadial button = AgeGuiScene.Add<AgeControlButtonRadial>(root, 400f, 100f, 200f, 200f);
+			button.ReferenceSector = AgeGuiScene.Add<AgePrimitiveSector>(button.AgeTransform, 0f, 0f, 200f, 200f);
+			button.ReferenceSector.MinRadius = 0.5f;
+			button.ReferenceSector.MaxRadius = 1f;
+			button.ReferenceSector.MinAngle = 180f;
+			button.ReferenceSector.MaxAngle = 270f;
+			button.OnActivateObject = receiver.gameObject;
+			button.OnActivateMethod = "OnActivate";
+			AgeGuiScene.Click(550f, 150f);
+			AgeGuiScene.Click(450f, 250f);
+			Assert.Equal(new[] { "OnSwitch", "OnSwitch", "OnActivate" }, receiver.Calls);
 		}
 
 		[Fact]
@@ -153,6 +167,62 @@ namespace Cyrotor.Tests.AgeGui
 			AgeGuiScene.MoveTo(250f, 180f);
 			AgeGuiScene.Click(120f, 120f);
 			Assert.Single(receiver.Calls);
+
+			AgeGuiScene.Add<AgePrimitive>(root, 500f, 0f, 100f, 100f);
+			AgeGuiScene.MoveTo(550f, 50f);
+			Assert.True(AgeManager.IsMouseCovered);
+			Assert.Null(AgeManager.Instance.OverrolledTransform);
+			AgeGuiScene.MoveTo(700f, 50f);
+			Assert.False(AgeManager.Instance.MouseCovered);
+		}
+	
+		[Fact]
+		public void AControlsSoundCuesPlayOnEnterDownUpLeaveAndHiding()
+		{
+			AgeControlButton button = AgeGuiScene.Add<AgeControlButton>(root, 0f, 0f, 100f, 100f);
+			AgeAudio audio = button.gameObject.AddComponent<AgeAudio>();
+			audio.MouseEnterTag = "Enter";
+			audio.MouseDownTag = "Down";
+			audio.MouseUpTag = "Up";
+			audio.MouseLeaveTag = "Leave";
+			audio.OnInvisibleTag = "Hidden";
+			Sounds sounds = new Sounds();
+			AgeAudio.AgeAudioInterface = sounds;
+			try
+			{
+				AgeGuiScene.Click(50f, 50f, 1);
+				AgeGuiScene.Click(50f, 50f);
+				AgeGuiScene.MoveTo(300f, 300f);
+				button.AgeTransform.Visible = false;
+				Assert.Equal(new[] { "Enter", "Down", "Up", "Leave", "Hidden" }, sounds.Played);
+			}
+			finally
+			{
+				AgeAudio.AgeAudioInterface = null;
+			}
+		}
+
+		private class Sounds : AgeAudioInterface
+		{
+			public readonly List<string> Played = new List<string>();
+
+			public override FMOD.Event PlaySound(StaticString eventName)
+			{
+				Played.Add(eventName);
+				return null;
+			}
+
+			public override void StopSound(FMOD.Event fmodEvent, bool immediate)
+			{
+			}
+
+			public override void PlayLayeredMusic(StaticString layeredMusicDefinitionReference, StaticString musicName, int priority)
+			{
+			}
+
+			public override void StopLayeredMusic(StaticString musicName)
+			{
+			}
 		}
 	}
 }
