@@ -5,14 +5,6 @@ namespace UnityEngine
     using System;
     using System.Collections.Generic;
 
-    public partial class Texture : Object
-    {
-    }
-
-    public partial class Texture2D : Texture
-    {
-    }
-
     public partial class Shader : Object
     {
         /// <summary>The texture properties that the shader declares, as its source file would.</summary>
