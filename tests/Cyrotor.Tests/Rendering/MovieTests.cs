@@ -18,7 +18,7 @@ namespace Cyrotor.Tests.Rendering
 			EngineLoop.Run(2);
 
 			Assert.Equal(2, movie.Image.width);
-			Assert.Equal(20, ((Color32)movie.Image.GetPixel(1, 1)).r);
+			Assert.Equal(20, ((Color32)movie.Image.GetPixels(1, 1, 1, 1)[0]).r);
 			Assert.False(movie.BinkMoviePlaybackComplete);
 			Assert.Equal(4, RenderScene.Meshes(renderer)[0].VertexList.Count);
 
@@ -32,7 +32,7 @@ namespace Cyrotor.Tests.Rendering
 			MovieEnd end;
 			AgePrimitiveAVProWindowsMediaMovie movie = Play<AgePrimitiveAVProWindowsMediaMovie>("Intro.wmv", out end);
 
-			Assert.Equal(20, ((Color32)((Texture2D)movie.Texture).GetPixel(0, 0)).r);
+			Assert.Equal(20, ((Color32)((Texture2D)movie.Texture).GetPixels(0, 0, 1, 1)[0]).r);
 			Assert.Equal(0, end.Count);
 			EngineLoop.Run(2);
 			Assert.True(end.Count > 0);

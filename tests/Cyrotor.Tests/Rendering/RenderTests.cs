@@ -113,7 +113,7 @@ namespace Cyrotor.Tests.Rendering
 			AgeAtlas atlas = renderer.GetComponent<AgeAtlas>();
 			Rect image = atlas.TextureMap[red];
 			Rect glyph = atlas.TextureMap[atlas.TextureLookup["FONT65"]];
-			Assert.Equal(Color.red, atlas.MegaTexture.GetPixel((int)(image.x * atlas.MegaTexture.width), (int)(image.y * atlas.MegaTexture.height)));
+			Assert.Equal(Color.red, atlas.MegaTexture.GetPixels((int)(image.x * atlas.MegaTexture.width), (int)(image.y * atlas.MegaTexture.height), 1, 1)[0]);
 			Assert.Same(atlas.MegaTexture, atlas.AtlasMaterial.mainTexture);
 			Assert.Same(atlas.AtlasMaterial, label.Font.GetRenderMaterial());
 			AgeMesh mesh = RenderScene.Meshes(renderer).Single();
