@@ -138,7 +138,7 @@ public partial class AgeTransform
 			AgeControl.EditorRender(renderInfo, alpha, z, zBias);
 		}
 		Matrix4x4 matrix = Matrix4x4.identity;
-		renderInfo.MatrixList.ForEach(step => matrix = matrix * step);
+		renderInfo.MatrixList.ForEach(each => matrix = matrix * each);
 		int marks = (rendered ? 0 : AgeMesh.DirtyStructure) | (alpha != renderedAlpha ? AgeMesh.DirtyColor : 0) | (renderPosition != renderedPosition || matrix != renderedMatrix ? AgeMesh.DirtyVertex : 0);
 		rendered = Application.isPlaying;
 		renderedAlpha = alpha;
