@@ -96,6 +96,16 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
+		public void WithTheGuiHiddenNothingIsDrawn()
+		{
+			AgeRenderer renderer = RenderScene.Build();
+			RenderScene.Image(renderer.AgeTransform, 0f, 0f, 10f, 10f, RenderScene.Texture("Image", 4, 4));
+			AgeManager.Instance.ShowGui = false;
+			EngineLoop.Frame();
+			Assert.Empty(RenderScene.Meshes(renderer));
+		}
+
+		[Fact]
 		public void TheAtlasPacksTheImagesAndGlyphsAndThePrimitivesUseItsUvs()
 		{
 			AgeRenderer renderer = RenderScene.Build();
