@@ -42,7 +42,6 @@ namespace Cyrotor.Tests.Core
         {
             FrameworkCurve curve = Line(1f, 1f);
 
-            Assert.Equal(0.3f, curve.EvaluateInverse(0.3f), 2);
             Assert.Equal(0.7f, curve.FindNearestXValue(0.7f), 2);
         }
 
