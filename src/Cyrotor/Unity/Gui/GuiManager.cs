@@ -14,6 +14,8 @@ using UnityEngine;
 
 namespace Cyrotor.Unity.Gui
 {
+	using String = System.String;
+
 	/// <summary>
 	/// Responsible for loading and supporting the Gui scenes.
 	/// </summary>
@@ -215,7 +217,7 @@ namespace Cyrotor.Unity.Gui
 				// load the gui scene (asynchronously) and wait for the load to finish
 				this.SetLastError(Error.SeverityInfo, "Loading the gui scene '{0}'...", GuiScene);
 
-				AsyncOperation guiSceneLoading = Application.LoadLevelAdditiveAsync(GuiScene);
+				AsyncOperation guiSceneLoading = UnityEngine.Application.LoadLevelAdditiveAsync(GuiScene);
 				if (guiSceneLoading == null)
 				{
 					Diagnostics.LogError("The gui scene cannot be loaded");

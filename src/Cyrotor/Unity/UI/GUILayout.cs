@@ -7,6 +7,8 @@ using UnityEngine;
 
 namespace Cyrotor.Unity.UI
 {
+    using Event = UnityEngine.Event;
+
     public class GUILayout
     {
         public enum FloatFormat

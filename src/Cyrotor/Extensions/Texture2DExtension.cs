@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace Cyrotor.Extensions
+{
+	public static class Texture2DExtension
+	{
+		/// <summary>
+		/// Fills the whole texture with one colour.
+		/// </summary>
+		public static void SetColor(this Texture2D texture, Color color)
+		{
+			Color[] pixels = new Color[texture.width * texture.height];
+			for (int index = 0; index < pixels.Length; index++)
+			{
+				pixels[index] = color;
+			}
+
+			texture.SetPixels(pixels);
+			texture.Apply();
+		}
+	}
+}

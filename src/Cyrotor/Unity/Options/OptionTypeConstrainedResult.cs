@@ -1,0 +1,8 @@
+namespace Cyrotor.Unity.Options
+{
+	public enum OptionTypeConstrainedResult
+	{
+		Ok,
+		FailedUnknown,
+	}
+}

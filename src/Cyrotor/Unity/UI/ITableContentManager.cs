@@ -1,0 +1,7 @@
+namespace Cyrotor.Unity.UI
+{
+	public interface ITableContentManager
+	{
+		void AddRow(params string[] elements);
+	}
+}
