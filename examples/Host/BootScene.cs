@@ -1,10 +1,15 @@
+using Cyrotor.Unity.Achievement;
 using Cyrotor.Unity.Audio;
 using Cyrotor.Unity.Debug;
 using Cyrotor.Unity.Event;
 using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Game;
+using Cyrotor.Unity.Networking;
 using Cyrotor.Unity.Resources;
 using Cyrotor.Unity.Runtime;
 using Cyrotor.Unity.Serialization;
+using Cyrotor.Unity.Session;
+using Cyrotor.Unity.Steam;
 using Cyrotor.Unity.Video;
 using Cyrotor.Unity.View;
 
@@ -45,6 +50,13 @@ namespace Host
 			Services.AddService<IAudioLayeredMusicService>(audio);
 			Services.AddService<IAudioMusicService>(audio);
 			Services.AddService<IAudioSettingsService>(audio);
+
+			BootScene.Add<SteamManager>(root);
+			BootScene.Add<SteamNetworkingManager>(root);
+			BootScene.Add<SessionManager>(root);
+			BootScene.Add<NetworkManager>(root);
+			BootScene.Add<GameManager>(root).GamePrefab = new GameObject("Game", typeof(Game));
+			BootScene.Add<SteamAchievementManager>(root);
 			return root;
 		}
 
