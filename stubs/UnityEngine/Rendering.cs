@@ -6,6 +6,8 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
+        RGB24 = 3,
+        RGBA32 = 4,
         ARGB32 = 5,
     }
 
