@@ -4,6 +4,8 @@ using Cyrotor.Unity.Debug;
 using Cyrotor.Unity.Event;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game;
+using Cyrotor.Unity.Gui;
+using Cyrotor.Unity.Localization;
 using Cyrotor.Unity.Networking;
 using Cyrotor.Unity.Resources;
 using Cyrotor.Unity.Runtime;
@@ -57,6 +59,13 @@ namespace Host
 			BootScene.Add<NetworkManager>(root);
 			BootScene.Add<GameManager>(root).GamePrefab = new GameObject("Game", typeof(Game));
 			BootScene.Add<SteamAchievementManager>(root);
+
+			// The GUI: the engine builds its scene when the GUI manager loads it.
+			EngineLoop.RegisterScene(GuiScene.Name, GuiScene.Build);
+			BootScene.Add<LocalizationManager>(root);
+			BootScene.Add<GuiManager>(root).GuiScene = GuiScene.Name;
+			BootScene.Add<GuiTooltipManager>(root).GuiTooltipPanelPrefab = GuiScene.TooltipPanelPrefab();
+			BootScene.Add<GuiNotificationManager>(root);
 			return root;
 		}
 

@@ -91,8 +91,6 @@ namespace Cyrotor.Unity.Gui
 
 			this.runtimeService.RuntimeChange += RuntimeService_RuntimeChange;
 
-			this.GuiElementDatabase = Databases.GetDatabase<GuiElement>(true);
-
 			this.symbolStrings = new Dictionary<String, String>();
 
 			this.format = new StringBuilder();
@@ -194,6 +192,8 @@ namespace Cyrotor.Unity.Gui
 		/// <returns>The gui scene.</returns>
 		protected virtual IEnumerator LoadGuiScene()
 		{
+			this.GuiElementDatabase = Databases.GetDatabase<GuiElement>(true);
+
 			if (GuiSceneObject == null)
 			{
 				// Step 00:
