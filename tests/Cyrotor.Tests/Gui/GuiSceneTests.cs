@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Gui;
+
+using UnityEngine;
+using Xunit;
+
+namespace Cyrotor.Tests.Gui
+{
+	public class GuiSceneTests
+	{
+		[Fact]
+		public void TheRuntimeReloadLoadsTheGuiSceneAndInitialisesItsPanels()
+		{
+			List<GuiSceneStateChangedEventArgs.GuiSceneState> states = new List<GuiSceneStateChangedEventArgs.GuiSceneState>();
+			GuiManager guiManager = GuiBoot.Boot(service => service.GuiSceneStateChange += (sender, e) => states.Add(e.NewState));
+
+			Assert.Equal(new[] { GuiSceneStateChangedEventArgs.GuiSceneState.Loading, GuiSceneStateChangedEventArgs.GuiSceneState.Loaded }, states.ToArray());
+			GameObject scene = GameObject.Find(Host.GuiScene.Name + "(scene: additive, async)");
+			Assert.Same(guiManager.transform, scene.transform.parent);
+			Assert.Same(scene.GetComponent<AgeManager>(), AgeManager.Instance);
+			Assert.IsType<Cyrotor.Unity.Gui.Proxies.GuiLocalizationProxy>(AgeLocalizer.Instance);
+			Assert.IsType<Cyrotor.Unity.Gui.Proxies.GuiAudioProxy>(AgeAudio.AgeAudioInterface);
+
+			GuiPanel[] panels;
+			Assert.True(guiManager.TryGetGuiPanelByType(typeof(GuiPanel), out panels));
+			Assert.Equal(new[] { "MainMenuScreen", "OptionsScreen", "ConfirmationModal", "MessageModal" }, System.Array.ConvertAll(panels, panel => panel.Name));
+			Assert.All(panels, panel => Assert.False(panel.IsVisible));
+			Assert.All(panels, panel => Assert.False(panel.AgeTransform.Visible));
+		}
+	}
+}
