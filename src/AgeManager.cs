@@ -17,7 +17,7 @@ public partial class AgeManager : MonoBehaviour
 	public static bool AutoInit = true;
 
 	/// <summary>
-	/// Time.realtimeSinceStartup at the end of the last step of the modifiers.
+	/// Time.realtimeSinceStartup at the end of the last frame.
 	/// </summary>
 	public static float LastRealtimeSinceStartup;
 
@@ -165,6 +165,13 @@ public partial class AgeManager : MonoBehaviour
 		{
 			modifier.UpdateModifier();
 		}
+	}
+
+	/// <summary>
+	/// After the updates and the coroutines of the frame, so that both measure the real time since the last frame.
+	/// </summary>
+	private void LateUpdate()
+	{
 		LastRealtimeSinceStartup = Time.realtimeSinceStartup;
 	}
 

@@ -149,7 +149,7 @@ namespace Cyrotor.Unity.Gui
 				else if (anchorMode == AgeTooltipAnchorMode.LEFT_BOTTOM)
 				{
 					this.AgeTransform.X = anchorGlobalPosition.x - this.AgeTransform.Width - AnchorOffset.x;
-					this.AgeTransform.Y = anchorGlobalPosition.y + (anchorGlobalPosition.height - this.AgeTransform.Height - -AnchorOffset.y);
+					this.AgeTransform.Y = anchorGlobalPosition.y + (anchorGlobalPosition.height - this.AgeTransform.Height - AnchorOffset.y);
 				}
 				else if (anchorMode == AgeTooltipAnchorMode.RIGHT_FREE)
 				{
