@@ -32,6 +32,12 @@ namespace Host
 			BootScene.Add<EventManager>(root);
 			BootScene.Add<ResourceManager>(root);
 			BootScene.Add<SerializationManager>(root);
+			BootScene.Add<SteamManager>(root);
+			BootScene.Add<SteamNetworkingManager>(root);
+			BootScene.Add<SessionManager>(root);
+			BootScene.Add<NetworkManager>(root);
+			BootScene.Add<GameManager>(root).GamePrefab = new GameObject("Game", typeof(Game));
+			BootScene.Add<SteamAchievementManager>(root);
 			BootScene.Add<VideoManager>(root);
 			BootScene.Add<DebugManager>(root);
 
@@ -44,6 +50,8 @@ namespace Host
 			cameraManager.transform.parent = root.transform;
 			cameraManager.AddComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
 			cameraManager.SetActive(true);
+			BootScene.Add<CursorManager>(root);
+			BootScene.Add<ViewManager>(root).Transitions = new ViewTransition[0];
 
 			// No audio manager is in this scene: the null one serves the audio services.
 			NullAudioManager audio = new NullAudioManager();
@@ -52,13 +60,6 @@ namespace Host
 			Services.AddService<IAudioLayeredMusicService>(audio);
 			Services.AddService<IAudioMusicService>(audio);
 			Services.AddService<IAudioSettingsService>(audio);
-
-			BootScene.Add<SteamManager>(root);
-			BootScene.Add<SteamNetworkingManager>(root);
-			BootScene.Add<SessionManager>(root);
-			BootScene.Add<NetworkManager>(root);
-			BootScene.Add<GameManager>(root).GamePrefab = new GameObject("Game", typeof(Game));
-			BootScene.Add<SteamAchievementManager>(root);
 
 			// The GUI: the engine builds its scene when the GUI manager loads it.
 			EngineLoop.RegisterScene(GuiScene.Name, GuiScene.Build);

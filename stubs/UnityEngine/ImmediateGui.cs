@@ -1,6 +1,6 @@
 // Part of the stand-in for the Unity engine: the immediate-mode GUI (GUI, GUILayout, Event). Nothing is drawn or laid
 // out: each control is recorded in GUI.Drawn, in the order asked, with its text, rectangle and colour; a button reports
-// a click when its text is the one the host set in GUI.Click.
+// a click (and a toggle flips) when its text is the one the host set in GUI.Click.
 namespace UnityEngine
 {
     using System.Collections.Generic;
@@ -71,7 +71,7 @@ namespace UnityEngine
         internal static bool Record(string kind, string text, Rect position, GUIStyle style)
         {
             GUI.Drawn.Add(new GUIRecord { Kind = kind, Text = text, Position = position, Color = GUI.color, Style = style });
-            return kind == "Button" && text == GUI.Click;
+            return text != null && text == GUI.Click;
         }
     }
 
@@ -90,6 +90,9 @@ namespace UnityEngine
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
 
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Record("Label", text, new Rect(), null); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Record("Label", text, new Rect(), style); }
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Record("Toggle", text, new Rect(), null) != value; }
+        public static void FlexibleSpace() { GUI.Record("FlexibleSpace", null, new Rect(), null); }
         public static void Box(string text, params GUILayoutOption[] options) { GUI.Record("Box", text, new Rect(), null); }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Record("Button", text, new Rect(), null); }
 
