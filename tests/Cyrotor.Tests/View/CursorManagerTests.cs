@@ -121,6 +121,15 @@ namespace Cyrotor.Tests.View
 			TestEngine.Reset();
 			CursorManager cursorManager = Host.BootScene.Build().GetComponentInChildren<CursorManager>();
 			EngineLoop.Run(3);
+
+			// The GUI scene is loaded first (its GUI manager initialises its Age manager itself), so that an Age
+			// manager added by a test stays the one in charge and initialises itself.
+			for (int frame = 0; frame < 100 && AgeManager.Instance == null; frame++)
+			{
+				EngineLoop.Frame();
+			}
+
+			AgeManager.AutoInit = true;
 			cursorManager.ChangeCursor(typeof(Cursor));
 			return cursorManager;
 		}
