@@ -29,5 +29,19 @@ namespace Cyrotor.Tests.Gui
 			Assert.All(panels, panel => Assert.False(panel.IsVisible));
 			Assert.All(panels, panel => Assert.False(panel.AgeTransform.Visible));
 		}
+
+		[Fact]
+		public void WithoutAGuiSceneNameNothingIsLoadedAndTheManagerSaysWhy()
+		{
+			TestEngine.Reset();
+			GameObject root = Host.BootScene.Build();
+			GuiManager guiManager = root.GetComponentInChildren<GuiManager>();
+			guiManager.GuiScene = string.Empty;
+			GuiBoot.Assert(() => guiManager.LastError == Error.SeverityError);
+
+			Assert.Equal("The gui scene is null or empty.", guiManager.LastMessage);
+			GuiPanel panel;
+			Assert.False(guiManager.TryGetGuiPanelByName("MainMenuScreen", out panel));
+		}
 	}
 }
