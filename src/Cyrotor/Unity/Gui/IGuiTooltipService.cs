@@ -6,8 +6,6 @@ namespace Cyrotor.Unity.Gui
 	{
 		void HideTooltip();
 
-		void ShowTooltip(StaticString tooltipClass, string content, object context, float depth = 0, bool instant = false);
-
 		void ShowTooltip(StaticString tooltipClass, string content, object context, AgeTransform anchor, AgeTooltipAnchorMode anchorMode, float depth = 0, bool instant = false);
 	}
 }
