@@ -13,6 +13,15 @@ namespace UnityEngine
 
     public partial class Material : Object
     {
+        private Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Shader shader { get; set; }
+
         public bool HasProperty(string propertyName)
         {
             return this.shader != null && Array.IndexOf(this.shader.properties, propertyName) >= 0;
@@ -22,6 +31,11 @@ namespace UnityEngine
         {
             Texture texture;
             return this.textures.TryGetValue(propertyName, out texture) ? texture : null;
+        }
+
+        public void SetTexture(string propertyName, Texture texture)
+        {
+            this.textures[propertyName] = texture;
         }
     }
 
