@@ -148,9 +148,11 @@ namespace UnityEngine
         public static int height { get; set; }
         public static bool fullScreen { get; set; }
 
+        private static int refreshRate;
+
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+            get { return new Resolution { width = width, height = height, refreshRate = refreshRate }; }
         }
 
         private static Resolution[] offered;
@@ -172,12 +174,13 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             SetResolution(width, height, fullscreen);
+            refreshRate = preferredRefreshRate;
         }
 
         internal static void Reset()
         {
             offered = null;
-            SetResolution(1024, 768, false);
+            SetResolution(1024, 768, false, 60);
         }
 
         static Screen()

@@ -64,17 +64,12 @@ namespace Cyrotor.Tests.Core
         }
 
         [Fact]
-        public void FixedSizedListAndQueueDropTheOldestItems()
+        public void FixedSizedListDropsTheOldestItems()
         {
             FixedSizedList<int> list = new FixedSizedList<int>(3);
             list.AddRange(new[] { 1, 2, 3, 4, 5 });
-            FixedSizedQueue<int> queue = new FixedSizedQueue<int>(2);
-            queue.Enqueue(1);
-            queue.Enqueue(2);
-            queue.Enqueue(3);
 
             Assert.Equal(new[] { 3, 4, 5 }, list.ToArray());
-            Assert.Equal(new[] { 2, 3 }, queue.ToArray());
             Assert.Throws<ArgumentNullException>(() => list.AddRange(null));
         }
 

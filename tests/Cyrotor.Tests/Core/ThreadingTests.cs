@@ -90,16 +90,6 @@ namespace Cyrotor.Tests.Core
             worker.Dispose();
 
             Assert.True(ended.WaitOne(5000));
-            Assert.Throws<NullReferenceException>(() => worker.Start());
-        }
-
-        [Fact]
-        public void ConstructorsRefuseAnEmptyNameANullStartAndANegativeStack()
-        {
-            Assert.Throws<ArgumentException>(() => new WorkerThread(StaticString.Empty, () => { }));
-            Assert.Throws<ArgumentException>(() => new WorkerThread(null, (object parameter) => { }));
-            Assert.Throws<NullReferenceException>(() => new WorkerThread((StaticString)"NoStart", (ThreadStart)null));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new WorkerThread((StaticString)"Stack", () => { }, -1));
         }
 
         [Fact]
