@@ -74,7 +74,7 @@ namespace Cyrotor.Tests.Framework
 			RuntimeManager runtimeManager = root.GetComponentInChildren<RuntimeManager>();
 			runtimeManager.Modules = modules ?? runtimeManager.Modules;
 			runtimeManager.RuntimeChange += (sender, e) => this.changes.Add(e);
-			EngineLoop.Run(10);
+			EngineLoop.Run(20);
 			return runtimeManager;
 		}
 
