@@ -253,7 +253,7 @@ namespace Cyrotor.Unity.AI.Decision
 				IEnumerable<IAIParameterConverter<TContext>> aiParameterConverters = this.aiEvaluationHelper.GetAIParameterConverters(aiParameter.Name);
 				if (aiParameterConverters == null)
 				{
-					continue;
+					aiParameterConverters = new IAIParameterConverter<TContext>[0];
 				}
 
 				foreach (IAIParameterConverter<TContext> aiParameterConverter in aiParameterConverters)
