@@ -48,6 +48,8 @@ namespace Host
 			cameraManager.transform.parent = root.transform;
 			cameraManager.AddComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
 			cameraManager.SetActive(true);
+			BootScene.Add<CursorManager>(root);
+			BootScene.Add<ViewManager>(root).Transitions = new ViewTransition[0];
 
 			// No audio manager is in this scene: the null one serves the audio services.
 			NullAudioManager audio = new NullAudioManager();
