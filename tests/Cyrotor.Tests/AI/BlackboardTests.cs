@@ -26,6 +26,7 @@ namespace Cyrotor.Tests.AI
 			Assert.Same(attack, blackboard.GetMessage(1ul));
 			Message found;
 			Assert.False(blackboard.TryGetMessage(0ul, out found));
+			Assert.Throws<System.ArgumentOutOfRangeException>(() => blackboard.GetMessage(0ul));
 
 			blackboard.Tick();
 			blackboard.Tick();
