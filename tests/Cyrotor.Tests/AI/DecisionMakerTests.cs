@@ -48,7 +48,7 @@ namespace Cyrotor.Tests.AI
 			Assert.Null(results[0].FailureFlags);
 			DecisionResult failed = results.Single(result => result.Element == this.temple);
 			Assert.Equal(float.MinValue, failed.Score);
-			Assert.Equal("AI.Decision Element: Temple - Failures: TooSmall, Poor", failed.ToString());
+			Assert.Equal(new[] { "TooSmall", "Poor" }, failed.FailureFlags.Select(flag => flag.ToString()));
 			Assert.Equal(new[] { "Default" }, results.Single(result => result.Element == this.market).FailureFlags.Select(flag => flag.ToString()));
 
 			this.decisionMaker.RegisterOutput("Military");
