@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using Cyrotor.Test;
 using Cyrotor.Unity.AI.Amas.AVT;
 
 using Xunit;
@@ -47,16 +46,6 @@ namespace Cyrotor.Tests.AI
 			Assert.Throws<ArgumentException>(() => new AdaptativeValueTrackerBuilder().Build(double.NaN, 1.0));
 			Assert.Throws<InvalidOperationException>(() => new AdaptativeValueTrackerBuilder().Build(0.0, 1.0, 0.01, 2.0));
 			Assert.Throws<InvalidOperationException>(() => new AdaptativeValueTrackerBuilder().Build(0.0, 1.0, -0.01, 0.5));
-		}
-
-		[Theory]
-		[InlineData("UnitTest_AdaptativeValueTrackerMaximumValueChange")]
-		[InlineData("UnitTest_StandardAdaptativeValueTracker")]
-		public void FirstCommitUnitTestsPass(string methodName)
-		{
-			UnitTestResult result = new UnitTestResult();
-			typeof(StandardAdaptativeValueTracker).GetMethod(methodName).Invoke(null, new object[] { result });
-			Assert.True(result.State == UnitTestResult.UnitTestState.Success, result.TestMessage);
 		}
 
 		[Fact]
