@@ -1,6 +1,7 @@
 using System.Collections;
 
 using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Runtime;
 
 using UnityEngine;
 using Xunit;
@@ -12,11 +13,18 @@ namespace Cyrotor.Tests.AI
 	/// </summary>
 	internal static class AIData
 	{
+		/// <summary>Starts the host and runs frames until its runtime is loaded.</summary>
 		public static void Boot()
 		{
 			TestEngine.Reset();
-			Host.BootScene.Build();
-			EngineLoop.Run(30);
+			bool loaded = false;
+			Host.BootScene.Build().GetComponentInChildren<RuntimeManager>().RuntimeChange += (sender, e) => loaded = true;
+			for (int frame = 0; frame < 100 && !loaded; frame++)
+			{
+				EngineLoop.Frame();
+			}
+
+			Assert.True(loaded);
 		}
 
 		public static T Definition<T>(string name)
