@@ -4,6 +4,8 @@ using Cyrotor.Unity.Debug;
 using Cyrotor.Unity.Event;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game;
+using Cyrotor.Unity.Gui;
+using Cyrotor.Unity.Localization;
 using Cyrotor.Unity.Networking;
 using Cyrotor.Unity.Resources;
 using Cyrotor.Unity.Runtime;
@@ -58,6 +60,13 @@ namespace Host
 			Services.AddService<IAudioLayeredMusicService>(audio);
 			Services.AddService<IAudioMusicService>(audio);
 			Services.AddService<IAudioSettingsService>(audio);
+
+			// The GUI: the engine builds its scene when the GUI manager loads it.
+			EngineLoop.RegisterScene(GuiScene.Name, GuiScene.Build);
+			BootScene.Add<LocalizationManager>(root);
+			BootScene.Add<GuiManager>(root).GuiScene = GuiScene.Name;
+			BootScene.Add<GuiTooltipManager>(root).GuiTooltipPanelPrefab = GuiScene.TooltipPanelPrefab();
+			BootScene.Add<GuiNotificationManager>(root);
 			return root;
 		}
 
