@@ -8,6 +8,7 @@ using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Simulation;
 using Cyrotor.Unity.Simulation.Advanced;
 
+using UnityEngine;
 using Xunit;
 
 namespace Cyrotor.Tests.AI
@@ -83,6 +84,30 @@ namespace Cyrotor.Tests.AI
 			DecisionMakerEvaluationData<Plan, InterpreterContext> single = null;
 			this.decisionMaker.EvaluateDecision(this.barracks, ref single);
 			Assert.Equal(2.5f, single.ElementEvaluationData.Single().FinalScore);
+		}
+
+		[Fact]
+		public void TheGUILayoutDebuggerDrawsAnEvaluation()
+		{
+			List<DecisionResult> results = new List<DecisionResult>();
+			DecisionMakerEvaluationData<Plan, InterpreterContext> data;
+			this.decisionMaker.EvaluateDecisions(new[] { this.temple, this.farm }, ref results, out data);
+			SimulationDecisionMakerGUILayoutDebugger<Plan> debugger = new SimulationDecisionMakerGUILayoutDebugger<Plan>("Plans", false);
+			string templeHeader = "Temple: " + float.MinValue.ToString("e");
+			foreach (string click in new[] { "Farm: 6.00", templeHeader, null })
+			{
+				GUI.Drawn.Clear();
+				GUI.Click = click;
+				debugger.OnGUI(data);
+			}
+
+			Assert.Equal("Plans", GUI.Drawn[0].Text);
+			GUIRecord farmHeader = GUI.Drawn.Single(record => record.Text == "Farm: 6.00");
+			Assert.Equal(new Color(0f, 0.9f, 0f), farmHeader.Color);
+			Assert.Equal(new Color(0.9f, 0.9f, 0.9f), GUI.Drawn.Single(record => record.Text == templeHeader).Color);
+			Assert.Equal(
+				new[] { "        +6.00 from Food", "                 Food->Growth :+6.00 = 1.00*6.00 (Converted=6.00)", "        Prerequisite failed: TooSmall,Poor" },
+				GUI.Drawn.Where(record => record.Kind == "Label" && record.Text.StartsWith(" ")).Select(record => record.Text));
 		}
 
 		private static InterpreterPrerequisite Prerequisite(string formula, params string[] flags)
