@@ -80,6 +80,19 @@ namespace Cyrotor.Tests.AI
 		}
 
 		[Fact]
+		public void TreesBuiltFromOneRootKeepTheirOwnState()
+		{
+			BehaviourTreeNode_Sequence template = Node(new BehaviourTreeNode_Sequence(), Node(new BehaviourTreeNode_Sequence(), new Leaf(State.Success), new Leaf(State.Running)));
+			BehaviourTree first = new BehaviourTree(template);
+			BehaviourTree second = new BehaviourTree(template);
+			Assert.Equal(State.Running, first.Execute());
+
+			Assert.Equal(1, ((BehaviourTreeNode_Sequence)((BehaviourTreeNodeController)first.Root).Children[0]).Index);
+			Assert.Equal(0, ((BehaviourTreeNode_Sequence)((BehaviourTreeNodeController)second.Root).Children[0]).Index);
+			Assert.Equal(0, ((BehaviourTreeNode_Sequence)template.Children[0]).Index);
+		}
+
+		[Fact]
 		public void AControllerSetToResetOnAResultRunsAgain()
 		{
 			Leaf retried = new Leaf(State.Failure, State.Success);

@@ -1,10 +1,12 @@
+using System;
 using System.Xml.Serialization;
 
 namespace Cyrotor.Unity.AI.BehaviourTree
 {
     /// <summary>
     /// A node that runs child nodes. After an execution that ends in a result it is set to reset on,
-    /// the controller resets and runs again.
+    /// the controller resets and runs again. A clone has clones of the children, so that each tree
+    /// built from one root keeps its own state.
     /// </summary>
     public abstract class BehaviourTreeNodeController : BehaviourTreeNode
     {
@@ -19,6 +21,17 @@ namespace Cyrotor.Unity.AI.BehaviourTree
 
         [XmlAttribute("ResetOnFailure")]
         public bool ResetOnFailure { get; set; }
+
+        public override object Clone()
+        {
+            BehaviourTreeNodeController clone = (BehaviourTreeNodeController)base.Clone();
+            if (this.Children != null)
+            {
+                clone.Children = Array.ConvertAll(this.Children, child => (BehaviourTreeNode)child.Clone());
+            }
+
+            return clone;
+        }
 
         public override bool Initialize(BehaviourTree behaviourTree)
         {
