@@ -60,6 +60,11 @@ namespace Cyrotor.Tests.AI
 			Assert.Equal(new object[] { "South", "East" }, amas.Children.Select(child => child.ContextObject));
 			amas.RemoveChild("South");
 			Assert.Equal("East", Assert.Single(amas.Children).ContextObject);
+			AIData.Run(amas.Initialize());
+			AIData.Run(amas.Load());
+			amas.Reset();
+			amas.Run();
+			Assert.Equal(1f, amas.Children[0].GetAgent("Harvest").Value, 2);
 		}
 
 		[Fact]
