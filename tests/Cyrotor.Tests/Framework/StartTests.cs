@@ -74,7 +74,14 @@ namespace Cyrotor.Tests.Framework
 			RuntimeManager runtimeManager = root.GetComponentInChildren<RuntimeManager>();
 			runtimeManager.Modules = modules ?? runtimeManager.Modules;
 			runtimeManager.RuntimeChange += (sender, e) => this.changes.Add(e);
-			EngineLoop.Run(20);
+			// The runtime loads one module plugin a frame: run until it is loaded or has failed, then
+			// one frame more for the log to be flushed.
+			for (int frame = 0; frame < 100 && !(runtimeManager.Runtime != null && (runtimeManager.Runtime.HasBeenLoaded || runtimeManager.LastError != Error.None)); frame++)
+			{
+				EngineLoop.Frame();
+			}
+
+			EngineLoop.Frame();
 			return runtimeManager;
 		}
 
