@@ -23,34 +23,19 @@ namespace UnityEngine
 
     public partial class Camera : Behaviour
     {
-        private float? aspectOverride;
-
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
         public RenderTexture targetTexture { get; set; }
 
-        /// <summary>Width over height of the target texture, else of the screen, unless set.</summary>
+        /// <summary>Width over height of the target texture, else of the screen.</summary>
         public float aspect
         {
-            get
-            {
-                if (this.aspectOverride.HasValue)
-                {
-                    return this.aspectOverride.Value;
-                }
-
-                return this.targetTexture != null ? (float)this.targetTexture.width / this.targetTexture.height : (float)Screen.width / Screen.height;
-            }
-
-            set
-            {
-                this.aspectOverride = value;
-            }
+            get { return this.targetTexture != null ? (float)this.targetTexture.width / this.targetTexture.height : (float)Screen.width / Screen.height; }
         }
 
+        /// <summary>The aspect always follows the target: nothing to reset.</summary>
         public void ResetAspect()
         {
-            this.aspectOverride = null;
         }
     }
 
@@ -113,24 +98,15 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
             this.antiAliasing = 1;
         }
-
-        public int depth { get; private set; }
-
-        public RenderTextureFormat format { get; private set; }
 
         public int antiAliasing { get; set; }
 
         public bool isPowerOfTwo { get; set; }
 
-        public bool IsCreated { get; private set; }
-
         public bool Create()
         {
-            this.IsCreated = true;
             return true;
         }
     }

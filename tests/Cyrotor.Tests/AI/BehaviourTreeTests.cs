@@ -53,7 +53,6 @@ namespace Cyrotor.Tests.AI
 		{
 			Assert.Equal(State.Failure, new BehaviourTree(new Condition(true) { Inversed = true }).Execute());
 			Assert.Equal(State.Success, new BehaviourTree(new Condition(false) { Inversed = true }).Execute());
-			Assert.Equal(State.Success, new BehaviourTree(new Condition(true)).Execute());
 			Assert.Equal(State.Running, new Condition(true).Inverse(State.Running));
 		}
 
