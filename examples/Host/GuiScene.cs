@@ -31,11 +31,33 @@ namespace Host
 			screen.Position = new Rect(0f, 0f, Screen.width, Screen.height);
 			camera.AddComponent<AgeRenderer>();
 
-			GuiScene.Add<GuiScreen>(screen, "MainMenuScreen").gameObject.AddComponent<AgeModifierAlpha>().Duration = 0.25f;
+			AgeTransform mainMenu = GuiScene.Add<AgeTransform>(screen, "MainMenuScreen");
+			mainMenu.gameObject.AddComponent<GuiScreen>();
+			mainMenu.gameObject.AddComponent<AgeModifierAlpha>().Duration = 0.25f;
+			AgePrimitiveLabel title = GuiScene.Add<AgeTransform>(mainMenu, "Title").gameObject.AddComponent<AgePrimitiveLabel>();
+			title.Font = GuiScene.Font();
+			title.Text = "Main menu";
 			GuiScene.Add<GuiScreen>(screen, "OptionsScreen");
 			GuiScene.Add<GuiModalPanel>(screen, "ConfirmationModal");
 			GuiScene.Add<GuiModalPanel>(screen, "MessageModal");
 			tooltipController.TooltipRoot = GuiScene.Add<AgeTransform>(screen, "Tooltips");
+		}
+
+		/// <summary>
+		/// The plainest working font, standing in for the game's font art: each printable ASCII character is 10 pixels
+		/// wide on a 16-pixel line, with a blank glyph.
+		/// </summary>
+		public static AgeFont Font()
+		{
+			AgeFont font = ScriptableObject.CreateInstance<AgeFont>();
+			font.LineHeight = 16f;
+			font.Characters = new AgeFont.Character[127 - 32];
+			for (int code = 32; code < 127; code++)
+			{
+				font.Characters[code - 32] = new AgeFont.Character { Charcode = code, Advance = 10f, Size = new Vector2(10f, 16f) };
+			}
+
+			return font;
 		}
 
 		/// <summary>

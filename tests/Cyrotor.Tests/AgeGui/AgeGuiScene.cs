@@ -44,14 +44,7 @@ namespace Cyrotor.Tests.AgeGui
 			AgePrimitiveLabel label = Add<AgePrimitiveLabel>(parent, 0f, 0f, width, 20f);
 			label.AgeTransform.Anchored = true;
 			label.AgeTransform.AttachLeft = true;
-			label.Font = ScriptableObject.CreateInstance<AgeFont>();
-			label.Font.LineHeight = 16f;
-			List<AgeFont.Character> characters = new List<AgeFont.Character>();
-			for (int code = 32; code < 127; code++)
-			{
-				characters.Add(new AgeFont.Character { Charcode = code, Advance = 10f, Size = new Vector2(10f, 16f) });
-			}
-			label.Font.Characters = characters.ToArray();
+			label.Font = Host.GuiScene.Font();
 			return label;
 		}
 
