@@ -321,33 +321,6 @@ namespace UnityEngine
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
         public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return this.x;
-                    case 1: return this.y;
-                    case 2: return this.z;
-                    case 3: return this.w;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-
-            set
-            {
-                switch (index)
-                {
-                    case 0: this.x = value; break;
-                    case 1: this.y = value; break;
-                    case 2: this.z = value; break;
-                    case 3: this.w = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-        }
-
         public float sqrMagnitude { get { return Dot(this, this); } }
         public float magnitude { get { return Mathf.Sqrt(this.sqrMagnitude); } }
 
@@ -872,33 +845,6 @@ namespace UnityEngine
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public float grayscale { get { return (0.299f * this.r) + (0.587f * this.g) + (0.114f * this.b); } }
-
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return this.r;
-                    case 1: return this.g;
-                    case 2: return this.b;
-                    case 3: return this.a;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-
-            set
-            {
-                switch (index)
-                {
-                    case 0: this.r = value; break;
-                    case 1: this.g = value; break;
-                    case 2: this.b = value; break;
-                    case 3: this.a = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-        }
 
         public static Color Lerp(Color a, Color b, float t)
         {
