@@ -53,13 +53,7 @@ namespace Host
 			BootScene.Add<CursorManager>(root);
 			BootScene.Add<ViewManager>(root).Transitions = new ViewTransition[0];
 
-			// No audio manager is in this scene: the null one serves the audio services.
-			NullAudioManager audio = new NullAudioManager();
-			Services.AddService<IAudioService>(audio);
-			Services.AddService<IAudioEventService>(audio);
-			Services.AddService<IAudioLayeredMusicService>(audio);
-			Services.AddService<IAudioMusicService>(audio);
-			Services.AddService<IAudioSettingsService>(audio);
+			BootScene.Add<AudioManager>(root);
 
 			// The GUI: the engine builds its scene when the GUI manager loads it.
 			EngineLoop.RegisterScene(GuiScene.Name, GuiScene.Build);

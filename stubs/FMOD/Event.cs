@@ -1,5 +1,5 @@
 // Stand-in for the FMOD Ex event system: an event instance and its parameters. An event keeps its
-// state, its 3D attributes and its parameter values; it plays no sound.
+// state, its 3D attributes and its parameter values, and the time it was started; it plays no sound.
 using System.Collections.Generic;
 
 namespace FMOD
@@ -75,6 +75,10 @@ namespace FMOD
             get { return this.position; }
         }
 
+        internal EventSystem EventSystem { get; set; }
+
+        internal float StartTime { get; private set; }
+
         public RESULT getState(ref EVENT_STATE state)
         {
             state = this.state;
@@ -121,12 +125,23 @@ namespace FMOD
         public RESULT start()
         {
             this.state = EVENT_STATE.READY | EVENT_STATE.CHANNELSACTIVE;
+            this.StartTime = UnityEngine.Time.realtimeSinceStartup;
+            if (this.EventSystem != null && !this.EventSystem.Playing.Contains(this))
+            {
+                this.EventSystem.Playing.Add(this);
+            }
+
             return RESULT.OK;
         }
 
         public RESULT stop(bool immediate)
         {
             this.state = EVENT_STATE.READY;
+            if (this.EventSystem != null)
+            {
+                this.EventSystem.Playing.Remove(this);
+            }
+
             return RESULT.OK;
         }
     }

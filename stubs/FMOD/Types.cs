@@ -7,6 +7,9 @@ namespace FMOD
     {
         OK,
         ERR_EVENT_FAILED,
+        ERR_EVENT_NOTFOUND,
+        ERR_FILE_BAD,
+        ERR_FILE_NOTFOUND,
         ERR_INVALID_HANDLE,
         ERR_INVALID_PARAM,
     }
@@ -50,6 +53,12 @@ namespace FMOD
                     return "No errors.";
                 case RESULT.ERR_EVENT_FAILED:
                     return "The event failed.";
+                case RESULT.ERR_EVENT_NOTFOUND:
+                    return "No event or category of that name is in the event data.";
+                case RESULT.ERR_FILE_BAD:
+                    return "The event data file is not in its format.";
+                case RESULT.ERR_FILE_NOTFOUND:
+                    return "The event data file was not found.";
                 case RESULT.ERR_INVALID_HANDLE:
                     return "The handle is invalid.";
                 case RESULT.ERR_INVALID_PARAM:

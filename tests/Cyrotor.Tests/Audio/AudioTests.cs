@@ -1,10 +1,12 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Xml.Serialization;
+using System.Reflection;
 
+using Cyrotor.Tests.AgeGui;
+using Cyrotor.Tests.Gui;
 using Cyrotor.Unity.Audio;
 using Cyrotor.Unity.Framework;
+
+using FMOD;
 
 using UnityEngine;
 
@@ -15,173 +17,167 @@ namespace Cyrotor.Tests.Audio
 	public class AudioTests
 	{
 		[Fact]
-		public void TheStartServesTheNullAudioManagerToEmittersAndReceivers()
+		public void AnEmittersAutomaticEventsPlayAndTheir3DAttributesFollowTheObject()
 		{
-			TestEngine.Reset();
-			Host.BootScene.Build();
-			GameObject listener = new GameObject("Listener");
-			AudioReceiver receiver = listener.AddComponent<AudioReceiver>();
-			receiver.CategoryNames = new string[0];
-			AudioEmitter emitter = listener.AddComponent<AudioEmitter>();
-			emitter.AutomaticEvents = new string[] { "Ambiance" };
-
-			EngineLoop.Run(30);
-
-			Assert.IsType<NullAudioManager>(Services.GetService<IAudioService>());
-			Assert.Equal(0, receiver.Id);
-			Assert.True(emitter.IsReady);
-			Assert.Null(emitter.PlayEvent("Click"));
-		}
-
-		[Fact]
-		public void AnEmitterPlaysItsEventsAndPushesTheir3DAttributesEachFrame()
-		{
-			TestEngine.Reset();
-			TestAudioService audio = new TestAudioService();
-			Services.AddService<IAudioEventService>(audio);
+			EventSystem eventSystem = AudioTests.Boot();
 			GameObject source = new GameObject("Source");
 			AudioEmitter emitter = source.AddComponent<AudioEmitter>();
-			emitter.AutomaticEvents = new string[] { "Shot" };
-			emitter.AutomaticPersistentEvents = new string[] { "Engine" };
+			emitter.AutomaticEvents = new string[] { "Sfx/Shot" };
+			emitter.AutomaticPersistentEvents = new string[] { "Sfx/Engine" };
 			EngineLoop.Run(2);
-			FMOD.Event persistent = emitter.PlayPersistantEvent("Engine");
+			Assert.Equal(new[] { "Sfx/Engine", "Sfx/Shot" }, AudioTests.Playing(eventSystem));
+			FMOD.Event shot = eventSystem.Playing[1];
+			FMOD.Event engine = eventSystem.Playing[0];
 
 			source.transform.position = new Vector3(4f, 5f, 6f);
 			EngineLoop.Run(1);
+			Assert.Equal(4f, shot.Position.x);
+			Assert.Equal(6f, engine.Position.z);
 
-			Assert.Equal(new[] { "Engine", "Shot" }, audio.Played);
-			Assert.Equal(4f, persistent.Position.x);
-			Assert.Equal(6f, persistent.Position.z);
-
-			// A persistent event that ends is played anew; a paused one is not.
-			persistent.stop(true);
+			// The shot ends after its length; the persistent engine is played anew when it ends, until it is paused.
+			EngineLoop.Run(62);
+			Assert.Equal(new[] { "Sfx/Engine" }, AudioTests.Playing(eventSystem));
+			Assert.NotSame(engine, eventSystem.Playing[0]);
+			emitter.PausePersistentEvent("Sfx/Engine");
 			EngineLoop.Run(1);
-			Assert.Equal(new[] { "Engine", "Shot", "Engine" }, audio.Played);
-			emitter.PausePersistentEvent("Engine");
-			EngineLoop.Run(1);
-			Assert.Equal(3, audio.Played.Count);
+			Assert.Empty(eventSystem.Playing);
 		}
 
 		[Fact]
-		public void AReceiverFadesItsCategoriesOutAndInWhenTeleported()
+		public void ALayeredMusicPlaysItsEventsInTurnWithTheirSilencesUntilItIsStopped()
 		{
-			TestEngine.Reset();
-			TestAudioService audio = new TestAudioService();
-			Services.AddService<IAudioService>(audio);
-			GameObject listener = new GameObject("Listener");
-			AudioReceiver receiver = listener.AddComponent<AudioReceiver>();
-			receiver.CategoryNames = new string[] { "Music" };
-			receiver.TeleportEventName = "Teleport";
-			receiver.FixedMaxAcceleration = false;
-			EngineLoop.Run(2);
+			EventSystem eventSystem = AudioTests.Boot();
 
-			listener.transform.position = new Vector3(1000f, 0f, 0f);
-			EngineLoop.Run(1);
-			float volume = 0f;
-			audio.Category.getVolume(ref volume);
-
-			Assert.Equal("Teleport", audio.Played[0]);
-			Assert.True(volume < 1f);
-			Assert.Equal(Vector3.zero, audio.ListenerPosition);
-
+			// Each event of the main menu's music lasts two seconds and is followed by one second of silence.
+			AgeAudio.AgeAudioInterface.PlayLayeredMusic("MainMenu", "Music", 1);
 			EngineLoop.Run(60);
-			audio.Category.getVolume(ref volume);
-			Assert.Equal(1f, volume);
-			Assert.Equal(1000f, audio.ListenerPosition.x);
+			string[] first = AudioTests.Playing(eventSystem);
+			Assert.Single(first);
+			EngineLoop.Run(90);
+			Assert.Empty(eventSystem.Playing);
+			EngineLoop.Run(60);
+			string[] second = AudioTests.Playing(eventSystem);
+			Assert.Equal(new[] { "Music/MainMenu1", "Music/MainMenu2" }, new SortedSet<string>(new[] { first[0], second[0] }));
+			EngineLoop.Run(120);
+			Assert.Empty(eventSystem.Playing);
+			EngineLoop.Run(60);
+			Assert.Single(eventSystem.Playing);
+
+			// A music of a lower priority does not take the name.
+			AgeAudio.AgeAudioInterface.PlayLayeredMusic("Victory", "Music", 0);
+			EngineLoop.Run(1);
+			Assert.NotEqual("Music/Victory", eventSystem.Playing[0].Name);
+
+			AgeAudio.AgeAudioInterface.StopLayeredMusic("Music");
+			Assert.Empty(eventSystem.Playing);
+			EngineLoop.Run(240);
+			Assert.Empty(eventSystem.Playing);
 		}
 
 		[Fact]
-		public void ALayeredEventPlaysItsPlaylistWithSilencesShuffledAndRepeated()
+		public void AMusicThatDoesNotRepeatEndsWithItsPlaylistAndGivesUpItsName()
 		{
-			LayeredEvent music = new LayeredEvent(Definition("IsRepeat=\"true\""), "Music", 1f);
-			TestAudioService audio = new TestAudioService();
-			List<float> startTimes = new List<float>();
+			EventSystem eventSystem = AudioTests.Boot();
+			IAudioLayeredMusicService music = Services.GetService<IAudioLayeredMusicService>();
+			Assert.NotNull(music.PlayLayeredMusic("Victory", "Music", 1));
+			EngineLoop.Run(60);
+			Assert.Equal(new[] { "Music/Victory" }, AudioTests.Playing(eventSystem));
+			Assert.Null(music.PlayLayeredMusic("MainMenu", "Music", 0));
 
-			// Each event lasts two seconds and is followed by one second of silence.
-			for (float time = 0f; time <= 10.5f; time += 0.5f)
-			{
-				int count = audio.Played.Count;
-				Assert.True(music.Update(audio, time, 0.5f));
-				if (audio.Played.Count != count)
-				{
-					startTimes.Add(time);
-				}
-			}
-
-			Assert.Equal(new[] { 0f, 3.5f, 7f, 10.5f }, startTimes);
-			Assert.Equal(new[] { "A", "B", "C" }, audio.Played.Take(3).OrderBy(name => name));
-			Assert.Equal(1, audio.Events.Count(fmodEvent => IsPlaying(fmodEvent)));
-		}
-
-		[Fact]
-		public void ALayeredEventWithoutRepeatEndsWithItsPlaylist()
-		{
-			LayeredEvent music = new LayeredEvent(Definition(string.Empty), "Music", 1f);
-			TestAudioService audio = new TestAudioService();
-			float time = 0f;
-			while (music.Update(audio, time, 0.5f))
-			{
-				time += 0.5f;
-			}
-
-			Assert.Equal(10.5f, time);
-			Assert.Equal(3, audio.Played.Count);
+			EngineLoop.Run(180);
+			Assert.Empty(eventSystem.Playing);
+			Assert.NotNull(music.PlayLayeredMusic("MainMenu", "Music", 0));
 		}
 
 		[Fact]
 		public void AnInsertedThemeCutsInAndIsFollowedByItsOwnSilence()
 		{
-			LayeredEvent music = new LayeredEvent(Definition("IsRepeat=\"true\""), "Music", 1f);
-			TestAudioService audio = new TestAudioService();
-			music.Update(audio, 0f, 0f);
+			EventSystem eventSystem = AudioTests.Boot();
+			LayeredEvent music = Services.GetService<IAudioLayeredMusicService>().PlayLayeredMusic("MainMenu", "Music", 1);
+			EngineLoop.Run(1);
+			FMOD.Event theme = eventSystem.Playing[0];
 
-			music.InsertTheme(-1, "Fanfare", 0.5f);
-			music.Update(audio, 0.5f, 0.5f);
-			music.Update(audio, 3f, 2.5f);
+			music.InsertTheme(-1, "Music/Victory", 0.5f);
+			EngineLoop.Run(1);
+			Assert.Equal(new[] { "Music/Victory" }, AudioTests.Playing(eventSystem));
+			Assert.DoesNotContain(theme, eventSystem.Playing);
 
-			Assert.Equal(new[] { audio.Played[0], "Fanfare" }, audio.Played);
-			Assert.False(IsPlaying(audio.Events[0]));
-			music.Update(audio, 3.5f, 0.5f);
-			Assert.Equal(3, audio.Played.Count);
+			EngineLoop.Run(195);
+			Assert.Empty(eventSystem.Playing);
+			EngineLoop.Run(30);
+			Assert.Single(eventSystem.Playing);
 		}
 
 		[Fact]
 		public void ALayerFadesItsParameterAndThePrimaryParameterIsKeyedOff()
 		{
-			LayeredEvent music = new LayeredEvent(Definition("IsRepeat=\"true\""), "Music", 1f);
-			TestAudioService audio = new TestAudioService();
-			music.Update(audio, 0f, 0f);
+			EventSystem eventSystem = AudioTests.Boot();
+			LayeredEvent music = Services.GetService<IAudioLayeredMusicService>().PlayLayeredMusic("MainMenu", "Music", 1);
+			EngineLoop.Run(1);
 			FMOD.EventParameter intensity = null;
-			audio.Events[0].getParameter("Intensity", ref intensity);
+			eventSystem.Playing[0].getParameter("Intensity", ref intensity);
 
+			// The layer's range, 0 to 4, is crossed in one second.
 			music.SetLayerValue("Tension", 5f);
-			music.Update(audio, 0.5f, 0.5f);
-			Assert.Equal(2f, music.GetLayerValue("Tension"));
-			music.Update(audio, 1.5f, 1f);
+			EngineLoop.Run(30);
+			Assert.Equal(2f, music.GetLayerValue("Tension"), 3);
+			EngineLoop.Run(40);
 			float value = 0f;
 			intensity.getValue(ref value);
 			Assert.Equal(4f, value);
 			music.SetLayerValue("Tension", 3f);
-			music.Update(audio, 2f, 0.125f);
-			Assert.Equal(3.5f, music.GetLayerValue("Tension"));
+			EngineLoop.Run(30);
+			Assert.Equal(3f, music.GetLayerValue("Tension"));
 
 			music.KeyOff();
 			Assert.True(intensity.KeyedOff);
 		}
 
-		private static bool IsPlaying(FMOD.Event fmodEvent)
+		[Fact]
+		public void AGuiButtonsSoundCueMakesAnEvent()
 		{
-			FMOD.EVENT_STATE state = FMOD.EVENT_STATE.ERROR;
-			fmodEvent.getState(ref state);
-			return (state & FMOD.EVENT_STATE.CHANNELSACTIVE) != 0;
+			EventSystem eventSystem = AudioTests.Boot();
+			AgeTransform screen = AgeManager.Instance.GetComponentInChildren<AgeTransform>();
+			AgeControlButton button = AgeGuiScene.Add<AgeControlButton>(screen, 0f, 0f, 100f, 100f);
+			button.gameObject.AddComponent<AgeAudio>().MouseDownTag = "Gui/Click";
+
+			AgeGuiScene.MoveTo(50f, 50f);
+			AgeGuiScene.Press(0);
+
+			Assert.Equal(new[] { "Gui/Click" }, AudioTests.Playing(eventSystem));
 		}
 
-		private static LayeredEventDefinition Definition(string attributes)
+		[Fact]
+		public void AnUnknownEventNameIsLoggedWithTheFmodErrorAndGivesNull()
 		{
-			string xml = "<LayeredMusic Name=\"Music\" EventIntervalDuration=\"1,1\" " + attributes + ">" +
-				"<EventLayer Name=\"Tension\" ParameterName=\"Intensity\" MininumValue=\"0\" MaximumValue=\"4\" FadeDuration=\"1\" />" +
-				"<Event>A</Event><Event>B</Event><Event>C</Event></LayeredMusic>";
-			return (LayeredEventDefinition)new XmlSerializer(typeof(LayeredMusicDefinition)).Deserialize(new StringReader(xml));
+			AudioTests.Boot();
+			List<string> log = new List<string>();
+			Diagnostics.MessageLoggedEventHandler logged = message => log.Add(message.Message);
+			Diagnostics.MessageLogged += logged;
+			try
+			{
+				Assert.Null(AgeAudio.AgeAudioInterface.PlaySound("Gui/Missing"));
+				EngineLoop.Run(1);
+			}
+			finally
+			{
+				Diagnostics.MessageLogged -= logged;
+			}
+
+			Assert.Contains("Can't get the event <Gui/Missing>: " + FMOD.Error.String(RESULT.ERR_EVENT_NOTFOUND), log);
+		}
+
+		/// <summary>Boots the host's scene until its GUI is up, and gives the audio manager's event system.</summary>
+		private static EventSystem Boot()
+		{
+			GuiBoot.Boot();
+			FieldInfo field = typeof(AudioManager).GetField("eventSystem", BindingFlags.NonPublic | BindingFlags.Instance);
+			return (EventSystem)field.GetValue(Object.FindObjectOfType<AudioManager>());
+		}
+
+		private static string[] Playing(EventSystem eventSystem)
+		{
+			return eventSystem.Playing.ConvertAll(fmodEvent => fmodEvent.Name).ToArray();
 		}
 	}
 }

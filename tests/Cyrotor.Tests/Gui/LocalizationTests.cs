@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 
 using Cyrotor.Interop.Steamworks;
-using Cyrotor.Tests.Audio;
-using Cyrotor.Unity.Audio;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Gui.Proxies;
 using Cyrotor.Unity.Localization;
@@ -76,22 +73,16 @@ namespace Cyrotor.Tests.Gui
 		[Fact]
 		public void TheAudioProxyForwardsTheAgeGuiCalls()
 		{
-			TestEngine.Reset();
-			TestAudioService sounds = new TestAudioService();
-			Services.AddService<IAudioEventService>(sounds);
-			RecordingMusicService music = new RecordingMusicService();
-			Services.AddService<IAudioLayeredMusicService>(music);
+			this.Boot(true, null);
 			GuiAudioProxy audio = new GuiAudioProxy();
 
-			FMOD.Event click = audio.PlaySound("Click");
-			Assert.Equal(new[] { "Click" }, sounds.Played.ToArray());
-			Assert.Null(audio.PlaySound(StaticString.Empty));
+			FMOD.Event click = audio.PlaySound("Gui/Click");
 			audio.StopSound(click, true);
+			FMOD.EVENT_STATE state = FMOD.EVENT_STATE.ERROR;
+			click.getState(ref state);
+			Assert.Equal(FMOD.EVENT_STATE.READY, state);
+			Assert.Null(audio.PlaySound(StaticString.Empty));
 			Assert.Throws<ArgumentNullException>(() => audio.StopSound(null, true));
-
-			audio.PlayLayeredMusic("Menu", "Theme", 2);
-			audio.StopLayeredMusic("Theme");
-			Assert.Equal(new[] { "Play Menu Theme 2", "Stop Theme" }, music.Calls.ToArray());
 			Assert.Throws<ArgumentNullException>(() => audio.PlayLayeredMusic(StaticString.Empty, "Theme", 1));
 			Assert.Throws<ArgumentNullException>(() => audio.PlayLayeredMusic("Menu", StaticString.Empty, 1));
 			Assert.Throws<ArgumentNullException>(() => audio.StopLayeredMusic(StaticString.Empty));
@@ -106,22 +97,6 @@ namespace Cyrotor.Tests.Gui
 			manager.DefaultLanguage = defaultLanguage ?? manager.DefaultLanguage;
 			EngineLoop.Run(20);
 			return Services.GetService<ILocalizationService>();
-		}
-
-		private class RecordingMusicService : IAudioLayeredMusicService
-		{
-			public readonly List<string> Calls = new List<string>();
-
-			public LayeredEvent PlayLayeredMusic(StaticString layeredMusicDefinitionReference, StaticString musicName, int priority)
-			{
-				this.Calls.Add(string.Format("Play {0} {1} {2}", layeredMusicDefinitionReference, musicName, priority));
-				return null;
-			}
-
-			public void StopMusic(StaticString musicName)
-			{
-				this.Calls.Add("Stop " + musicName);
-			}
 		}
 	}
 }
