@@ -44,6 +44,41 @@ namespace Cyrotor.Tests.Audio
 		}
 
 		[Fact]
+		public void TheListenersFollowAWalkingCameraAndRecoverFromATeleportWithAndWithoutCategories()
+		{
+			EventSystem eventSystem = AudioTests.Boot();
+			AudioReceiver camera = Object.FindObjectOfType<AudioReceiver>();
+			AudioReceiver head = new GameObject("Head").AddComponent<AudioReceiver>();
+			head.CategoryNames = new string[] { "music" };
+			head.TeleportEventName = "Sfx/Teleport";
+			EngineLoop.Run(2);
+			EventCategory music = null;
+			eventSystem.getCategory("music", ref music);
+			float volume = 0f;
+
+			// Ten steps of half a unit, then a stop.
+			for (int frame = 1; frame <= 11; frame++)
+			{
+				AudioTests.MoveTo(Mathf.Min(frame, 10) * 0.5f, camera, head);
+			}
+
+			Assert.Equal(5f, AudioTests.Listener(eventSystem, camera.Id));
+			Assert.Equal(5f, AudioTests.Listener(eventSystem, head.Id));
+
+			AudioTests.MoveTo(1000f, camera, head);
+			Assert.Contains("Sfx/Teleport", AudioTests.Playing(eventSystem));
+			EngineLoop.Run(30);
+			music.getVolume(ref volume);
+			Assert.True(volume < 1f);
+
+			EngineLoop.Run(300);
+			music.getVolume(ref volume);
+			Assert.Equal(1f, volume);
+			Assert.Equal(1000f, AudioTests.Listener(eventSystem, camera.Id));
+			Assert.Equal(1000f, AudioTests.Listener(eventSystem, head.Id));
+		}
+
+		[Fact]
 		public void ALayeredMusicPlaysItsEventsInTurnWithTheirSilencesUntilItIsStopped()
 		{
 			EventSystem eventSystem = AudioTests.Boot();
@@ -178,6 +213,26 @@ namespace Cyrotor.Tests.Audio
 		private static string[] Playing(EventSystem eventSystem)
 		{
 			return eventSystem.Playing.ConvertAll(fmodEvent => fmodEvent.Name).ToArray();
+		}
+
+		private static float Listener(EventSystem eventSystem, int listener)
+		{
+			VECTOR position = default(VECTOR);
+			VECTOR velocity = default(VECTOR);
+			VECTOR forward = default(VECTOR);
+			VECTOR up = default(VECTOR);
+			eventSystem.get3DListenerAttributes(listener, ref position, ref velocity, ref forward, ref up);
+			return position.x;
+		}
+
+		private static void MoveTo(float x, params AudioReceiver[] receivers)
+		{
+			foreach (AudioReceiver receiver in receivers)
+			{
+				receiver.transform.position = new Vector3(x, 0f, 0f);
+			}
+
+			EngineLoop.Run(1);
 		}
 	}
 }

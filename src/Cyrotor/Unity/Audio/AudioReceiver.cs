@@ -137,16 +137,16 @@ namespace Cyrotor.Unity.Audio
             if (velocityMagnitude > this.lastVelocityMagnitude + this.MaximumAccelerationMagnitude)
             {
                 float num = (this.lastVelocityMagnitude + this.MaximumAccelerationMagnitude) / velocityMagnitude;
-                position = this.lastPosition + (velocity * num);
-                velocity = position - this.lastPosition;
+                position = this.lastPosition + (velocity * num * Time.deltaTime);
+                velocity = (position - this.lastPosition) / Time.deltaTime;
                 velocityMagnitude = velocity.magnitude;
             }
-            else if (velocityMagnitude < this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude)
+            else if (velocityMagnitude > 0f && velocityMagnitude < this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude)
             {
                 float num2 = (this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude) / velocityMagnitude;
                 num2 = (num2 > 0f) ? num2 : 0f;
-                position = this.lastPosition + (velocity * num2);
-                velocity = position - this.lastPosition;
+                position = this.lastPosition + (velocity * num2 * Time.deltaTime);
+                velocity = (position - this.lastPosition) / Time.deltaTime;
                 velocityMagnitude = velocity.magnitude;
             }
 
@@ -192,6 +192,11 @@ namespace Cyrotor.Unity.Audio
                         this.categories[i].setVolume(this.categoriesVolume[i]);
                     }
                 }
+            }
+
+            if (Array.TrueForAll(this.categories, category => category == null))
+            {
+                this.audioListenerState = AudioListenerState.Default;
             }
         }
     }
