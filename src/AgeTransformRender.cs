@@ -9,7 +9,8 @@
  *
  * A mesh is only rebuilt where it is marked dirty, and marks made while it is being built would be
  * lost, so the pass notes what changed since the last one and marks it for the next: an element
- * that is shown, hidden or newly drawn rebuilds the meshes of its renderer, and one whose alpha,
+ * that is shown, hidden or newly drawn, or a primitive that starts drawing or draws into another
+ * mesh, rebuilds the meshes of its renderer, and one whose alpha,
  * place or matrix changed rebuilds the colours or vertices of its meshes.
  */
 using System.Collections.Generic;
@@ -150,10 +151,11 @@ public partial class AgeTransform
 			{
 				renderInfo.RenderPosition = renderPosition;
 				renderInfo.Clip = clip;
+				AgeMesh drawnMesh = primitive.AgeMesh;
 				primitive.Render(renderInfo, alpha, z, zBias);
 				if (Application.isPlaying)
 				{
-					Defer(renderInfo, primitive, marks);
+					Defer(renderInfo, primitive, drawnMesh == null || drawnMesh != primitive.AgeMesh ? marks | AgeMesh.DirtyStructure : marks);
 				}
 			}
 		}

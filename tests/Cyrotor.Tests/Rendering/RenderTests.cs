@@ -96,6 +96,21 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
+		public void AnImageGivenAtRunTimeIsDrawnAndLeavesNoStaleCopyBehind()
+		{
+			AgeRenderer renderer = RenderScene.Build();
+			AgePrimitiveImage first = RenderScene.Add<AgePrimitiveImage>(renderer, 0f, 0f, 10f, 10f);
+			RenderScene.Image(renderer.AgeTransform, 20f, 0f, 10f, 10f, RenderScene.Texture("Second", 4, 4));
+			EngineLoop.Frame();
+			first.Image = RenderScene.Texture("First", 4, 4);
+			EngineLoop.Run(2);
+
+			var meshes = RenderScene.Meshes(renderer);
+			Assert.Equal(new[] { 0f, 20f }, meshes.Select(mesh => mesh.VertexList[0].x));
+			Assert.All(meshes, mesh => Assert.Equal(4, mesh.VertexList.Count));
+		}
+
+		[Fact]
 		public void WithTheGuiHiddenNothingIsDrawn()
 		{
 			AgeRenderer renderer = RenderScene.Build();
