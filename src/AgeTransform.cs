@@ -287,13 +287,17 @@ public partial class AgeTransform : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Lays the whole subtree out again.
+	/// Lays the whole subtree out again, and has its primitives recompute themselves.
 	/// </summary>
 	public void Init()
 	{
 		DirtyPosition = true;
 		GetChildren().ForEach(child => child.Init());
 		UpdateHierarchy();
+		foreach (AgePrimitive primitive in GetComponents<AgePrimitive>())
+		{
+			primitive.OnPositionRecomputed(true);
+		}
 	}
 
 	/// <summary>

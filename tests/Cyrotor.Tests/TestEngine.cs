@@ -21,6 +21,7 @@ namespace Cyrotor.Tests
 			services.Clear();
 			Databases.RollbackTo(0);
 			Cyrotor.Unity.Framework.Application.Registry.Clear();
+			AgeLocalizer.Instance = null;
 		}
 	}
 }

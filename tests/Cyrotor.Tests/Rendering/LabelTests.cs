@@ -75,41 +75,16 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
-		public void APercentKeyIsLocalized()
+		public void APercentKeyLabelInTheGuiSceneReadsItsLocalizedText()
 		{
-			AgeRenderer renderer = RenderScene.Build();
-			AgeLocalizer.Instance = new Localizer();
-			try
+			AgePrimitiveLabel label = null;
+			Gui.GuiBoot.Boot(service => EngineLoop.RegisterScene(Host.GuiScene.Name, () =>
 			{
-				Assert.Equal(new[] { "Hello" }, Label(renderer, 100f, "%Greeting").TextLines);
-			}
-			finally
-			{
-				AgeLocalizer.Instance = null;
-			}
-		}
-
-		private class Localizer : AgeLocalizer
-		{
-			public override void LocalizeString(string key, out string text)
-			{
-				text = key == "%Greeting" ? "Hello" : key;
-			}
-
-			public override string LocalizeString(string key)
-			{
-				return key;
-			}
-
-			public override string LocalizeStringPluralizable(string key, int amount)
-			{
-				return key;
-			}
-
-			public override string LocalizeStringDefaults(string key, string defaultValue)
-			{
-				return defaultValue;
-			}
+				Host.GuiScene.Build();
+				label = AgeGuiScene.Label(GameObject.Find("MainMenuScreen").GetComponent<AgeTransform>(), 100f);
+				label.Text = "%GoldTitle";
+			}));
+			Assert.Equal(new[] { "Gold" }, label.TextLines);
 		}
 	}
 }
