@@ -114,7 +114,7 @@ public partial class AgeTransform : MonoBehaviour
 
 	/// <summary>
 	/// OnVisible goes to the control, the primitives, the modifiers and the sound cues of the
-	/// element on each change.
+	/// element on each change, and to the primitives of the subtree shown or hidden with it.
 	/// </summary>
 	public bool Visible
 	{
@@ -129,10 +129,7 @@ public partial class AgeTransform : MonoBehaviour
 				{
 					control.OnVisible(visible);
 				}
-				foreach (AgePrimitive primitive in GetComponents<AgePrimitive>())
-				{
-					primitive.OnVisible(visible);
-				}
+				ShowPrimitives(visible);
 				foreach (AgeModifier modifier in AgeModifiers)
 				{
 					modifier.OnVisible(visible);
@@ -140,6 +137,15 @@ public partial class AgeTransform : MonoBehaviour
 				GetComponent<AgeAudio>()?.OnVisible(visible);
 			}
 		}
+	}
+
+	private void ShowPrimitives(bool shown)
+	{
+		foreach (AgePrimitive primitive in GetComponents<AgePrimitive>())
+		{
+			primitive.OnVisible(shown);
+		}
+		GetChildren().FindAll(child => child.Visible).ForEach(child => child.ShowPrimitives(shown));
 	}
 
 	public AgeAtlas AgeAtlas { get { return AgeManager.Instance != null ? AgeManager.Instance.RenderInfo.Atlas : null; } }

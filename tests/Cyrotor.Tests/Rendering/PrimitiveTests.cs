@@ -223,5 +223,24 @@ namespace Cyrotor.Tests.Rendering
 			element.Visible = false;
 			Assert.Null(camera.targetTexture);
 		}
+
+		[Fact]
+		public void AViewportInAScreenGetsItsTextureWhenTheScreenIsShownAndLosesItWhenHidden()
+		{
+			Camera camera = null;
+			Cyrotor.Unity.Gui.GuiManager guiManager = Gui.GuiBoot.Boot(service => EngineLoop.RegisterScene(Host.GuiScene.Name, () =>
+			{
+				Host.GuiScene.Build();
+				camera = AgeGuiScene.Add<Camera>(GameObject.Find("OptionsScreen").GetComponent<AgeTransform>(), 0f, 0f, 100f, 50f);
+				camera.gameObject.AddComponent<AgePrimitiveViewport>();
+			}));
+			guiManager.Show("OptionsScreen");
+			EngineLoop.Frame();
+			Assert.Equal(new[] { 100, 50 }, new[] { camera.targetTexture.width, camera.targetTexture.height });
+			Assert.True(camera.enabled);
+
+			guiManager.Hide("OptionsScreen");
+			Gui.GuiBoot.Assert(() => camera.targetTexture == null && !camera.enabled);
+		}
 	}
 }
