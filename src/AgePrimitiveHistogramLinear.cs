@@ -57,7 +57,7 @@ public class AgePrimitiveHistogramLinear : AgePrimitiveHistogramBase
 
 	public override void Render(AgeRenderInfo renderInfo, float alpha, float z, float zBias)
 	{
-		if (this.Image != null)
+		if (this.Image != null && this.Values != null)
 		{
 			if (Application.isPlaying)
 			{

@@ -177,6 +177,16 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
+		public void ALinearHistogramWithoutValuesDrawsNothingAndTheRestIsDrawn()
+		{
+			AgeRenderer renderer = RenderScene.Build();
+			Texture2D texture = RenderScene.Texture("Histogram", 4, 4);
+			RenderScene.Add<AgePrimitiveHistogramLinear>(renderer, 0f, 0f, 100f, 100f).Image = texture;
+			RenderScene.Image(renderer.AgeTransform, 0f, 0f, 10f, 10f, texture);
+			Assert.Equal(4, Draw(renderer).VertexList.Count);
+		}
+
+		[Fact]
 		public void TheRadialHistogramDrawsOneQuadAValue()
 		{
 			AgeRenderer renderer = Scene();
