@@ -116,7 +116,7 @@ public class AgeControlTextArea : AgeControl
             while (flag)
             {
                 flag = false;
-                int num = this.newText.LastIndexOf('\b');
+                int num = this.newText.IndexOf('\b');
                 if (num > 0)
                 {
                     this.newText = this.newText.Remove(num - 1, 2);
@@ -181,9 +181,10 @@ public class AgeControlTextArea : AgeControl
                     }
                 }
             }
-            if (this.TextMaxLength > 0 && this.newText.Length > this.TextMaxLength)
+            if (this.TextMaxLength > 0 && this.newText.Length + empty.Length > this.TextMaxLength)
             {
-                this.newText = this.newText.Substring(0, this.TextMaxLength);
+                this.newText = this.newText.Substring(0, Mathf.Min(this.newText.Length, this.TextMaxLength));
+                empty = empty.Substring(0, this.TextMaxLength - this.newText.Length);
             }
             this.AgePrimitiveLabel.Text = this.newText + empty;
 

@@ -29,8 +29,8 @@ namespace Cyrotor.Tests.AgeGui
 			cursor.gameObject.AddComponent<AgeModifierCursor>();
 			AgeGuiScene.Click(150f, 110f);
 
-			AgeGuiScene.Key("abc");
-			AgeGuiScene.Key("\b");
+			AgeGuiScene.Key("abcd");
+			AgeGuiScene.Key("\b\b");
 			AgeGuiScene.Key(string.Empty, KeyCode.LeftArrow);
 			AgeGuiScene.Key("X");
 			Assert.Equal("aXb", field.AgePrimitiveLabel.Text);
@@ -68,6 +68,9 @@ namespace Cyrotor.Tests.AgeGui
 			Assert.DoesNotContain("Exception", log.ToString());
 			AgeGuiScene.Key("1a2b345");
 			Assert.Equal("1234", field.AgePrimitiveLabel.Text);
+			AgeGuiScene.Key(string.Empty, KeyCode.LeftControl, KeyCode.LeftArrow);
+			AgeGuiScene.Key("7");
+			Assert.Equal("7123", field.AgePrimitiveLabel.Text);
 
 			AgeControlTextArea area = Field<AgeControlTextArea>(300f);
 			AgeGuiScene.Click(150f, 310f);
