@@ -90,10 +90,10 @@ namespace Cyrotor.Tests.AgeGui
 			AgeGuiScene.Click(150f, 110f);
 			Assert.Empty(receiver.Calls);
 
-			Input.SetKey(KeyCode.Tab, true);
+			Input.SetKey(KeyCode.A, true);
 			EngineLoop.Run(3);
 			Assert.Equal(new[] { "OnKeyDown" }, receiver.Calls);
-			Input.SetKey(KeyCode.Tab, false);
+			Input.SetKey(KeyCode.A, false);
 			EngineLoop.Frame();
 			Assert.Equal(new[] { "OnKeyDown", "OnKeyUp" }, receiver.Calls);
 		}
