@@ -34,9 +34,12 @@ namespace Host
 			AgeTransform mainMenu = GuiScene.Add<AgeTransform>(screen, "MainMenuScreen");
 			mainMenu.gameObject.AddComponent<GuiScreen>();
 			mainMenu.gameObject.AddComponent<AgeModifierAlpha>().Duration = 0.25f;
-			AgePrimitiveLabel title = GuiScene.Add<AgeTransform>(mainMenu, "Title").gameObject.AddComponent<AgePrimitiveLabel>();
-			title.Font = GuiScene.Font();
-			title.Text = "Main menu";
+			GameObject title = GuiScene.Add<AgeTransform>(mainMenu, "Title").gameObject;
+			title.SetActive(false);
+			AgePrimitiveLabel label = title.AddComponent<AgePrimitiveLabel>();
+			label.Font = GuiScene.Font();
+			label.Text = "Main menu";
+			title.SetActive(true);
 			GuiScene.Add<GuiScreen>(screen, "OptionsScreen");
 			GuiScene.Add<GuiModalPanel>(screen, "ConfirmationModal");
 			GuiScene.Add<GuiModalPanel>(screen, "MessageModal");
@@ -45,11 +48,12 @@ namespace Host
 
 		/// <summary>
 		/// The plainest working font, standing in for the game's font art: each printable ASCII character is 10 pixels
-		/// wide on a 16-pixel line, with a blank glyph.
+		/// wide on a 16-pixel line, with a blank glyph, drawn with a material of its own.
 		/// </summary>
 		public static AgeFont Font()
 		{
 			AgeFont font = ScriptableObject.CreateInstance<AgeFont>();
+			font.Material = new Material(Shader.Find("Age/Font"));
 			font.LineHeight = 16f;
 			font.Characters = new AgeFont.Character[127 - 32];
 			for (int code = 32; code < 127; code++)

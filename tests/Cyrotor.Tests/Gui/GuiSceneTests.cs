@@ -22,6 +22,8 @@ namespace Cyrotor.Tests.Gui
 			Assert.Same(scene.GetComponent<AgeManager>(), AgeManager.Instance);
 			Assert.IsType<Cyrotor.Unity.Gui.Proxies.GuiLocalizationProxy>(AgeLocalizer.Instance);
 			Assert.IsType<Cyrotor.Unity.Gui.Proxies.GuiAudioProxy>(AgeAudio.AgeAudioInterface);
+			scene.GetComponentInChildren<AgeTransform>().ApplyHighDefinitionHierarchical(1f);
+			Assert.NotNull(scene.GetComponentInChildren<AgePrimitiveLabel>().Font.GetRenderMaterial());
 
 			GuiPanel[] panels;
 			Assert.True(guiManager.TryGetGuiPanelByType(typeof(GuiPanel), out panels));

@@ -16,7 +16,6 @@ namespace Cyrotor.Tests.Rendering
 		{
 			AgePrimitiveLabel label = AgeGuiScene.Label(renderer.AgeTransform, width);
 			label.Font = font ?? label.Font;
-			label.Font.Material = new Material(Shader.Find("Age/Font"));
 			label.Text = text;
 			return label;
 		}
