@@ -288,9 +288,16 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void LoadSceneNextFrame(string name, AsyncOperation operation)
+        internal static bool LoadSceneNextFrame(string name, AsyncOperation operation)
         {
+            if (!Scenes.ContainsKey(name))
+            {
+                Debug.LogError(string.Format("Level '{0}' couldn't be loaded because it has not been registered.", name));
+                return false;
+            }
+
             PendingLoads.Add(new KeyValuePair<string, AsyncOperation>(name, operation));
+            return true;
         }
 
         private static IEnumerable<GameObject> ActiveSubtree(GameObject gameObject)

@@ -316,12 +316,11 @@ namespace UnityEngine
             EngineLoop.LoadScene(name, true);
         }
 
-        /// <summary>The scene is built at the start of the next frame; the operation is done then.</summary>
+        /// <summary>The scene is built at the start of the next frame; the operation is done then. Null for a scene nothing registered.</summary>
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
             AsyncOperation operation = new AsyncOperation();
-            EngineLoop.LoadSceneNextFrame(name, operation);
-            return operation;
+            return EngineLoop.LoadSceneNextFrame(name, operation) ? operation : null;
         }
     }
 

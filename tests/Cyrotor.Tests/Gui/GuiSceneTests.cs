@@ -32,16 +32,18 @@ namespace Cyrotor.Tests.Gui
 			Assert.All(panels, panel => Assert.False(panel.AgeTransform.Visible));
 		}
 
-		[Fact]
-		public void WithoutAGuiSceneNameNothingIsLoadedAndTheManagerSaysWhy()
+		[Theory]
+		[InlineData("", "The gui scene is null or empty.")]
+		[InlineData("Unknown", "The gui scene cannot be loaded.")]
+		public void WithoutAGuiSceneToLoadNothingIsLoadedAndTheManagerSaysWhy(string guiScene, string message)
 		{
 			TestEngine.Reset();
 			GameObject root = Host.BootScene.Build();
 			GuiManager guiManager = root.GetComponentInChildren<GuiManager>();
-			guiManager.GuiScene = string.Empty;
+			guiManager.GuiScene = guiScene;
 			GuiBoot.Assert(() => guiManager.LastError == Error.SeverityError);
 
-			Assert.Equal("The gui scene is null or empty.", guiManager.LastMessage);
+			Assert.Equal(message, guiManager.LastMessage);
 			GuiPanel panel;
 			Assert.False(guiManager.TryGetGuiPanelByName("MainMenuScreen", out panel));
 		}
