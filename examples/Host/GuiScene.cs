@@ -7,7 +7,7 @@ namespace Host
 	/// <summary>
 	/// The GUI scene as the engine would load it, by name, when the GUI manager asks for it: a root holding the Age
 	/// manager, its atlas and the tooltip controller, the Age renderer's camera, and below it the panels: two screens, two
-	/// modals, the tooltip root, and a blur effect that the modals switch on.
+	/// modals, the tooltip root, and a blur effect that the modals switch on. The GUI elements' icons are blank.
 	/// </summary>
 	public static class GuiScene
 	{
@@ -44,6 +44,9 @@ namespace Host
 			GuiScene.Add<GuiModalPanel>(screen, "ConfirmationModal");
 			GuiScene.Add<GuiModalPanel>(screen, "MessageModal");
 			tooltipController.TooltipRoot = GuiScene.Add<AgeTransform>(screen, "Tooltips");
+
+			// Missing art: a blank placeholder for the icon of the shipped Gold element.
+			Resources.Register("Gui/Icons/GoldSmall", new Texture2D(16, 16) { name = "GoldSmall" });
 		}
 
 		/// <summary>

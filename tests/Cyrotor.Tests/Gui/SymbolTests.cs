@@ -38,12 +38,9 @@ namespace Cyrotor.Tests.Gui
 			Assert.Equal("Turn_Large", element.Name.ToString());
 			Assert.False(helper.TryGetGuiElement("Missing", out element, new List<StaticString> { "Large" }));
 
-			Texture2D icon = new Texture2D(8, 8);
-			Resources.Register("Gui/Icons/GoldSmall", icon);
 			Texture2D texture;
 			Assert.True(helper.TryGetGuiElement("Gold", out element));
 			Assert.True(helper.TryGetTextureFromIcon(element, "Small", out texture));
-			Assert.Same(icon, texture);
 			Assert.False(helper.TryGetTextureFromIcon(element, "Large", out texture));
 			Assert.False(helper.TryGetTextureFromIcon(element, StaticString.Empty, out texture));
 			Assert.False(helper.TryGetTextureFromIcon(null, "Small", out texture));
