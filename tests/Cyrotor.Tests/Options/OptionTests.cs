@@ -116,6 +116,15 @@ namespace Cyrotor.Tests.Options
 			Screen.resolutions = null;
 		}
 
+		[Fact]
+		public void AfterTheHostsStartTheResolutionsDropListListsTheScreensResolutions()
+		{
+			TestEngine.Reset();
+			Host.Program.Main(new[] { "1" });
+			OptionTypeResolutionsDroplistAttribute.Reset(1280, 720);
+			Assert.Equal(new[] { "1280x720 (60)", "1920x1080 (60)" }, new OptionTypeResolutionsDroplistAttribute("Resolution").Items);
+		}
+
 		private class Settings : IDisplayService
 		{
 			[OptionTypeToggle("Fullscreen", Priority = 1)]
