@@ -72,5 +72,13 @@ namespace Cyrotor.Tests.Simulation
             Assert.Equal("No effect", new EffectDescription("No effect") { Format = "ignored" }.ToString());
             Assert.True(food.CanBeOptimizedWith(new EffectDescription { Operator = "+", Value = "2", ValueFloat = 2f, Symbol = "Food" }));
         }
+
+        [Fact]
+        public void AnEffectsClausesReadInTheLanguageOfTheGui()
+        {
+            Gui.GuiBoot.Boot();
+            var effect = new EffectDescription { Operator = "+", Value = "5", Symbol = "Food", Per = "Citizen", On = "City", From = "Walls", By = "Empire", Condition = "Peace", TurnDuration = "3" };
+            Assert.Equal("+5 Food per Citizen on City from Walls by Empire if Peace (3T)", effect.ToString());
+        }
     }
 }
