@@ -23,6 +23,9 @@ namespace Cyrotor.Tests.Gui
 		{
 			GuiBoot.Boot();
 			this.notifications = Services.GetService<IGuiNotificationService>();
+			GuiNotificationManager manager = (GuiNotificationManager)this.notifications;
+			manager.GuiNotificationByEvent.Add("EventTurnEnded", typeof(TurnEndedNotification));
+			manager.GuiNotificationByEvent.Add("EventTrade", typeof(TradeNotification));
 			this.notifications.GuiNotificationCollectionChange += (sender, e) => this.changes.Add(e);
 			this.events = Services.GetService<IEventService>();
 		}
@@ -77,8 +80,6 @@ namespace Cyrotor.Tests.Gui
 
 		public class TurnEndedNotification : GuiNotification
 		{
-			public static new StaticString OnLoadEvent = "EventTurnEnded";
-
 			public TurnEndedNotification()
 			{
 				this.GuiNotificationPanelType = typeof(GuiModalPanel);
@@ -87,7 +88,6 @@ namespace Cyrotor.Tests.Gui
 
 		public class TradeNotification : GuiNotificationStackable
 		{
-			public static new StaticString OnLoadEvent = "EventTrade";
 		}
 	}
 }

@@ -8,7 +8,6 @@ namespace Cyrotor.Unity.Gui
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
-    using System.Reflection;
 
     public class GuiNotificationManager : Cyrotor.Unity.Framework.Manager, Cyrotor.Unity.Gui.IGuiNotificationService, Cyrotor.Unity.Framework.IService
     {
@@ -58,15 +57,6 @@ namespace Cyrotor.Unity.Gui
         {
             yield return base.BindServices();
             this.GuiNotificationByEvent = new Dictionary<StaticString, Type>();
-            // Each notification type names, in its own static OnLoadEvent, the event that it loads.
-            foreach (Type type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => GuiNotificationManager.GetTypes(assembly)).Where(type => type.IsSubclassOf(typeof(GuiNotification))))
-            {
-                FieldInfo onLoadEvent = type.GetField("OnLoadEvent", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                if (onLoadEvent != null && onLoadEvent.FieldType == typeof(StaticString))
-                {
-                    this.GuiNotificationByEvent[(StaticString)onLoadEvent.GetValue(null)] = type;
-                }
-            }
             this.GuiNotifications = new List<GuiNotification>();
             yield return this.BindService<IEventService>(delegate (IEventService service) {
                 this.NotificationService = service;
@@ -119,18 +109,6 @@ namespace Cyrotor.Unity.Gui
                     this.Sort();
                 }
                 this.OnGuiNotificationCollectionChange(notif, CollectionChangeAction.Add);
-            }
-        }
-
-        private static IEnumerable<Type> GetTypes(Assembly assembly)
-        {
-            try
-            {
-                return assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException exception)
-            {
-                return exception.Types.Where(type => type != null);
             }
         }
 
