@@ -7,7 +7,7 @@ namespace Host
 	/// <summary>
 	/// The GUI scene as the engine would load it, by name, when the GUI manager asks for it: a root holding the Age
 	/// manager, its atlas and the tooltip controller, the Age renderer's camera, and below it the panels: two screens, two
-	/// modals, the tooltip root, and a blur effect that the modals switch on.
+	/// modals, the tooltip root, and a blur effect that the modals switch on. The GUI elements' icons are blank.
 	/// </summary>
 	public static class GuiScene
 	{
@@ -34,22 +34,29 @@ namespace Host
 			AgeTransform mainMenu = GuiScene.Add<AgeTransform>(screen, "MainMenuScreen");
 			mainMenu.gameObject.AddComponent<GuiScreen>();
 			mainMenu.gameObject.AddComponent<AgeModifierAlpha>().Duration = 0.25f;
-			AgePrimitiveLabel title = GuiScene.Add<AgeTransform>(mainMenu, "Title").gameObject.AddComponent<AgePrimitiveLabel>();
-			title.Font = GuiScene.Font();
-			title.Text = "Main menu";
+			GameObject title = GuiScene.Add<AgeTransform>(mainMenu, "Title").gameObject;
+			title.SetActive(false);
+			AgePrimitiveLabel label = title.AddComponent<AgePrimitiveLabel>();
+			label.Font = GuiScene.Font();
+			label.Text = "Main menu";
+			title.SetActive(true);
 			GuiScene.Add<GuiScreen>(screen, "OptionsScreen");
 			GuiScene.Add<GuiModalPanel>(screen, "ConfirmationModal");
 			GuiScene.Add<GuiModalPanel>(screen, "MessageModal");
 			tooltipController.TooltipRoot = GuiScene.Add<AgeTransform>(screen, "Tooltips");
+
+			// Missing art: a blank placeholder for the icon of the shipped Gold element.
+			Resources.Register("Gui/Icons/GoldSmall", new Texture2D(16, 16) { name = "GoldSmall" });
 		}
 
 		/// <summary>
 		/// The plainest working font, standing in for the game's font art: each printable ASCII character is 10 pixels
-		/// wide on a 16-pixel line, with a blank glyph.
+		/// wide on a 16-pixel line, with a blank glyph, drawn with a material of its own.
 		/// </summary>
 		public static AgeFont Font()
 		{
 			AgeFont font = ScriptableObject.CreateInstance<AgeFont>();
+			font.Material = new Material(Shader.Find("Age/Font"));
 			font.LineHeight = 16f;
 			font.Characters = new AgeFont.Character[127 - 32];
 			for (int code = 32; code < 127; code++)

@@ -16,7 +16,6 @@ namespace Cyrotor.Tests.Rendering
 		{
 			AgePrimitiveLabel label = AgeGuiScene.Label(renderer.AgeTransform, width);
 			label.Font = font ?? label.Font;
-			label.Font.Material = new Material(Shader.Find("Age/Font"));
 			label.Text = text;
 			return label;
 		}
@@ -75,41 +74,16 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
-		public void APercentKeyIsLocalized()
+		public void APercentKeyLabelInTheGuiSceneReadsItsLocalizedText()
 		{
-			AgeRenderer renderer = RenderScene.Build();
-			AgeLocalizer.Instance = new Localizer();
-			try
+			AgePrimitiveLabel label = null;
+			Gui.GuiBoot.Boot(service => EngineLoop.RegisterScene(Host.GuiScene.Name, () =>
 			{
-				Assert.Equal(new[] { "Hello" }, Label(renderer, 100f, "%Greeting").TextLines);
-			}
-			finally
-			{
-				AgeLocalizer.Instance = null;
-			}
-		}
-
-		private class Localizer : AgeLocalizer
-		{
-			public override void LocalizeString(string key, out string text)
-			{
-				text = key == "%Greeting" ? "Hello" : key;
-			}
-
-			public override string LocalizeString(string key)
-			{
-				return key;
-			}
-
-			public override string LocalizeStringPluralizable(string key, int amount)
-			{
-				return key;
-			}
-
-			public override string LocalizeStringDefaults(string key, string defaultValue)
-			{
-				return defaultValue;
-			}
+				Host.GuiScene.Build();
+				label = AgeGuiScene.Label(GameObject.Find("MainMenuScreen").GetComponent<AgeTransform>(), 100f);
+				label.Text = "%GoldTitle";
+			}));
+			Assert.Equal(new[] { "Gold" }, label.TextLines);
 		}
 	}
 }

@@ -177,6 +177,16 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
+		public void ALinearHistogramWithoutValuesDrawsNothingAndTheRestIsDrawn()
+		{
+			AgeRenderer renderer = RenderScene.Build();
+			Texture2D texture = RenderScene.Texture("Histogram", 4, 4);
+			RenderScene.Add<AgePrimitiveHistogramLinear>(renderer, 0f, 0f, 100f, 100f).Image = texture;
+			RenderScene.Image(renderer.AgeTransform, 0f, 0f, 10f, 10f, texture);
+			Assert.Equal(4, Draw(renderer).VertexList.Count);
+		}
+
+		[Fact]
 		public void TheRadialHistogramDrawsOneQuadAValue()
 		{
 			AgeRenderer renderer = Scene();
@@ -222,6 +232,25 @@ namespace Cyrotor.Tests.Rendering
 			Assert.Equal(60, camera.targetTexture.width);
 			element.Visible = false;
 			Assert.Null(camera.targetTexture);
+		}
+
+		[Fact]
+		public void AViewportInAScreenGetsItsTextureWhenTheScreenIsShownAndLosesItWhenHidden()
+		{
+			Camera camera = null;
+			Cyrotor.Unity.Gui.GuiManager guiManager = Gui.GuiBoot.Boot(service => EngineLoop.RegisterScene(Host.GuiScene.Name, () =>
+			{
+				Host.GuiScene.Build();
+				camera = AgeGuiScene.Add<Camera>(GameObject.Find("OptionsScreen").GetComponent<AgeTransform>(), 0f, 0f, 100f, 50f);
+				camera.gameObject.AddComponent<AgePrimitiveViewport>();
+			}));
+			guiManager.Show("OptionsScreen");
+			EngineLoop.Frame();
+			Assert.Equal(new[] { 100, 50 }, new[] { camera.targetTexture.width, camera.targetTexture.height });
+			Assert.True(camera.enabled);
+
+			guiManager.Hide("OptionsScreen");
+			Gui.GuiBoot.Assert(() => camera.targetTexture == null && !camera.enabled);
 		}
 	}
 }
