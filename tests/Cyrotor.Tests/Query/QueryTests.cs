@@ -67,6 +67,9 @@ namespace Cyrotor.Tests.Query
             var all = new XmlQuery { XmlSerializableSource = "Empires.Cities" };
             Assert.Equal("CityA,CityB", Names(new XmlQueryLimit { Query = all, LimitMax = 2 }.Execute(engine)));
             Assert.Equal("CityB,CityC", Names(new XmlQueryLimit { Query = all, LimitMin = 1 }.Execute(engine)));
+            Assert.Equal("CityB,CityC", Names(new XmlQueryLimit { Query = all, LimitMin = 1, Clamp = false }.Execute(engine)));
+            Assert.Equal("CityB,CityC", Names(new XmlQueryLimit { Query = all, StartBy = XmlQueryLimit.Extremities.Last, LimitMax = 2 }.Execute(engine)));
+            Assert.Equal("CityA,CityB,CityC", Names(new XmlQueryLimit { Query = all, StartBy = XmlQueryLimit.Extremities.Last }.Execute(engine)));
         }
     }
 }

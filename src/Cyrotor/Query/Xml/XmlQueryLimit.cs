@@ -68,10 +68,10 @@ namespace Cyrotor.Query.Xml {
                             beginIndex = results.Count - endIndex;
                         }
 
-                        if (beginIndex < 0) {
-                            endIndex = results.Count - 1;
+                        if (LimitMin < 0) {
+                            endIndex = results.Count;
                         } else {
-                            endIndex = results.Count - beginIndex - 1;
+                            endIndex = results.Count - LimitMin;
                         }
                     }
 
@@ -84,7 +84,7 @@ namespace Cyrotor.Query.Xml {
                         endIndex = Math.Min(endIndex, results.Count);
                     } else {
                         // otherwise checks values
-                        if (beginIndex < 0 || beginIndex > results.Count - 1 || endIndex < 0 || endIndex > results.Count - 1) {
+                        if (beginIndex < 0 || beginIndex > results.Count - 1 || endIndex < 0 || endIndex > results.Count) {
                             return new List<object>();
                         }
                     }
