@@ -347,7 +347,8 @@ namespace Cyrotor.Threading
 		/// <param name="disposing">If set to <c>true</c> disposing.</param>
 		protected virtual void Dispose(bool disposing)
 		{
-			if (!this.disposed)
+			// A constructor that refused its argument left no list and no thread to release.
+			if (!this.disposed && this.ExceptionsHandled != null)
 			{
 				// Kept exceptions are reported before the thread is torn down, whether the call
 				// comes from Dispose or from the finalizer.

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using Xunit;
 using WorkerThread = Cyrotor.Threading.Thread;
@@ -90,6 +92,19 @@ namespace Cyrotor.Tests.Core
             worker.Dispose();
 
             Assert.True(ended.WaitOne(5000));
+        }
+
+        [Fact]
+        public void ARefusedArgumentLeavesNothingForTheFinalizerToFail()
+        {
+            Assert.Throws<ArgumentException>(() => new WorkerThread(StaticString.Empty, () => { }));
+            Assert.Throws<NullReferenceException>(() => new WorkerThread((StaticString)"Worker", (ThreadStart)null));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new WorkerThread((StaticString)"Worker", parameter => { }, -1));
+
+            // The refused object, as its constructor left it, is finalized later (under Mono a throw there ends the process).
+            object refused = FormatterServices.GetUninitializedObject(typeof(WorkerThread));
+            GC.SuppressFinalize(refused);
+            typeof(WorkerThread).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(refused, null);
         }
 
         [Fact]
