@@ -26,6 +26,7 @@ namespace Cyrotor.Tests.AI
 			Amas amas = new Amas((AmasDefinition)AIData.Definition<AgentGroupDefinition>("Kingdom"), new SimulationObjectWrapper(empire));
 			amas.AddChild(AIData.Definition<AgentGroupDefinition>("Settlement"), new SimulationObjectWrapper(cityA));
 			amas.AddChild(AIData.Definition<AgentGroupDefinition>("Settlement"), new SimulationObjectWrapper(cityB));
+			amas.AddChild(AIData.Definition<AgentGroupDefinition>("Settlement"), "Ruins");
 			AIData.Run(amas.Initialize());
 			AIData.Run(amas.Load());
 			amas.Reset();
@@ -43,6 +44,7 @@ namespace Cyrotor.Tests.AI
 			Assert.Equal((5f + 10f) / 10f - (0.5f + 0.5f), settlementB.GetAgent("Surplus").Value, 4);
 			Assert.False(settlementA.GetAgent("Production").InfluenceList[0].IsEnable());
 			Assert.True(settlementB.GetAgent("Production").InfluenceList[0].IsEnable());
+			Assert.False(amas.Children[2].GetAgent("Production").Enable);
 		}
 
 		private static SimulationObject Object(string name, string descriptorName)

@@ -158,6 +158,10 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 					{
 						Agent agent = validatedAgents[j];
 						Diagnostics.Assert(agent != null);
+						if (!agent.Enable)
+						{
+							continue;
+						}
 						SimulationObjectWrapper simulationObjectWrapper = agent.ContextObject as SimulationObjectWrapper;
 						Diagnostics.Assert(simulationObjectWrapper != null);
 						Diagnostics.Assert(this.workingContext != null);
