@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 
 using Cyrotor.Interop.Steamworks;
 using Cyrotor.Unity.Networking;
 using Cyrotor.Unity.Session;
+using Cyrotor.Unity.Steam;
 
 using UnityEngine;
 using Xunit;
@@ -51,9 +53,12 @@ namespace Cyrotor.Tests.Game
 			NetworkManager networkManager = SteamBoot.Boot<NetworkManager>(true);
 			SteamID steamIDLobby = SteamAPI.SteamMatchMaking.CreateLobby(SteamMatchMaking.ELobbyType.k_ELobbyTypePublic);
 
+			int replies = 0;
+			UnityEngine.Object.FindObjectOfType<SteamNetworkingManager>().MessageReceived += (sender, e) => replies += e.Message.ID == 401 ? 1 : 0;
+
 			UnityEngine.Object.FindObjectOfType<SessionManager>().OpenSession(SessionMode.Public, steamIDLobby);
 			List<bool> states = new List<bool>();
-			for (int frame = 0; frame < 3000 && !networkManager.FullySynchronized; frame++)
+			for (int frame = 0; frame < 6000 && !networkManager.FullySynchronized; frame++)
 			{
 				EngineLoop.Frame();
 				states.Add(networkManager.PartiallySynchronized);
@@ -62,7 +67,22 @@ namespace Cyrotor.Tests.Game
 
 			Assert.True(networkManager.FullySynchronized);
 			Assert.Contains(true, states.GetRange(0, states.Count - 1));
+			Assert.True(replies > NetworkManager.NumberOfTimeSynchronisationSamplesRequired);
 			Assert.InRange(networkManager.Time, 0.0, 60.0);
+		}
+
+		[Fact]
+		public void HostingThenJoiningLeavesOneHandlerForTheClockMessages()
+		{
+			NetworkManager networkManager = SteamBoot.Boot<NetworkManager>(true);
+			SessionManager sessionManager = UnityEngine.Object.FindObjectOfType<SessionManager>();
+
+			sessionManager.OpenSession(SessionMode.Public, SteamID.Zero);
+			EngineLoop.Frame();
+			sessionManager.OpenSession(SessionMode.Public, SteamAPI.SteamMatchMaking.CreateLobby(SteamMatchMaking.ELobbyType.k_ELobbyTypePublic));
+
+			Delegate handlers = (Delegate)typeof(SteamNetworkingManager).GetField("MessageReceived", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<SteamNetworkingManager>());
+			Assert.Single(handlers.GetInvocationList(), handler => handler.Target == networkManager);
 		}
 	}
 }

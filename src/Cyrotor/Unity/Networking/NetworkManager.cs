@@ -297,7 +297,7 @@ namespace Cyrotor.Unity.Networking
 							lastTimeSynchronisationRequestTime = 0;
 							timeSynchronisationInterval = 0;
 
-							while (totalSamples < NumberOfTimeSynchronisationSamplesRequired)
+							while (timeSynchronizationSamples.Count < NumberOfTimeSynchronisationSamplesRequired)
 							{
 								if (this.SystemTime - lastTimeSynchronisationRequestTime >= timeSynchronisationInterval)
 								{

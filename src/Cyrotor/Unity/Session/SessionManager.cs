@@ -23,7 +23,7 @@ namespace Cyrotor.Unity.Session
         }
 
         /// <summary>
-        /// Opens a session; a lobby session hosts a new lobby, or joins the given one.
+        /// Opens a session, closing the current one; a lobby session hosts a new lobby, or joins the given one.
         /// </summary>
         public void OpenSession(SessionMode sessionMode, SteamID steamIDLobby)
         {
@@ -44,6 +44,13 @@ namespace Cyrotor.Unity.Session
                 {
                     throw new ArgumentException(string.Format("The lobby '{0}' cannot be joined.", steamIDLobby), "steamIDLobby");
                 }
+            }
+
+            if (this.Session != null)
+            {
+                this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Releasing, this.Session));
+                this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Released, this.Session));
+                this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Closed, this.Session));
             }
 
             this.Session = new Session(sessionMode, steamIDLobby, isHosting);
