@@ -68,7 +68,7 @@ namespace Cyrotor.Tests.View
 		}
 
 		[Fact]
-		public void ATimedTransitionShowsBothViewsUntilItEnds()
+		public void ATimedTransitionShowsBothViewsUntilItEndsAndHandsOnTheParameters()
 		{
 			ViewManager viewManager = Boot();
 			MenuView menu = AddView<MenuView>(viewManager);
@@ -78,7 +78,7 @@ namespace Cyrotor.Tests.View
 			viewManager.PostViewChange(typeof(MenuView));
 			EngineLoop.Run(8);
 
-			viewManager.PostViewChange(typeof(WorldView));
+			viewManager.PostViewChange(typeof(WorldView), "north");
 			EngineLoop.Run(8);
 			Assert.True(menu.IsActive && world.IsActive);
 			Assert.Same(menu, viewManager.CurrentView);
@@ -88,6 +88,7 @@ namespace Cyrotor.Tests.View
 			Assert.Same(world, viewManager.CurrentView);
 			Assert.False(menu.IsActive);
 			Assert.True(world.IsFocused);
+			Assert.Equal(new object[] { "north" }, world.Parameters);
 		}
 
 		private static ViewManager Boot()

@@ -280,7 +280,7 @@ namespace Cyrotor.Unity.View
 
 			// Gain focus
 			this.CurrentView.Focus(false);
-			this.CurrentViewTransition.Target.Activate(true);
+			this.CurrentViewTransition.Target.Activate(true, parameters);
 		}
 
 		private void EndTransition()
