@@ -43,7 +43,7 @@ namespace Cyrotor.Tests.Debug
 			typeof(DebugManager).GetField("debugDisplayMethod", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(debugManager, DebugManager.DebugDisplayMethod.UnityEngineGeometry);
 			EngineLoop.Run(3);
 			GameObject parent = debugManager.gameObject;
-			UnityEngineGeometryDebugManager geometry = (UnityEngineGeometryDebugManager)Services.GetService<I3DDebugService>();
+			I3DDebugService geometry = Services.GetService<I3DDebugService>();
 			geometry.DrawLine(Vector3.zero, Vector3.up, Color.red);
 			geometry.DrawWireCube(Vector3.zero, new Vector3(2f, 4f, 6f), Color.green);
 			geometry.DrawSphere(Vector3.one, 2f, Color.blue);
