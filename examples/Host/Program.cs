@@ -21,6 +21,7 @@ namespace Host
 			GameObject root = BootScene.Build();
 			EngineLoop.Run(frames);
 			UnityEngine.Object.DestroyImmediate(root);
+			Diagnostics.Flush();
 			return 0;
 		}
 	}

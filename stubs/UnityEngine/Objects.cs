@@ -385,11 +385,6 @@ namespace UnityEngine
                 return;
             }
 
-            foreach (Transform child in this.transform.Children.ToArray())
-            {
-                child.gameObject.DestroyNow();
-            }
-
             if (this.activeInHierarchy)
             {
                 foreach (Component component in this.components.ToArray())
@@ -402,6 +397,12 @@ namespace UnityEngine
             {
                 EngineLoop.Destroyed(component);
                 component.IsDestroyed = true;
+            }
+
+            // The children go after the components, which still find them in OnDestroy.
+            foreach (Transform child in this.transform.Children.ToArray())
+            {
+                child.gameObject.DestroyNow();
             }
 
             this.IsDestroyed = true;

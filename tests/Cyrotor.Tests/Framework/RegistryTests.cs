@@ -1,6 +1,8 @@
 using System.IO;
 
+using Cyrotor.Interop.Steamworks;
 using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Steam;
 
 using UnityEngine;
 using Xunit;
@@ -10,16 +12,20 @@ namespace Cyrotor.Tests.Framework
 	public class RegistryTests
 	{
 		[Fact]
-		public void ValuesSetInOneStartAreReadBackInTheNext()
+		public void TheEndReleasesTheManagersAndSavesTheValuesForTheNextStart()
 		{
 			string path = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "Registry.xml");
 			File.Delete(path);
 			TestEngine.Reset();
+			SteamAPI.SteamRunning = true;
 			GameObject root = Host.BootScene.Build();
 			EngineLoop.Run(2);
+			bool steamShutdown = false;
+			Services.GetService<ISteamService>().SteamShutdown += (sender, e) => steamShutdown = true;
 			Cyrotor.Unity.Framework.Application.Registry.SetValue("Settings/Video/Fullscreen", true);
 			Cyrotor.Unity.Framework.Application.Registry.SetValue("Settings/Video/QualityLevel", 3);
 			Object.DestroyImmediate(root);
+			Assert.True(steamShutdown);
 
 			TestEngine.Reset();
 			Host.BootScene.Build();
