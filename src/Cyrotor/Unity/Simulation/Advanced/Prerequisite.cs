@@ -58,8 +58,8 @@ namespace Cyrotor.Unity.Simulation.Advanced
 		public StaticString[] Flags { get; set; }
 
 		/// <summary>
-		/// The setter is private, so Inverted can only be set through the constructor or
-		/// deserialization.
+		/// Inverted is set through the constructor or by deserialization; the setter is public
+		/// because the XML serializer under Mono refuses a private one.
 		/// </summary>
 		[XmlAttribute]
 		public bool Inverted { get; set; }
