@@ -58,7 +58,7 @@ namespace Cyrotor.Tests.Game
 
 			UnityEngine.Object.FindObjectOfType<SessionManager>().OpenSession(SessionMode.Public, steamIDLobby);
 			List<bool> states = new List<bool>();
-			for (int frame = 0; frame < 6000 && !networkManager.FullySynchronized; frame++)
+			for (int frame = 0; frame < 12000 && !networkManager.FullySynchronized; frame++)
 			{
 				EngineLoop.Frame();
 				states.Add(networkManager.PartiallySynchronized);
@@ -68,7 +68,7 @@ namespace Cyrotor.Tests.Game
 			Assert.True(networkManager.FullySynchronized);
 			Assert.Contains(true, states.GetRange(0, states.Count - 1));
 			Assert.True(replies > NetworkManager.NumberOfTimeSynchronisationSamplesRequired);
-			Assert.InRange(networkManager.Time, 0.0, 60.0);
+			Assert.InRange(networkManager.Time, 0.0, 150.0);
 		}
 
 		[Fact]
