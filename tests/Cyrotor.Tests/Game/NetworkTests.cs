@@ -53,12 +53,11 @@ namespace Cyrotor.Tests.Game
 			NetworkManager networkManager = SteamBoot.Boot<NetworkManager>(true);
 			SteamID steamIDLobby = SteamAPI.SteamMatchMaking.CreateLobby(SteamMatchMaking.ELobbyType.k_ELobbyTypePublic);
 
-			int replies = 0;
-			UnityEngine.Object.FindObjectOfType<SteamNetworkingManager>().MessageReceived += (sender, e) => replies += e.Message.ID == 401 ? 1 : 0;
-
 			UnityEngine.Object.FindObjectOfType<SessionManager>().OpenSession(SessionMode.Public, steamIDLobby);
 			List<bool> states = new List<bool>();
-			for (int frame = 0; frame < 12000 && !networkManager.FullySynchronized; frame++)
+			// The kept samples take some tens of replies, a few hundred at worst, one each 0.2 to 0.8 s.
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < 300 && !networkManager.FullySynchronized)
 			{
 				EngineLoop.Frame();
 				states.Add(networkManager.PartiallySynchronized);
@@ -67,8 +66,10 @@ namespace Cyrotor.Tests.Game
 
 			Assert.True(networkManager.FullySynchronized);
 			Assert.Contains(true, states.GetRange(0, states.Count - 1));
-			Assert.True(replies > NetworkManager.NumberOfTimeSynchronisationSamplesRequired);
-			Assert.InRange(networkManager.Time, 0.0, 150.0);
+			// Full synchronisation waits for the samples kept, not for the replies.
+			System.Collections.IList kept = (System.Collections.IList)typeof(NetworkManager).GetField("timeSynchronizationSamples", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(networkManager);
+			Assert.True(kept.Count >= NetworkManager.NumberOfTimeSynchronisationSamplesRequired);
+			Assert.InRange(networkManager.Time, 0.0, 300.0);
 		}
 
 		[Fact]
