@@ -10,8 +10,9 @@
  * A mesh is only rebuilt where it is marked dirty, and marks made while it is being built would be
  * lost, so the pass notes what changed since the last one and marks it for the next: an element
  * that is shown, hidden or newly drawn, or a primitive that starts drawing or draws into another
- * mesh, rebuilds the meshes of its renderer, and one whose alpha,
- * place or matrix changed rebuilds the colours or vertices of its meshes.
+ * mesh, rebuilds the meshes of its renderer, unless the new mesh is itself being built; the mesh
+ * a primitive left is rebuilt in its place (after a full rebuild it is gone and no longer drawn).
+ * One whose alpha, place or matrix changed rebuilds the colours or vertices of its meshes.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -52,6 +53,10 @@ public partial class AgeTransform
 		}
 		foreach (KeyValuePair<AgeMesh, int> mark in PendingMarks)
 		{
+			if ((mark.Value & AgeMesh.DirtyStructure) != 0)
+			{
+				mark.Key.MarkDirtyStructure();
+			}
 			if ((mark.Value & AgeMesh.DirtyColor) != 0)
 			{
 				mark.Key.MarkDirtyColor();
@@ -156,6 +161,10 @@ public partial class AgeTransform
 				if (Application.isPlaying)
 				{
 					Defer(renderInfo, primitive, drawnMesh == null || drawnMesh != primitive.AgeMesh ? marks | AgeMesh.DirtyStructure : marks);
+					if (drawnMesh != null && drawnMesh != primitive.AgeMesh)
+					{
+						PendingMarks[drawnMesh] = AgeMesh.DirtyStructure;
+					}
 				}
 			}
 		}

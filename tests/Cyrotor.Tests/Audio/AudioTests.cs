@@ -125,6 +125,30 @@ namespace Cyrotor.Tests.Audio
 		}
 
 		[Fact]
+		public void AMusicOfManyThemesShufflesThemAnewEachTimeItsPlaylistIsDone()
+		{
+			EventSystem eventSystem = AudioTests.Boot();
+			LayeredEvent music = Services.GetService<IAudioLayeredMusicService>().PlayLayeredMusic("MainMenu", "Music", 1);
+			for (int theme = 0; theme < 42; theme++)
+			{
+				music.AddTheme(theme % 2 == 0 ? "Music/MainMenu1" : "Music/MainMenu2", false);
+			}
+
+			// A sort by a random comparison throws now and then on a list of more than 16 items.
+			for (int run = 0; run < 5000; run++)
+			{
+				for (int theme = 0; theme < 45; theme++)
+				{
+					music.Next();
+				}
+
+				Assert.True(music.Update(Services.GetService<IAudioEventService>(), run + 1, 1f));
+			}
+
+			Assert.Single(eventSystem.Playing);
+		}
+
+		[Fact]
 		public void AnInsertedThemeCutsInAndIsFollowedByItsOwnSilence()
 		{
 			EventSystem eventSystem = AudioTests.Boot();

@@ -111,6 +111,26 @@ namespace Cyrotor.Tests.Rendering
 		}
 
 		[Fact]
+		public void AMovieThatStartsDrawingLeavesNoStaleCopyBehind()
+		{
+			AgeRenderer renderer = RenderScene.Build();
+			RenderScene.Image(renderer.AgeTransform, 0f, 0f, 10f, 10f, RenderScene.Texture("Before", 4, 4));
+			RenderScene.Movie("Intro.wmv", 2, 2, 3);
+			AgePrimitiveAVProWindowsMediaMovie movie = RenderScene.Add<AgePrimitiveAVProWindowsMediaMovie>(renderer, 0f, 0f, 40f, 20f);
+			AgePrimitiveImage after = RenderScene.Image(renderer.AgeTransform, 0f, 20f, 10f, 10f, RenderScene.Texture("After", 4, 4));
+
+			// Before and After share the first mesh until the movie, given at run time, takes a mesh of its own.
+			EngineLoop.Frame();
+			movie.MovieName = "Intro.wmv";
+			EngineLoop.Run(2);
+
+			Assert.Equal(new[] { 4, 4, 4 }, RenderScene.Meshes(renderer).Select(mesh => mesh.VertexList.Count));
+			after.AgeTransform.X = 500f;
+			EngineLoop.Run(2);
+			Assert.DoesNotContain(RenderScene.Meshes(renderer), mesh => mesh.VertexList.Any(vertex => vertex.x == 0f && vertex.y < Screen.height - 19f));
+		}
+
+		[Fact]
 		public void WithTheGuiHiddenNothingIsDrawn()
 		{
 			AgeRenderer renderer = RenderScene.Build();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cyrotor;
 using Cyrotor.Extensions;
 using Cyrotor.Unity.Framework;
@@ -352,7 +353,9 @@ namespace Cyrotor.Unity.Audio
         private void RandomizeRemainingThemesList()
         {
             Diagnostics.Assert(this.remainingThemes != null);
-            this.remainingThemes.Sort((StaticString left, StaticString right) => UnityEngine.Random.value.CompareTo(0.5f));
+            List<StaticString> shuffledThemes = this.remainingThemes.OrderBy(theme => UnityEngine.Random.value).ToList();
+            this.remainingThemes.Clear();
+            this.remainingThemes.AddRange(shuffledThemes);
             Diagnostics.Assert(this.definition != null);
             if (this.AllowEventsToBePlayedTwice)
             {
