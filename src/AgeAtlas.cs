@@ -120,6 +120,8 @@ public class AgeAtlas : MonoBehaviour
 	{
 		this.textureList.Clear();
 		this.TextureMap.Clear();
+		this.TextureOwner.Clear();
+		this.TextureLookup.Clear();
 		this.fontList.Clear();
 		if (!string.IsNullOrEmpty(this.ForceAtlasedPath))
 		{
