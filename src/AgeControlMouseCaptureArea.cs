@@ -129,7 +129,7 @@ public class AgeControlMouseCaptureArea : AgeControl
     {
         if(mouseEventData.MouseButtonIndex == 0)
         {
-            if(Armed && Dragging)
+            if(Armed)
             {
                 Dragging = false;
                 if(OnMouseUpObject != null && !String.IsNullOrEmpty(OnMouseUpMethod))
