@@ -202,7 +202,7 @@ public class AgeControlScrollView : AgeControl
 			{
 				VirtualArea.Y += 8f * increment * (VirtualArea.ChildHeight + VirtualArea.VerticalSpacing);
 			}
-			else
+			else if (VirtualArea != null)
 			{
 				VirtualArea.Y += 30f * increment * 10f;
 			}
