@@ -130,7 +130,7 @@ public class AgeControlTextArea : AgeControl
                 int num2 = this.newText.LastIndexOf('\u007f');
                 if (num2 > 0)
                 {
-                    this.newText = this.newText.Remove(num2);
+                    this.newText = this.newText.Remove(num2, 1);
                     int startIndex = this.IndexOfLastWord(this.newText.Substring(0, num2));
                     this.newText = this.newText.Substring(0, startIndex) + this.newText.Substring(num2);
                     flag = true;

@@ -77,6 +77,8 @@ namespace Cyrotor.Tests.AgeGui
 			AgeGuiScene.Key("ab\ncd");
 			Assert.Equal("ab\ncd", area.AgePrimitiveLabel.Text);
 			Assert.Equal(2, area.AgePrimitiveLabel.TextLines.Count);
+			AgeGuiScene.Key(" ef gh\u007fij");
+			Assert.Equal("ab\ncd ef ij", area.AgePrimitiveLabel.Text);
 		}
 
 		[Fact]
