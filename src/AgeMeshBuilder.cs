@@ -239,6 +239,17 @@ public class AgeMeshBuilder : MonoBehaviour
 	
 	public void ReleaseAllDynamicTextures()
 	{
+		foreach (Material dynamicMaterial in dynamicMaterials.Values)
+		{
+			if (Application.isPlaying)
+			{
+				Destroy(dynamicMaterial);
+			}
+			else
+			{
+				DestroyImmediate(dynamicMaterial);
+			}
+		}
 		dynamicMaterials.Clear();
 		DynamicMaterialCount = 0;
 	}
@@ -463,11 +474,12 @@ public class AgeMeshBuilder : MonoBehaviour
         GL.Color(localColor);
 
         // Adapt uv coordinates to be halfway of the edge pixels.
-        float halftexelWidth = 1.0f / textureWidth;
+        float halftexelWidth = 0.5f / textureWidth;
+        float halftexelHeight = 0.5f / textureHeight;
         textureCoords.xMin += halftexelWidth;
         textureCoords.xMax -= halftexelWidth;
-        textureCoords.yMin += halftexelWidth;
-        textureCoords.yMax -= halftexelWidth;
+        textureCoords.yMin += halftexelHeight;
+        textureCoords.yMax -= halftexelHeight;
 		
         // Convert to radian angle : 0 -> Right, 90 -> up
         angle = Mathf.Deg2Rad * (90 - angle);
