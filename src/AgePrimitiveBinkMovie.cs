@@ -89,7 +89,7 @@ public class AgePrimitiveBinkMovie : AgePrimitiveImage
 				this.movieName = value;
 				if (!string.IsNullOrEmpty(this.movieName))
 				{
-					this.LoadMovie(this.movieName, false, true);
+					this.LoadMovie(this.movieName, this.alpha, this.looping);
 				}
 			}
 		}
@@ -109,6 +109,7 @@ public class AgePrimitiveBinkMovie : AgePrimitiveImage
 
 	public bool LoadMovie(string movieName, bool alpha = false, bool looping = true)
 	{
+		Texture2D previousImage = this.Image;
 		this.UnloadMovie();
 		if (!string.IsNullOrEmpty(movieName))
 		{
@@ -119,7 +120,7 @@ public class AgePrimitiveBinkMovie : AgePrimitiveImage
 			this.BinkMovie.Loop = looping;
 			this.BinkMovie.Volume = this.volume;
 			base.FlipVertical = true;
-			base.CheckImageChange(this.Image, this.BinkMovie.CPUTexture);
+			base.CheckImageChange(previousImage, this.BinkMovie.CPUTexture);
 			if (base.AgeMesh != null)
 			{
 				base.AgeMesh.MarkDirtyUv();
