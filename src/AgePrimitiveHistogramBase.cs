@@ -31,7 +31,7 @@ public class AgePrimitiveHistogramBase : AgePrimitive
 					base.AgeMesh.MarkDirtyStructure();
 				}
 			}
-			else
+			else if (this.privateValues != null)
 			{
 				for (int i = 0; i < this.privateValues.Length; i++)
 				{
