@@ -106,7 +106,7 @@ public class AgePrimitiveHistogramRadial : AgePrimitiveHistogramBase
 			Color color = TintColor;
 			float radian;
 
-			float angleOffset = 360.0f / (Values.Length);
+			float angleOffset = (ClockWise ? 360.0f : -360.0f) / (Values.Length);
 
 			// flip vertical
 			center.y = renderInfo.RenderArea.height + 1.0f - center.y;
