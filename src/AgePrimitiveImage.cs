@@ -139,7 +139,7 @@ public class AgePrimitiveImage : AgePrimitive
 		{
 			if (Application.isPlaying)
 			{
-				bool isInAtlas = renderInfo.Atlas.TextureMap.ContainsKey(Image);
+				bool isInAtlas = CustomMaterial == null && renderInfo.Atlas.TextureMap.ContainsKey(Image);
 				if (CustomMaterial != null)
 				{
 					AgeMesh = renderInfo.MeshBuilder.CheckMaterialSwitch(renderInfo.MeshBuilder.RegisterDynamicTexture(Image, CustomMaterial), this);
