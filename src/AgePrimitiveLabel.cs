@@ -160,7 +160,7 @@ public class AgePrimitiveLabel : AgePrimitive
 			{
 				char currentChar = this.translatedText[i];
 
-				if (!waitingForFirstCharOfNextLine)
+				if (!waitingForFirstCharOfNextLine || ((currentChar == '\n' || currentChar == '\r') && currentChar == this.translatedText[i - 1]))
 				{
 					if (currentChar == '\n' || currentChar == '\r')
 					{

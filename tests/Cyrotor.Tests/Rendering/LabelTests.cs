@@ -60,6 +60,8 @@ namespace Cyrotor.Tests.Rendering
 			label.Text = "AAAA BBBB\nC";
 			Assert.Equal(new[] { "AAAA", "BBBB", "C" }, label.TextLines);
 			Assert.Equal(48f, label.AgeTransform.Height);
+			label.Text = "A\n\nB";
+			Assert.Equal(new[] { "A", string.Empty, "B" }, label.TextLines);
 		}
 
 		[Fact]
