@@ -22,6 +22,8 @@ public class AgePrimitiveMovie : AgePrimitiveTexture
 
     private MovieTexture movieTexture;
 
+    private bool moviePlaybackStarted;
+
     [SerializeField]
     protected bool playOnStart = true;
 
@@ -120,7 +122,9 @@ public class AgePrimitiveMovie : AgePrimitiveTexture
                 {
                     yield return null;
                 }
+                this.movieTexture.loop = looping;
                 this.movieTexture.Play();
+                this.moviePlaybackStarted = true;
                 AudioListener audioListener = base.GetComponent<AudioListener>();
                 if (audioListener == null)
                 {
@@ -179,6 +183,7 @@ public class AgePrimitiveMovie : AgePrimitiveTexture
             this.movieTexture.Stop();
             UnityEngine.Object.Destroy(this.movieTexture);
             this.movieTexture = null;
+            this.moviePlaybackStarted = false;
         }
     }
 
@@ -192,8 +197,9 @@ public class AgePrimitiveMovie : AgePrimitiveTexture
 
     protected virtual void Update()
     {
-        if ((this.movieTexture != null) && !this.movieTexture.isPlaying)
+        if ((this.movieTexture != null) && this.moviePlaybackStarted && !this.movieTexture.isPlaying)
         {
+            this.moviePlaybackStarted = false;
             base.gameObject.SendMessage("OnMoviePlaybackComplete", this);
         }
     }

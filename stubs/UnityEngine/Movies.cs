@@ -1,8 +1,8 @@
 // Part of the stand-in for the Unity engine: movie textures read from files, and the audio source and listener
 // that play their sound. No codec is here: a movie file is the stand-in's own plain format, three little-endian
 // int32 (width, height, frame count) followed by each frame's pixels, 4 bytes (RGBA) a pixel, rows from the
-// bottom. A playing movie moves to its next frame at each camera pass and stops after its last one. No sound is
-// made: an audio source keeps its clip, volume and state.
+// bottom. A playing movie moves to its next frame at each camera pass and, after its last one, stops or, when it
+// loops, starts again. No sound is made: an audio source keeps its clip, volume and state.
 namespace UnityEngine
 {
     using System;
@@ -40,6 +40,8 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get; private set; }
+
+        public bool loop { get; set; }
 
         /// <summary>The stand-in's movies carry no sound track.</summary>
         public AudioClip audioClip
@@ -86,6 +88,10 @@ namespace UnityEngine
                 if (movie.frame + 1 < movie.frameCount)
                 {
                     movie.frame++;
+                }
+                else if (movie.loop)
+                {
+                    movie.frame = 0;
                 }
                 else
                 {

@@ -47,6 +47,8 @@ namespace Cyrotor.Tests.Rendering
 			Assert.True(((MovieTexture)movie.Texture).isPlaying);
 			EngineLoop.Run(2);
 			Assert.True(end.Count > 0);
+			EngineLoop.Run(1);
+			Assert.Equal(1, end.Count);
 		}
 
 		/// <summary>Plays a movie of three frames, once, for three frames of the loop; its mesh is drawn by then.</summary>
