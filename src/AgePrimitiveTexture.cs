@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-[RequireComponent(typeof(Camera))]
 public class AgePrimitiveTexture : AgePrimitive
 {
     [SerializeField]
