@@ -6,23 +6,25 @@ namespace Cyrotor.Interop.Bink
     public static class Bink
     {
 
+        private static BINKSNDSYSOPEN soundSystemOpen;
+
         public static int BinkSoundUseDirectSound(uint lpDS)
         {
-            return BinkSetSoundSystem(new BINKSNDSYSOPEN(BinkOpenDirectSound), lpDS);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenDirectSound), lpDS);
         }
         public static int BinkSoundUseWaveOut(uint lpDS)
         {
-            return BinkSetSoundSystem(new BINKSNDSYSOPEN(BinkOpenWaveOut), lpDS);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenWaveOut), lpDS);
         }
 
         public static int BinkSoundUseCoreAudio()
         {
-            return BinkSetSoundSystem(new BINKSNDSYSOPEN(BinkOpenRADSS), 0);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenRADSS), 0);
         }
 
         public static int BinkSoundUseOpenAL()
         {
-            return BinkSetSoundSystem(new BINKSNDSYSOPEN(Bink_OpenRADSS), 0);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(Bink_OpenRADSS), 0);
         }
         //====================================
         //Bink platform specific common calls
@@ -210,7 +212,7 @@ namespace Cyrotor.Interop.Bink
         
         public static UInt32 BINK_CPU_3DNOW = 0x00000002;
         
-        public static UInt32 BINK_CPU_SSE = 0x00000003;
+        public static UInt32 BINK_CPU_SSE = 0x00000004;
         
         public static UInt32 BINK_CPU_SSE2 = 0x00000008;
         
@@ -230,8 +232,12 @@ namespace Cyrotor.Interop.Bink
 
         //Last error description (returns empty string if no error)
         [DllImport("binkw64", EntryPoint = "BinkGetError")]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string BinkGetError();
+        private static extern IntPtr BinkGetErrorPtr();
+
+        public static string BinkGetError()
+        {
+            return Marshal.PtrToStringAnsi(BinkGetErrorPtr());
+        }
 
 
         //Open a Bink file, ready for decompression
