@@ -36,7 +36,7 @@ namespace Cyrotor
         {
             // Rounds up to whole bytes: 16 bits gives (15 / 8) + 1 = 2 bytes, and 17 bits gives
             // (16 / 8) + 1 = 3 bytes.
-            uint size = ((numberOfBits - 1u) / 8u) + 1u;
+            uint size = numberOfBits == 0u ? 0u : ((numberOfBits - 1u) / 8u) + 1u;
             this.bits = new byte[size];
             this.Clear();
         }
@@ -182,7 +182,7 @@ namespace Cyrotor
             {
                 // Rounds up to whole bytes like the constructor; Array.Resize keeps the low bytes,
                 // zero-fills new ones when growing and drops the high bytes when shrinking.
-                uint newSize = ((value - 1u) / 8u) + 1u;
+                uint newSize = value == 0u ? 0u : ((value - 1u) / 8u) + 1u;
                 Array.Resize(ref this.bits, (int)newSize);
             }
         }

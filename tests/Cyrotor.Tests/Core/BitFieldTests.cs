@@ -38,6 +38,10 @@ namespace Cyrotor.Tests.Core
             bits.Size = 9u;
             Assert.Equal(16u, bits.Size);
             Assert.False(bits.IsOn(40));
+
+            BitField empty = new BitField(0u);
+            empty.SetOn(3);
+            Assert.Equal(8u, empty.Size);
         }
 
         [Fact]
