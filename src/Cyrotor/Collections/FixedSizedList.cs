@@ -30,6 +30,12 @@ namespace Cyrotor.Collections
         {
             if (this.MaximumSize >= 0)
             {
+                if (this.MaximumSize == 0)
+                {
+                    this.Clear();
+                    return;
+                }
+
                 while (this.Count + 1 > this.MaximumSize)
                 {
                     this.RemoveAt(0);
