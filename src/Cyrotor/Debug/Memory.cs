@@ -89,12 +89,12 @@ namespace Cyrotor.Debug
                             if (member[0] is PropertyInfo)
                             {
                                 var prop = (member[0] as PropertyInfo);
-                                value = prop.GetValue(target, null).ToString();
+                                value = Convert.ToString(prop.GetValue(target, null));
                             }
                             if (member[0] is FieldInfo)
                             {
                                 var field = (member[0] as FieldInfo);
-                                value = field.GetValue(target).ToString();
+                                value = Convert.ToString(field.GetValue(target));
                             }
                             if (string.IsNullOrEmpty(value) == false)
                             {
