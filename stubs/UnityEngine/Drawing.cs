@@ -109,6 +109,11 @@ namespace UnityEngine
         {
             return true;
         }
+
+        /// <summary>Holds no pixels, so there is nothing to free.</summary>
+        public void Release()
+        {
+        }
     }
 
     /// <summary>A shader known by name: Shader.Find makes it on the first call and hands the same one after.</summary>

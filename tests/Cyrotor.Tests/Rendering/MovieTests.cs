@@ -24,6 +24,9 @@ namespace Cyrotor.Tests.Rendering
 
 			EngineLoop.Run(3);
 			Assert.True(movie.BinkMoviePlaybackComplete);
+			movie.BinkMoviePlaybackComplete = false;
+			EngineLoop.Run(1);
+			Assert.False(movie.BinkMoviePlaybackComplete);
 		}
 
 		[Fact]

@@ -66,6 +66,8 @@ public class BinkMovie : MonoBehaviour
 
     public static bool BinkInitialized { get; private set; }
 
+    private static int liveMovies = 0;
+
 	public string MovieName = string.Empty;
 
     public BinkMovieType MovieType = BinkMovieType.Overlay;
@@ -106,6 +108,8 @@ public class BinkMovie : MonoBehaviour
     // cache of renderer
     private Renderer cachedRenderer = null;
 
+    private long completedPasses = 0;
+
     public static float GetExtraEditorYOffset()
     {
         float extraYOffset = 0.0f;
@@ -132,17 +136,28 @@ public class BinkMovie : MonoBehaviour
     {
 		this.BinkMovieData = new BinkMovieData();
         this.cachedRenderer = this.GetComponent<Renderer>();
+        liveMovies++;
+    }
+
+    private static void ReleaseTexture(Texture texture)
+    {
+        if (texture == null)
+        {
+            return;
+        }
+
+        RenderTexture renderTexture = texture as RenderTexture;
+        if (renderTexture != null)
+        {
+            renderTexture.Release();
+        }
+
+        Destroy(texture);
     }
 
     protected virtual void OnDestroy()
     {
-        if (BinkInitialized)
-        {
-            BinkRenderQueueShutdown();
-            BinkRenderQueueDestroyShaders();
-
-			BinkInitialized = false;
-        }
+        liveMovies--;
 
         if (this.BinkMovieData.Bink != IntPtr.Zero)
         {
@@ -155,10 +170,28 @@ public class BinkMovie : MonoBehaviour
             this.BinkMovieData.Bink = IntPtr.Zero;
         }
 
+        if (BinkInitialized && liveMovies <= 0)
+        {
+            BinkRenderQueueShutdown();
+            BinkRenderQueueDestroyShaders();
+
+			BinkInitialized = false;
+        }
+
         if(MovieType == BinkMovieType.CPUTexture && this.cpuPixelsHandle.IsAllocated)
         {
             this.cpuPixelsHandle.Free();
         }
+
+        ReleaseTexture(this.gpuYRenderTexture);
+        ReleaseTexture(this.gpuCBRenderTexture);
+        ReleaseTexture(this.gpuCRRenderTexture);
+        ReleaseTexture(this.gpuARenderTexture);
+        ReleaseTexture(this.gpuYTexture);
+        ReleaseTexture(this.gpuCBTexture);
+        ReleaseTexture(this.gpuCRTexture);
+        ReleaseTexture(this.gpuATexture);
+        ReleaseTexture(this.cpuTexture);
     }
 
     protected virtual IEnumerator Start()
@@ -303,8 +336,9 @@ public class BinkMovie : MonoBehaviour
             {
                 var summary = new Cyrotor.Interop.Bink.Bink.BINKSUMMARY();
                 Cyrotor.Interop.Bink.Bink.BinkGetSummary(this.BinkMovieData.Bink, ref summary);
-                if (summary.TotalPlayedFrames >= summary.TotalFrames)
+                if ((long)summary.TotalPlayedFrames >= (long)summary.TotalFrames * (this.completedPasses + 1))
                 {
+                    this.completedPasses++;
                     // movie is over, signal end
                     this.gameObject.SendMessage("OnBinkMoviePlaybackComplete", this);
 
