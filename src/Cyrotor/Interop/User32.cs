@@ -216,7 +216,7 @@ namespace Cyrotor.Interop
         [DllImport(Dll, EntryPoint = "LoadCursorFromFile")]
         public static extern IntPtr LoadCursorFromFile(string lpFileName);
 
-        [DllImport(Dll, CharSet = CharSet.Auto, EntryPoint = "SetClassLong", ExactSpelling = true)]
+        [DllImport(Dll, CharSet = CharSet.Auto, EntryPoint = "SetClassLong")]
         public static extern IntPtr SetClassLong(HandleRef hWnd, int nIndex, long dwNewLong);
 
         [DllImport(Dll, EntryPoint = "SetClassLong")]
