@@ -211,10 +211,11 @@ public class BezierPathDetailed : ICloneable {
     #region Public API
 
     public virtual object Clone() {
-        // MemberwiseClone copies fields shallowly. The clone shares the controlPoints array and
-        // the arcData list with the original, so BuildCurve on either clears and refills the arcs
-        // both see.
+        // MemberwiseClone copies fields shallowly. The clone shares the controlPoints array with
+        // the original but gets its own copy of the arcs, so BuildCurve on one leaves the other's
+        // arcs intact.
         BezierPathDetailed clone = (BezierPathDetailed)this.MemberwiseClone();
+        clone.arcData = this.arcData.ConvertAll(arc => (ArcData)arc.Clone());
         return clone;
     }
 
@@ -244,7 +245,11 @@ public class BezierPathDetailed : ICloneable {
             // PrecisionStep 0.25 the samples fall at 0.25, 0.5, 0.75 and 1.0, giving four arcs
             // before the closing one.
             while (time < 1.0f) {
-                Vector3 currentArcPosition = this.GetPointAtTime(time + this.PrecisionStep);
+                float nextTime = time + this.PrecisionStep;
+                if (nextTime > 1.0f - this.PrecisionStep * 0.5f) {
+                    nextTime = 1.0f;
+                }
+                Vector3 currentArcPosition = this.GetPointAtTime(nextTime);
                 arcDir = currentArcPosition - lastArcPosition;
 
                 // Despite its name this is the chord length in world units. Summed, these chords
@@ -269,7 +274,7 @@ public class BezierPathDetailed : ICloneable {
                 this.arcData.Add(currentArcData);
 
                 lastArcPosition = currentArcPosition;
-                time += this.PrecisionStep;
+                time = nextTime;
             }
 
             //to ensure a coherent ending rotation compared to initial rotation

@@ -49,6 +49,10 @@ namespace Cyrotor.Tests.Core
             Near(new Vector3(4f, 0f, 0f), position);
             Assert.False(curve.ImproveCurveEnabled);
             Assert.Equal(1f, curve.RequestedTimeCoef);
+
+            BezierPathDetailed coarse = new BezierPathDetailed(Straight, 0.3f, 0f, 1f);
+            coarse.BuildCurve();
+            Assert.Equal(4f, coarse.CurveLength, 4);
         }
 
         [Fact]
