@@ -131,11 +131,12 @@ public class BezierPathDetailedInterpolation : BezierPathDetailed {
 
         float currentLength = 0.0f;
         for (int i = 0; i < subCurves.Length; i++) {
-            // The first subcurve ending at or beyond distance answers with a distance local to it.
-            // A distance exactly on a junction goes to the earlier subcurve, which returns its end
-            // pose with false. Past the total length nothing matches, and zero, identity and false
+            // The first subcurve ending beyond distance, or the last one at its end, answers with a
+            // distance local to it.
+            // A distance exactly on a junction goes to the later subcurve, as its start. Past the
+            // total length nothing matches, and zero, identity and false
             // come back.
-            if (distance <= currentLength + subCurves[i].CurveLength) {
+            if (distance < currentLength + subCurves[i].CurveLength || (i == subCurves.Length - 1 && distance <= currentLength + subCurves[i].CurveLength)) {
                 return subCurves[i].GetCurvePositionAndRotation(distance - currentLength, out position, out rotation);
             }
             currentLength += subCurves[i].CurveLength;

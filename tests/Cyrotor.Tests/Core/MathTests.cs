@@ -108,6 +108,9 @@ namespace Cyrotor.Tests.Core
             Near(Vector3.zero, position);
             curve.GetCurvePositionAndRotation(curve.CurveLength + 1f, ref reference, out position, out rotation);
             Near(new Vector3(10f, 10f, 0f), position);
+            float junction = curve.GetArcByIndex(4).AccumulatedLength;
+            Assert.True(curve.GetCurvePositionAndRotation(junction, out position, out rotation));
+            Near(new Vector3(10f, 0f, 0f), position);
         }
 
         [Fact]
