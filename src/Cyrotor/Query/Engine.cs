@@ -46,7 +46,7 @@ namespace Cyrotor.Query {
                 while (sourceEnumerator.MoveNext()) {
 
 
-                    if (currentInputType == null) {
+                    if (sourceEnumerator.Current != null) {
                         currentInputType = sourceEnumerator.Current.GetType();
                     }
 
@@ -285,7 +285,7 @@ namespace Cyrotor.Query {
 
         public bool FlushTemporaryEnumerables() {
             for (int i = 0; i < this.temporaryEnumarableKeyword.Count; i++) {
-                if (!this.UnRegisterEnumerable(this.temporaryEnumarableKeyword[i])) {
+                if (this.enumerators.ContainsKey(this.temporaryEnumarableKeyword[i]) && !this.UnRegisterEnumerable(this.temporaryEnumarableKeyword[i])) {
                     return false;
                 }
             }

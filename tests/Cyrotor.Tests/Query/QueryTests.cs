@@ -45,6 +45,7 @@ namespace Cyrotor.Tests.Query
             List<object> cities = engine.Query(new StaticString[] { "Empires", "Cities" });
             Assert.Equal("CityA,CityB,CityC", Names(cities));
             Assert.Equal("CityC", Names(engine.Filter(cities, new PathPrerequisite("ClassCity,CityImprovementWalls", false))));
+            Assert.Equal(2, engine.Filter(new object[] { "Capital" }.Concat(cities), new PathPrerequisite("ClassCity,CityImprovementWalls", false)).Count);
             Assert.Equal("CityB,CityC,CityA", Names(engine.Sort(cities, "Population")));
             Assert.Throws<InvalidQueryException>(() => engine.Query(new StaticString[] { "Kingdoms" }));
             Assert.Throws<InvalidQueryException>(() => engine.Query(new StaticString[] { "Empires", "Armies" }));
