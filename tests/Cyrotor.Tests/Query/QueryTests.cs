@@ -62,6 +62,7 @@ namespace Cyrotor.Tests.Query
                 "<OrderBy><Sorter xsi:type=\"xsd:string\">Population</Sorter></OrderBy></XmlQuery>");
 
             Assert.Equal("CityC,CityA", Names(query.Execute(engine)));
+            Assert.Equal("CityA,CityB,CityC", Names(new XmlQuery { XmlSerializableSource = "Empires, Cities" }.Execute(engine)));
             Assert.Equal("CityC", Names(new XmlQueryFirst { Query = query }.Execute(engine)));
             Assert.Equal("CityA", Names(new XmlQueryLast { Query = query }.Execute(engine)));
             Assert.Single(new XmlQueryAny { Query = query }.Execute(engine));

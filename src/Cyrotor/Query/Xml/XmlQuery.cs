@@ -31,7 +31,7 @@ namespace Cyrotor.Query.Xml {
             get { return this.source; }
             set {
                 this.source = value;
-                string[] items = value.Split(Separators, StringSplitOptions.None);
+                string[] items = value.Split(Separators, StringSplitOptions.RemoveEmptyEntries);
 
                 this.Source = new StaticString[items.Length];
                 for (int i = 0; i < items.Length; i++) {
