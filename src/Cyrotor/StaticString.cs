@@ -170,6 +170,8 @@ namespace Cyrotor {
 
             string x = reader.ReadString();
 
+            lock (handles) {
+
             int index;
             if (handles.TryGetValue(x, out index)) {
                 this.Handle = index;
@@ -177,6 +179,7 @@ namespace Cyrotor {
                 this.Handle = strings.Count;
                 strings.Add(x);
                 handles.Add(x, this.Handle);
+            }
             }
 
         }
