@@ -89,6 +89,11 @@ namespace Cyrotor
 		{
 			// Trim spaces inside tag
 			tag = tag.Replace(" ", string.Empty);
+			// A piece made only of spaces adds no tag.
+			if (tag.Length == 0)
+			{
+				return;
+			}
 			// The explicit cast receives the text with its spaces removed, so "Heavy Unit" becomes
 			// the tag "HeavyUnit".
 			this.AddTag((StaticString)tag);
