@@ -304,6 +304,8 @@ namespace Cyrotor.Threading
 		/// </summary>
 		public void LogHandledExceptions()
 		{
+			lock (this.ExceptionsHandled)
+			{
 			for (int i = 0; i < this.ExceptionsHandled.Count; i++)
 			{
 				// Each kept exception is logged with the thread name, its message and its stack
@@ -312,6 +314,7 @@ namespace Cyrotor.Threading
 			}
 			// The list is emptied, so a second call logs nothing already reported.
 			this.ExceptionsHandled.Clear();
+			}
 		}
 
 		/// <summary>
@@ -390,7 +393,7 @@ namespace Cyrotor.Threading
                 if (!this.aborted)
                 {
                     Diagnostics.LogError("Exception caught: {0}\n{1}", ex.ToString(), ex.StackTrace);
-					this.ExceptionsHandled.Add(ex);
+					lock (this.ExceptionsHandled) { this.ExceptionsHandled.Add(ex); }
                 }
 			}
 		}
@@ -416,7 +419,7 @@ namespace Cyrotor.Threading
                 if (!this.aborted)
                 {
                     Diagnostics.LogError("Exception caught: {0}\n{1}", ex.ToString(), ex.StackTrace);
-					this.ExceptionsHandled.Add(ex);
+					lock (this.ExceptionsHandled) { this.ExceptionsHandled.Add(ex); }
                 }
 			}
 		}
