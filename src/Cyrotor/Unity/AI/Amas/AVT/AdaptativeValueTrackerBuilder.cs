@@ -208,7 +208,8 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 			{
 				this.startValue = this.RangeMiddle;
 			}
-			if (this.deltaManager == null)
+			IDeltaManager deltaManager = this.deltaManager;
+			if (deltaManager == null)
 			{
 				IGeometricDeltaEvolution geometricDeltaEvolution = null;
 				if (this.isDeterministicDelta)
@@ -230,15 +231,15 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 				}
 				if (double.IsNaN(this.deltaMax))
 				{
-					this.deltaManager = new StandardDeltaManager(this.deltaMin, this.Range, geometricDeltaEvolution, deltaManagerDecision);
+					deltaManager = new StandardDeltaManager(this.deltaMin, this.Range, geometricDeltaEvolution, deltaManagerDecision);
 				}
 				else
 				{
-					this.deltaManager = new StandardDeltaManager(this.deltaMin, this.deltaMax, geometricDeltaEvolution, deltaManagerDecision);
+					deltaManager = new StandardDeltaManager(this.deltaMin, this.deltaMax, geometricDeltaEvolution, deltaManagerDecision);
 				}
 				if (this.isBoundedDelta)
 				{
-					this.deltaManager = new BoundedDeltaManager(this.deltaManager);
+					deltaManager = new BoundedDeltaManager(deltaManager);
 				}
 			}
 			if (this.adaptativeValueTrackerFactory == null)
@@ -259,7 +260,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 					this.adaptativeValueTrackerFactory = new StandardAdaptativeValueTrackerFactory();
 				}
 			}
-			return this.adaptativeValueTrackerFactory.CreateInstance(this.lowerBound, this.upperBound, this.startValue, this.deltaManager);
+			return this.adaptativeValueTrackerFactory.CreateInstance(this.lowerBound, this.upperBound, this.startValue, deltaManager);
 		}
 		
 		private void CheckStateConsistency()
