@@ -15,7 +15,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
             this.UpdateDelta(feedback);
             if (feedback != AdaptativeValueTrackerFeedback.Good)
             {
-                this.value = (float)(this.value + (this.DeltaManager.Delta * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1)));
+                this.value = this.value + (this.DeltaManager.Delta * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1));
             }
             if (!this.IsInsideBounds(this.value))
             {
@@ -29,7 +29,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
             double num2 = this.DeltaManager.AdvancedDeltaManager.GetDeltaIf(new DeltaManagerDirection?(this.GetDirectionFromFreedback(feedback)));
             if (feedback != AdaptativeValueTrackerFeedback.Good)
             {
-                num = (float)(num + (num2 * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1)));
+                num = num + (num2 * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1));
             }
             return num;
         }
