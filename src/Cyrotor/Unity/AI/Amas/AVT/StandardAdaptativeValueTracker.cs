@@ -209,7 +209,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
                 {
                     throw new ArgumentException("criticity > 1");
                 }
-                int num = (int)Math.Round((double)((float)(value * (double)(this.DeltaManager.AdvancedDeltaManager.NumberOfGeometricSteps))));
+                int num = (int)Math.Round((double)((float)(value * (double)(this.DeltaManager.AdvancedDeltaManager.NumberOfGeometricSteps - 1)))) + 1;
                 this.DeltaManager.AdvancedDeltaManager.GeometricStepNumber = num;
             }
         }
