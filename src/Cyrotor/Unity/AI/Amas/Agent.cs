@@ -456,9 +456,9 @@ namespace Cyrotor.Unity.AI.Amas
             this.ValueMin = agentDefinition.ValueMin;
             this.ValueMax = agentDefinition.ValueMax;
             Diagnostics.Assert(!float.IsInfinity(ValueMin), "Minimum value ({0}) is an infinity value for agent {1}.", ValueMin, Path);
-            Diagnostics.Assert(!float.IsNaN(ValueMin), "Minimum value is not a number for agent {1}.", Path);
+            Diagnostics.Assert(!float.IsNaN(ValueMin), "Minimum value is not a number for agent {0}.", Path);
             Diagnostics.Assert(!float.IsInfinity(ValueMax), "Maximum value ({0}) is an infinity value for agent {1}.", ValueMax, Path);
-            Diagnostics.Assert(!float.IsNaN(ValueMax), "Maximum value is not a number for agent {1}.", Path);
+            Diagnostics.Assert(!float.IsNaN(ValueMax), "Maximum value is not a number for agent {0}.", Path);
             Diagnostics.Assert(ValueMax > ValueMin, "Maximum value ({0}) must be greater than minimum value {1} for agent {2}.", ValueMax, ValueMin, Path);
             
             LoadCurve(agentDefinition.AnimationCurveReference);
