@@ -2,6 +2,7 @@ using System.Xml.Serialization;
 using Cyrotor.Unity.Xml;
 using Cyrotor.Unity.Framework;
 using System;
+using System.Globalization;
 
 
 
@@ -29,12 +30,12 @@ namespace Cyrotor.Unity.AI.Amas
             [XmlText]
             public string XmlSerializableValue
             {
-                get { return this.Value == null ? string.Empty : this.Value.ToString(); }
+                get { return this.Value == null ? string.Empty : Convert.ToString(this.Value, CultureInfo.InvariantCulture); }
                 set
                 {
                     // const
                     float constValue;
-                    if (float.TryParse(value, out constValue))
+                    if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out constValue))
                     {
                         this.Value = constValue;
                         return;
