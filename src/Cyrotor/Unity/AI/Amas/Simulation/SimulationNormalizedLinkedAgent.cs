@@ -72,7 +72,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			{
 				Agent agent = this.linkedAgents[i];
 				Diagnostics.Assert(agent != null);
-				if (!agent.Enable)
+				if (agent == null || !agent.Enable)
 				{
 					continue;
 				}
