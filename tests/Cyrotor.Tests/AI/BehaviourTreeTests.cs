@@ -30,6 +30,11 @@ namespace Cyrotor.Tests.AI
 			Assert.Equal(State.Success, new BehaviourTree(loop, false).Execute());
 			Assert.Equal(3, counted.Executions);
 			Assert.Equal(3, loop.LoopNumber);
+
+			Leaf inner = new Leaf(State.Success);
+			loop = Node(new BehaviourTreeNode_Loop { LoopCount = 3 }, new Leaf(State.Success), Node(new BehaviourTreeNode_Sequence(), inner));
+			Assert.Equal(State.Success, new BehaviourTree(loop, false).Execute());
+			Assert.Equal(3, inner.Executions);
 		}
 
 		[Fact]

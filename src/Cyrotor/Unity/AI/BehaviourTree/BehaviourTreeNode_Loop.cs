@@ -52,7 +52,10 @@ namespace Cyrotor.Unity.AI.BehaviourTree
                 }
 
                 this.Index = 0;
-                this.Children[0].Reset();
+                foreach (var child in this.Children)
+                {
+                    child.Reset();
+                }
                 return this.Execute(behaviourTree, null);
             }
 
