@@ -433,10 +433,13 @@ namespace Cyrotor.Unity.AI.Decision
 
 		private void Flo_DisplayAIParameter(string prefix, string parameterName, AIParameterResult<TContext> parammeResult)
 		{
-			// Output rows are listed even when they are zero; only the conversion rows below
-			// honour displayNulElements.
+			// Output rows and the conversion rows below both honour displayNulElements.
 			for (int i = 0; i < parammeResult.OutputResults.Count; i++)
 			{
+				if (!this.displayNulElements && Mathf.Abs(parammeResult.OutputResults[i].FinalValue) <= float.Epsilon)
+				{
+					continue;
+				}
 				string formatedSymbol = parammeResult.OutputResults[i].ModifierValue >= 0.0f ? "+" : string.Empty;
 				// Each row reads final = modifier*normalized, with the raw value in parentheses.
 				string content = this.FormatLabelContent("{0} {1} :{2}{3} = {4}*{5} (Raw={6})", prefix, parameterName, formatedSymbol, parammeResult.OutputResults[i].FinalValue, parammeResult.OutputResults[i].ModifierValue, parammeResult.OutputResults[i].NormalizedValue, parammeResult.OutputResults[i].RawValue);
