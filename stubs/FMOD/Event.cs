@@ -124,7 +124,7 @@ namespace FMOD
 
         public RESULT start()
         {
-            this.state = EVENT_STATE.READY | EVENT_STATE.CHANNELSACTIVE;
+            this.state = EVENT_STATE.READY | EVENT_STATE.PLAYING | EVENT_STATE.CHANNELSACTIVE;
             this.StartTime = UnityEngine.Time.realtimeSinceStartup;
             if (this.EventSystem != null && !this.EventSystem.Playing.Contains(this))
             {

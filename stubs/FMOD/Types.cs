@@ -21,6 +21,7 @@ namespace FMOD
         ERROR = 2,
         CHANNELSACTIVE = 4,
         STARVING = 8,
+        PLAYING = 16,
     }
 
     [Flags]

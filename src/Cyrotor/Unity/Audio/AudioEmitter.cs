@@ -388,7 +388,7 @@ namespace Cyrotor.Unity.Audio
             }
             Diagnostics.Assert(this.parentTransform != null);
             this.Position = this.parentTransform.position;
-            this.Velocity = (this.Position - this.lastPosition) / Time.deltaTime;
+            this.Velocity = ((Time.deltaTime > 0f) ? ((this.Position - this.lastPosition) / Time.deltaTime) : Vector3.zero);
             this.Orientation = this.parentTransform.forward;
             this.UpdateNormalEvents();
             this.UpdatePersistantEvents();
@@ -445,6 +445,10 @@ namespace Cyrotor.Unity.Audio
                             if ((eventState & FMOD.EVENT_STATE.STARVING) != 0)
                             {
                                 Diagnostics.LogWarning("Event is starving, maybe there is too much events played.");
+                                this.fmodEvents.Remove(fmodEvent);
+                            }
+                            else if ((eventState & FMOD.EVENT_STATE.PLAYING) == 0)
+                            {
                                 this.fmodEvents.Remove(fmodEvent);
                             }
                         }
