@@ -122,7 +122,7 @@ namespace Cyrotor.Unity.Audio
                     {
                         this.definition.ParameterName,
                         this.Name,
-                        eventNamePointer
+                        System.Runtime.InteropServices.Marshal.PtrToStringAnsi(eventNamePointer)
                     });
                 }
                 else
