@@ -14,7 +14,7 @@ namespace Cyrotor.Unity.Audio
         {
             get
             {
-                return string.Format("{0},{1}", this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
             }
 
             set
