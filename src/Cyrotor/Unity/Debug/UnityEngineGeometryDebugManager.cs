@@ -167,6 +167,7 @@ namespace Cyrotor.Unity.Debug
 				this.gameObjectAndMeshHolderVertexCapacity = vertexCapacity;
 				this.gameObjectAndMeshHolderIndexCapacity = indexCapacity;
 				this.meshTopology = meshTopology;
+				this.Material = material;
 			}
 
 			public void Clear()
