@@ -284,7 +284,10 @@ namespace Cyrotor.Unity.Gui
 
 					guiPanel.Initialize();
 					guiPanel.IsVisible = false;
-					this.panels.Add(guiPanel.name, guiPanel);
+					if (!this.panels.ContainsKey(guiPanel.name))
+					{
+						this.panels.Add(guiPanel.name, guiPanel);
+					}
 				}
 
 				this.SetLastError(Error.SeverityInfo, "The scene has been loaded.");
