@@ -35,6 +35,14 @@ namespace Cyrotor.Tests.Gui
 			GuiBoot.Assert(() => mainMenu.IsVisible && !mainMenu.IsShowing);
 			guiManager.Hide("MainMenuScreen");
 			GuiBoot.Assert(() => !mainMenu.IsVisible && !mainMenu.IsHiding);
+
+			// A panel unloaded while it is hiding can be hidden again.
+			guiManager.Show("MainMenuScreen");
+			GuiBoot.Assert(() => mainMenu.IsVisible && !mainMenu.IsShowing);
+			guiManager.Hide("MainMenuScreen");
+			mainMenu.Unload();
+			guiManager.Hide("MainMenuScreen");
+			GuiBoot.Assert(() => !mainMenu.IsVisible && !mainMenu.IsHiding);
 		}
 
 		[Fact]

@@ -464,6 +464,9 @@ namespace Cyrotor.Unity.Gui
                     this.loading = null;
                 }
                 base.StopAllCoroutines();
+                this.showing = null;
+                this.hiding = null;
+                this.initializing = null;
                 if (this.Game != null)
                 {
                     this.OnUnloadGame(this.Game);
