@@ -258,6 +258,7 @@ namespace Cyrotor.Unity.Gui
 			if (tooltipController == null)
 			{
 				Diagnostics.LogWarning("Cannot find the Tooltip controller in the gui scene.\nNo tooltip will be displayed.");
+				this.loading = null;
 				yield break;
 			}
 			else
@@ -265,6 +266,7 @@ namespace Cyrotor.Unity.Gui
 				if (tooltipController.TooltipRoot == null)
 				{
 					Diagnostics.LogWarning("Cannot find the Tooltip root in the tooltip controller.\nNo tooltip will be displayed.");
+					this.loading = null;
 					yield break;
 				}
 				else
@@ -273,6 +275,7 @@ namespace Cyrotor.Unity.Gui
 					if (tooltipDescriptionDatabase == null)
 					{
 						Diagnostics.LogWarning("Cannot find the Tooltip database.\nNo tooltip will be displayed.");
+						this.loading = null;
 						yield break;
 					}
 					else
