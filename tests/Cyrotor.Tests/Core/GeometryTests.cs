@@ -56,6 +56,7 @@ namespace Cyrotor.Tests.Core
             Assert.True(arc.Contains(new Vector2(1f, 1f)));
             Assert.False(arc.Contains(new Vector2(-1f, 1f)));
             Assert.False(arc.Contains(new Vector2(4f, 4f)));
+            Assert.True(new Arc(Vector2.zero, -0.5f, 0.5f, 5f).Contains(new Vector2(1f, 0.1f)));
             Near(new Vector2(0f, 5f), arc.EndSegment.ExtremityPoint2);
             Assert.Equal(0.1f, new Arc(Vector2.zero, 0.1f - Helper.TwoPi, 1f, 1f).StartAngleInRad, 4);
             Assert.Equal(float.MaxValue, new Arc(Vector2.zero, 0f, 1f, float.PositiveInfinity).StartSegment.Vector.x);

@@ -158,7 +158,12 @@ namespace Cyrotor.Unity.Math
             float pointAngleInRad = Helper.GetPositiveAngle(Mathf.Atan2(vector.y, vector.x));
 
             // Checking if this angle is between the arc's Angles.
-            return pointAngleInRad >= this.StartAngleInRad && pointAngleInRad <= this.EndAngleInRad;
+            if (this.StartAngleInRad <= this.EndAngleInRad)
+            {
+                return pointAngleInRad >= this.StartAngleInRad && pointAngleInRad <= this.EndAngleInRad;
+            }
+
+            return pointAngleInRad >= this.StartAngleInRad || pointAngleInRad <= this.EndAngleInRad;
         }
 
         #endregion Public Methods and Operators
