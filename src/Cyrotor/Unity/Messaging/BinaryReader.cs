@@ -51,7 +51,7 @@ namespace Cyrotor.Unity.Messaging
 
         public override bool ReadBoolean()
         {
-            this.Read(buffer, 0, 1);
+            this.InternalFill(1);
             return BitConverter.ToBoolean(buffer, 0);
         }
 
@@ -108,7 +108,7 @@ namespace Cyrotor.Unity.Messaging
                     Array.Resize(ref buffer, newLength);
                 }
 
-                this.Read(buffer, 0, length);
+                this.InternalFill(length);
 
                 return this.Encoding.GetString(buffer, 0, length);
             }
@@ -138,9 +138,24 @@ namespace Cyrotor.Unity.Messaging
 
         #region Methods
 
+        private void InternalFill(int count)
+        {
+            int offset = 0;
+            while (offset < count)
+            {
+                int read = this.Read(buffer, offset, count - offset);
+                if (read == 0)
+                {
+                    throw new EndOfStreamException();
+                }
+
+                offset += read;
+            }
+        }
+
         private void InternalReadBytes(int count)
         {
-            this.Read(buffer, 0, count);
+            this.InternalFill(count);
 
             if (BitConverter.IsLittleEndian)
             {
