@@ -49,6 +49,7 @@ namespace Cyrotor.Unity.Messaging
             }
             catch
             {
+                return null;
             }
 
             return result;
