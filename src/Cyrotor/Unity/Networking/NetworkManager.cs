@@ -130,6 +130,7 @@ namespace Cyrotor.Unity.Networking
 						case SessionMode.Public:
 						case SessionMode.Protected:
 						case SessionMode.Private:
+							SteamNetworkingService.MessageReceived -= new System.EventHandler<SteamNetworkingMessageReceivedEventArgs>(SteamNetworkingService_MessageReceived);
 							SteamNetworkingService.MessageReceived += new System.EventHandler<SteamNetworkingMessageReceivedEventArgs>(SteamNetworkingService_MessageReceived);
 							coroutine = UnityCoroutine.StartCoroutine(this, Synchronize(e.Session), null);
 							break;
