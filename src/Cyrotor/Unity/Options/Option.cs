@@ -257,9 +257,8 @@ namespace Cyrotor.Unity.Options
 					if (this.latentValue == null)
 					{
 						this.latentValue = this.PropertyInfo.GetValue(this.Provider, null);
-						this.latentValue = Convert.ChangeType(this.latentValue, typeof(T));
 					}
-					return (T)this.latentValue;
+					return (T)Convert.ChangeType(this.latentValue, typeof(T));
 				}
 
 				object currentValue = this.PropertyInfo.GetValue(this.Provider, null);
