@@ -27,6 +27,11 @@ namespace UnityEngine
 
         public string error { get; private set; }
 
+        public void Dispose()
+        {
+            this.bytes = null;
+        }
+
         public bool isDone
         {
             get { return true; }

@@ -55,6 +55,13 @@ namespace Cyrotor.Unity.Resources
 			WWW www = new WWW(url);
 			yield return www;
 
+			if (!string.IsNullOrEmpty(www.error) || www.assetBundle == null)
+			{
+				Diagnostics.LogWarning("Failed to load asset bundle from url '" + url + "': " + www.error);
+				www.Dispose();
+				yield break;
+			}
+
 			AssetBundle bundle = www.assetBundle;
 
 			AssetBundleListing listing = bundle.Load("#AssetBundleListing") as AssetBundleListing;
@@ -67,6 +74,7 @@ namespace Cyrotor.Unity.Resources
 			}
 
 			www.assetBundle.Unload(true);
+			www.Dispose();
 		}
 
 		private IEnumerator LoadAssetBundles()
