@@ -77,7 +77,7 @@ namespace Cyrotor.Unity.Runtime.Plugins
 
 			Diagnostics.Log("Loading plugin files for database of type '{0}'...", this.DataType.ToString());
 
-			for (int i = 0; i < this.FilePaths.Length; i++)
+			for (int i = 0; this.FilePaths != null && i < this.FilePaths.Length; i++)
 			{
 				string path = Cyrotor.Unity.Framework.Path.GetFullPath(this.FilePaths[i]);
 				if (string.IsNullOrEmpty(runtimeModule.DirectoryName) == false)
