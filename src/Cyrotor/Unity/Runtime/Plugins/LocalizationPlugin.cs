@@ -72,8 +72,10 @@ namespace Cyrotor.Unity.Runtime.Plugins
 					{
 						Databases.LoadDatabase<LocalizationDatatableElement>(file, null, null);
 					}
-					catch
-					{ }
+					catch (System.Exception exception)
+					{
+						Diagnostics.LogWarning("Failed to load localization file '{0}' for runtime module '{1}': {2}", file, runtimeModule.Name, exception.Message);
+					}
 
 					Databases.HashAlgorithm = hashAlgorithm;
 				}
