@@ -59,6 +59,7 @@ namespace Cyrotor.Tests.Framework
 			XmlSerializer extended = serializationService.GetXmlSerializer<XmlColorPalette>(new[] { typeof(XmlColorReference) });
 			Assert.NotSame(serializer, extended);
 			Assert.Same(extended, serializationService.GetXmlSerializerForType(typeof(XmlColorPalette), new[] { typeof(XmlColorReference) }));
+			Assert.NotSame(extended, serializationService.GetXmlSerializer<XmlColorPalette>(new[] { typeof(XmlNamedReference) }));
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace Cyrotor.Unity.Serialization
         /// long as the manager.
         /// </summary>
         private Dictionary<Type, XmlSerializer> cache = new Dictionary<Type, XmlSerializer>();
-        private Dictionary<Type, XmlSerializer> cacheWithExtraTypes = new Dictionary<Type, XmlSerializer>();
+        private Dictionary<string, XmlSerializer> cacheWithExtraTypes = new Dictionary<string, XmlSerializer>();
 
         public SerializationManager()
         {
@@ -69,10 +69,11 @@ namespace Cyrotor.Unity.Serialization
                 return this.GetXmlSerializerForType(type);
             }
             XmlSerializer serializer = null;
-            if (!this.cacheWithExtraTypes.TryGetValue(type, out serializer))
+            string key = type.AssemblyQualifiedName + "|" + string.Join("|", Array.ConvertAll(extraTypes, t => t.AssemblyQualifiedName));
+            if (!this.cacheWithExtraTypes.TryGetValue(key, out serializer))
             {
                 serializer = new XmlSerializer(type, extraTypes);
-                this.cacheWithExtraTypes.Add(type, serializer);
+                this.cacheWithExtraTypes.Add(key, serializer);
             }
             return serializer;
         }
