@@ -13,6 +13,7 @@ namespace Cyrotor.Interop.Steamworks
         public enum ELobbyType
         {
             k_ELobbyTypePrivate = 0,
+            k_ELobbyTypeFriendsOnly = 1,
             k_ELobbyTypePublic = 2,
         }
 

@@ -41,7 +41,7 @@ namespace Cyrotor.Tests.Game
 		public void SessionModeExtensionMapsEachLobbyModeToALobbyType()
 		{
 			Assert.Equal(SteamMatchMaking.ELobbyType.k_ELobbyTypePrivate, SessionMode.Private.ToSteamMatchMakingLobbyType());
-			Assert.Equal(SteamMatchMaking.ELobbyType.k_ELobbyTypePublic, SessionMode.Protected.ToSteamMatchMakingLobbyType());
+			Assert.Equal(SteamMatchMaking.ELobbyType.k_ELobbyTypeFriendsOnly, SessionMode.Protected.ToSteamMatchMakingLobbyType());
 			Assert.Equal(SteamMatchMaking.ELobbyType.k_ELobbyTypePublic, SessionMode.Public.ToSteamMatchMakingLobbyType());
 			Assert.Throws<ArgumentException>(() => SessionMode.Single.ToSteamMatchMakingLobbyType());
 		}

@@ -16,7 +16,7 @@ namespace Cyrotor.Unity.Session
                     return SteamMatchMaking.ELobbyType.k_ELobbyTypePrivate;
 
                 case SessionMode.Protected:
-                    return SteamMatchMaking.ELobbyType.k_ELobbyTypePublic;
+                    return SteamMatchMaking.ELobbyType.k_ELobbyTypeFriendsOnly;
 
                 case SessionMode.Public:
                     return SteamMatchMaking.ELobbyType.k_ELobbyTypePublic;
