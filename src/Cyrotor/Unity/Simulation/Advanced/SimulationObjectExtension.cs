@@ -59,6 +59,8 @@ namespace Cyrotor.Unity.Simulation.Advanced
 			if (simulationObjectModel == null)
 				throw new ArgumentNullException("simulationObjectModel");
 			while (!SimulationObject.Mutex.WaitOne()){};
+			try
+			{
 
 			Diagnostics.Assert(simulationObject != null);
 
@@ -187,8 +189,12 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					}
 				} // for index
 			}
-			// Reached on every normal return; the mutex acquired above is released only here.
-			SimulationObject.Mutex.ReleaseMutex();
+			}
+			finally
+			{
+				// Reached on every return or exception; the mutex acquired above is released only here.
+				SimulationObject.Mutex.ReleaseMutex();
+			}
 		}
 
 		/// <summary>
@@ -198,6 +204,8 @@ namespace Cyrotor.Unity.Simulation.Advanced
 		public static SimulationObject DuplicateFlat(this SimulationObject simulationObject, StaticString objectName)
 		{
 			while (!SimulationObject.Mutex.WaitOne()){};
+			try
+			{
 			Diagnostics.Assert(simulationObject != null);
 
 			simulationObject.Unsafe_Refresh();
@@ -315,8 +323,12 @@ namespace Cyrotor.Unity.Simulation.Advanced
 				} // for index
 			}
 
-			SimulationObject.Mutex.ReleaseMutex();
 			return InvisibleSimObject;
+			}
+			finally
+			{
+				SimulationObject.Mutex.ReleaseMutex();
+			}
 		} 
 		#endregion
 	} 
