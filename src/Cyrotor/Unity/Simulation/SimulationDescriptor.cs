@@ -74,7 +74,7 @@ namespace Cyrotor.Unity.Simulation
 		{
 			get
 			{
-				return this.Name.ToString();
+				return this.Name == null ? null : this.Name.ToString();
 			}
 			set
 			{
@@ -87,7 +87,7 @@ namespace Cyrotor.Unity.Simulation
 		{
 			get
 			{
-				return this.Type.ToString();
+				return this.Type == null ? null : this.Type.ToString();
 			}
 			set
 			{
