@@ -18,14 +18,15 @@ namespace Cyrotor.Unity.Simulation
 				// parenthesis, so "$(Owner.Gold)" yields the StaticString "Owner.Gold".
 				if (binding.StartsWith("$"))
 				{
-					int indexOfTargetExpression = binding.IndexOf(")", 2);
+					int startOfTargetExpression = binding.Length < 2 ? binding.Length : 2;
+					int indexOfTargetExpression = binding.IndexOf(")", startOfTargetExpression);
 					if (indexOfTargetExpression == -1)
 					{
-						indexOfTargetExpression = binding.Length - 1;
+						indexOfTargetExpression = binding.Length;
 					}
 
 					// Now extract the path between the ()
-					binding = binding.Substring(2, indexOfTargetExpression - 2);
+					binding = binding.Substring(startOfTargetExpression, indexOfTargetExpression - startOfTargetExpression);
 					return new StaticString(binding);
 				}
 				// The invariant culture makes "0.5" mean one half on any machine. The float comes
