@@ -375,9 +375,10 @@ namespace Cyrotor.Unity.Simulation
             {
                 if (this.DescriptorHolders[index].Descriptor.Type == type)
                 {
+                    var descriptor = this.DescriptorHolders[index].Descriptor;
                     Mutex.ReleaseMutex();
 
-                    yield return this.DescriptorHolders[index].Descriptor;
+                    yield return descriptor;
 
                     while (!Mutex.WaitOne())
                     {
@@ -1371,8 +1372,9 @@ namespace Cyrotor.Unity.Simulation
         }
 
         /// <summary>
-        /// A ChildrenOnly child is only unlinked. Any other child goes through RemoveChild, the
-        /// locked wrapper, which the owning thread is allowed to re-enter.
+        /// Undoes the ChildrenOnly add: the parent's downward providers are withdrawn and the child
+        /// becomes a root again. Any other child goes through RemoveChild, the locked wrapper,
+        /// which the owning thread is allowed to re-enter.
         /// </summary>
         internal void Unsafe_RemoveChild_ModifierForwardType_ChildrenOnly(SimulationObject child)
         {
@@ -1392,8 +1394,22 @@ namespace Cyrotor.Unity.Simulation
                 return;
             }
 
+            var pathContext = SimulationPathContext.GetPathContext();
+
+            if (this.ModifierForward != ModifierForwardType.ParentOnly)
+            {
+                for (int i = 0; i < this.DescendantProviders.Count; i++)
+                {
+                    pathContext.Reset(this.DescendantProviders[i], true);
+                    pathContext.Traverse(child);
+                }
+            }
+
+            SimulationPathContext.ReleasePathContext(pathContext);
+
             child.Parent = null;
             this.Children.Remove(child);
+            SimulationGlobal.Unsafe_AddRoot(child);
         }
 
         /// <summary>
@@ -2271,23 +2287,32 @@ namespace Cyrotor.Unity.Simulation
         {
             var property = this.properties.Data[propertyIndex];
 
-            for (int i = propertyIndex; i < this.propertyBits.Length; i++)
+            int lowMask = (1 << (propertyIndex % 8)) - 1;
+            for (int i = propertyIndex / 8; i < this.propertyBits.Length; i++)
             {
-                if (i + 1 < this.propertyBits.Length)
+                int bits = this.propertyBits[i];
+                if (i == propertyIndex / 8)
                 {
-                    this.propertyBits[i] = this.propertyBits[i + 1];
+                    bits = (bits & lowMask) | ((bits >> 1) & ~lowMask);
                 }
                 else
                 {
-                    this.propertyBits[i] = 0;
+                    bits >>= 1;
                 }
+
+                if (i + 1 < this.propertyBits.Length && (this.propertyBits[i + 1] & 1) != 0)
+                {
+                    bits |= 0x80;
+                }
+
+                this.propertyBits[i] = (byte)bits;
             }
 
             // Each provider whose holder belongs to another object releases one dependency count
             // on that object.
             for (int i = 0; i < property.ModifierProviders.Count; i++)
             {
-                if (property.ModifierProviders[i].DescriptorHolder.Context != this)
+                if (property.ModifierProviders[i].ModifierDescriptor.IsBindOnSource && property.ModifierProviders[i].DescriptorHolder.Context != this)
                 {
                     property.ModifierProviders[i].DescriptorHolder.Context.RemoveDependency(this);
                 }
@@ -2444,8 +2469,8 @@ namespace Cyrotor.Unity.Simulation
         /// Rebuilds the evaluation order by depth-first placement. Properties are popped from a
         /// stack, so the last one in name order is considered first; each one not yet placed is
         /// appended, and its dependencies are inserted ahead of it. On a cycle or an unknown
-        /// operand it stops without writing the byte array; otherwise every property is marked
-        /// dirty afterwards.
+        /// operand it falls back to name order; either way every property is marked dirty
+        /// afterwards.
         /// </summary>
         private void UpdatePropertiesOrder()
         {
@@ -2471,6 +2496,12 @@ namespace Cyrotor.Unity.Simulation
                 propertyOrdered.Add(property);
                 if (!this.InsertDependencies(propertyIndex, property, propertyOrdered))
                 {
+                    for (int i = 0; i < this.orderedProperties.Length; i++)
+                    {
+                        this.orderedProperties[i] = (byte)i;
+                    }
+
+                    this.SetAllPropertyBitsDirty();
                     return;
                 }
             }
