@@ -29,7 +29,7 @@ namespace Cyrotor.Unity.Simulation
             this.MaxValue = float.MaxValue;
         }
 
-        public SimulationPropertyDescriptor(string name)
+        public SimulationPropertyDescriptor(string name) : this()
         {
             this.Name = name;
         }
@@ -135,7 +135,7 @@ namespace Cyrotor.Unity.Simulation
                     return "Negative";
                 }
 
-                return this.MinValue.ToString();
+                return this.MinValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
             set
