@@ -82,6 +82,10 @@ namespace Cyrotor.Tests.Simulation
             city.SetPropertyBaseValue("Health", 30f);
             city.Refresh();
             Assert.Equal(30f, city.GetPropertyValue("Health"));
+
+            city.SetPropertyBaseValue("Health", 60f);
+            city.Refresh();
+            Assert.Equal(40f, city.GetPropertyValue("Health"));        // held at MaximumHealth
         }
 
         [Fact]

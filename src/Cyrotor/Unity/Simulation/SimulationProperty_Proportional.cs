@@ -140,14 +140,14 @@ namespace Cyrotor.Unity.Simulation
             float maxValue = GetFloatValueFromPrecomptedValue(this.proportionalDescriptor.PrecomputedMaximum);
 
             // Special case to avoid divisions by 0
-            if (maxValue == 0f || (maxValue - minValue) == 0f)
+            if ((maxValue - minValue) == 0f)
             {
                 this.currentRatio = 1f;
                 return;
             }
 
             // Inverse of the interpolation: value 50 with bounds 0 to 200 gives ratio 0.25.
-            this.currentRatio = (value - minValue) / (maxValue - minValue);
+            this.currentRatio = Mathf.Clamp01((value - minValue) / (maxValue - minValue));
         }
     }
 }
