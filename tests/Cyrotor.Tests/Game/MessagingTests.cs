@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using Cyrotor.Interop.Steamworks;
@@ -71,18 +72,17 @@ namespace Cyrotor.Tests.Game
 		}
 
 		[Fact]
-		public void AMessageClassWithoutAnIDIsLoggedAndAnUnregisteredMessageIsNotRaised()
+		public void AMessageClassWithoutAnIDIsRefusedAndAnUnregisteredMessageIsNotRaised()
 		{
 			SteamNetworkingManager steamNetworkingManager = SteamBoot.Boot<SteamNetworkingManager>(true);
-			List<string> log = SteamBoot.CaptureLog();
 			int received = 0;
 			steamNetworkingManager.MessageReceived += (sender, e) => received++;
 
-			steamNetworkingManager.RegisterMessageClass<NoIDMessage>();
+			ArgumentException exception = Assert.Throws<ArgumentException>(() => steamNetworkingManager.RegisterMessageClass<NoIDMessage>());
 			new SteamNetworkingProxy(SteamAPI.SteamNetworking, false).SendP2PMessage(Services.GetService<ISteamService>().SteamUser.SteamID, new ChatMessage());
 			UnityEngine.EngineLoop.Run(5);
 
-			Assert.Contains("Exception caught: Cannot register a message class when the message id is left at zero.", log);
+			Assert.Equal("Cannot register a message class when the message id is left at zero.", exception.Message);
 			Assert.Equal(0, received);
 		}
 

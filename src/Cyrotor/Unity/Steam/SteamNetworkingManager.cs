@@ -176,6 +176,10 @@ namespace Cyrotor.Unity.Steam
                     }
                 }
             }
+            catch (ArgumentException)
+            {
+                throw;
+            }
             catch (Exception exception)
             {
                 Diagnostics.LogError("Exception caught: {0}", exception.Message);
