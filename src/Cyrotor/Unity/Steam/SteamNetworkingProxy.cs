@@ -43,9 +43,9 @@ namespace Cyrotor.Unity.Steam
                 returnResult = this.SteamNetworking.SendP2PPacket((ulong)steamIDRemote, this.handle.AddrOfPinnedObject(), (uint)this.bytes.Length, sendMode, 0);
                 Diagnostics.Assert(returnResult, "[SteamNetworkingProxy] SendP2PMessage failed.");
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                throw exception;
+                throw;
             }
             finally
             {
