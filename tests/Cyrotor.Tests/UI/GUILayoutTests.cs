@@ -93,6 +93,10 @@ namespace Cyrotor.Tests.UI
 			Event.current = new Event { type = EventType.MouseDown, button = 0, mousePosition = new Vector2(150f, 50f) };
 			table.OnGUI(elements, 400f);
 			Assert.Equal(-1, this.Pass(table, elements, EventType.Layout));
+
+			GUI.Drawn.Clear();
+			this.Pass(table, new[] { new[] { "<color=#FF8000>{a}</color>", "1" } }, EventType.Layout);
+			Assert.Contains(GUI.Drawn, record => record.Text == "{a}");
 		}
 
 		private int Pass(GUILayout.Table<string[]> table, string[][] elements, EventType type)

@@ -110,7 +110,7 @@ namespace Cyrotor.Unity.UI
                 }
 
                 Rect previewLayoutRectangle = GUILayoutUtility.GetRect(width, height);
-                Rect newRectangle = new Rect(this.left, this.top, width + left, height + top);
+                Rect newRectangle = new Rect(this.left, this.top, width, height);
 
                 if (Event.current.type == EventType.Repaint)
                 {
@@ -140,7 +140,7 @@ namespace Cyrotor.Unity.UI
                         columnDefinition.Width = (width - this.nonExpandableColumnsWidth) / this.expandableColumnCount;
                     }
                     columnDefinition.Left = x;
-                    GUI.Label(new Rect(x, y, columnDefinition.Width, RowHeight), GUILayout.Format(this.unfancyContent, columnDefinition.Title));
+                    GUI.Label(new Rect(x, y, columnDefinition.Width, RowHeight), GUILayout.Format(this.unfancyContent, "{0}", columnDefinition.Title));
                     x += columnDefinition.Width;
                 }
 
@@ -163,7 +163,7 @@ namespace Cyrotor.Unity.UI
                             for (int cellIndex = 0; cellIndex < row.Length && cellIndex < this.columnDefinitions.Count; cellIndex++)
                             {
                                 ColumnDefinition columnDefinition = this.columnDefinitions[cellIndex];
-                                GUI.Label(new Rect(x, y, columnDefinition.Width, RowHeight), GUILayout.Format(this.unfancyContent, row[cellIndex] ?? string.Empty));
+                                GUI.Label(new Rect(x, y, columnDefinition.Width, RowHeight), GUILayout.Format(this.unfancyContent, "{0}", row[cellIndex] ?? string.Empty));
                                 x += columnDefinition.Width;
                             }
                             y += RowHeight;
@@ -228,7 +228,7 @@ namespace Cyrotor.Unity.UI
             {
                 if (GUILayout.unfancyRegex == null)
                 {
-                    GUILayout.unfancyRegex = new Regex("(<[/=a-z0-9]+>)");
+                    GUILayout.unfancyRegex = new Regex("(<[/=#a-zA-Z0-9]+>)");
                 }
                 return GUILayout.unfancyRegex;
             }
