@@ -134,11 +134,10 @@ namespace Cyrotor.Tests.View
 			return cursorManager;
 		}
 
-		/// <summary>A 4 x 4 target ten units in front of the camera, on the layer of the default cursor's mask.</summary>
+		/// <summary>A 4 x 4 target ten units in front of the camera, on the default layer.</summary>
 		private CursorTarget Target()
 		{
 			GameObject gameObject = new GameObject("Target");
-			gameObject.layer = 31;
 			gameObject.transform.position = new Vector3(0f, 0f, 10f);
 			gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 1f);
 			CursorTarget target = gameObject.AddComponent<CursorTarget>();

@@ -40,7 +40,7 @@ namespace Cyrotor.Unity.View
 
         public Cursor()
         {
-            this.LayerMask = 1 << UnityEngine.LayerMask.NameToLayer("Everything");
+            this.LayerMask = ~0;
             this.SelectionButton = MouseButton.Left;
             this.IsStatic = false;
             this.TraverseAll = false;
