@@ -28,6 +28,14 @@ namespace Cyrotor.Tests.View
 			Assert.Equal(new[] { "HighlightChanged", "Enter", "Down", "Up", "Click", "SelectionChanged", "HighlightChanged", "Exit" }, this.events);
 			Assert.Same(target, Assert.Single(cursorManager.SelectedCursorTargets));
 			Assert.Empty(cursorManager.HoveredCursorTargets);
+
+			this.events.Clear();
+			cursorManager.CursorTargetHighlightChanged += (sender, e) => this.events.Add("Highlighted");
+			cursorManager.CursorTargetSelectionChanged += (sender, e) => this.events.Add("Selected");
+			cursorManager.Select(null);
+			cursorManager.Highlight(target);
+			cursorManager.Select(target);
+			Assert.Equal(new[] { "SelectionChanged", "Selected", "HighlightChanged", "Highlighted", "SelectionChanged", "Selected" }, this.events);
 		}
 
 		[Fact]

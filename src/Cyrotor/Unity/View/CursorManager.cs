@@ -203,6 +203,8 @@ namespace Cyrotor.Unity.View
 			else if (previousCursor != null)
 			{
 				((ICursor)previousCursor).OnCursorActivate(false);
+				this.CurrentCursor = null;
+				this.OnCursorChange(new CursorChangeEventArgs(this.CurrentCursor, previousCursor));
 			}
 		}
 
@@ -287,6 +289,10 @@ namespace Cyrotor.Unity.View
 			if (cursorTarget != null)
 			{
 				this.HighlightedCursorTargets.Add(cursorTarget);
+				if (!cursorTarget.Highlighted)
+				{
+					highlightedChangedTargets.Add(cursorTarget);
+				}
 				cursorTarget.OnHighlightChanged(cursorTarget.Highlighted, true);
 			}
 
@@ -325,6 +331,10 @@ namespace Cyrotor.Unity.View
 			if (cursorTarget != null)
 			{
 				this.SelectedCursorTargets.Add(cursorTarget);
+				if (!cursorTarget.Selected)
+				{
+					selectedChangedTargets.Add(cursorTarget);
+				}
 				cursorTarget.OnSelectionChanged(cursorTarget.Selected, true);
 			}
 
