@@ -29,6 +29,7 @@ namespace Cyrotor.Tests.Mapping
             Resources.Register("Prefabs/Walls", new GameObject("Walls"));
             Resources.Register("Prefabs/Tower", new GameObject("Tower"));
             Resources.Register("Prefabs/Ruins", new GameObject("Ruins"));
+            Assert.Equal("CityNorth", Build(SimulationData.Object("City", "ClassCity")).name);
             var shader = new Shader { properties = new[] { "_MainTex", "_BumpMap" } };
             Resources.Register("Shaders/Diffuse", shader);
             var texture = new Texture2D(1, 1);

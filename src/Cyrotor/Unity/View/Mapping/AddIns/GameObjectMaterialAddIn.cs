@@ -42,7 +42,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 							string name = materials[i].name;
 							materials[i] = new Material(shader);
 							
-							name = name.Replace("(instance)", string.Empty).Trim();
+							name = name.Replace("(Instance)", string.Empty).Trim();
 							
 							
 							if (name.Contains("-base"))
@@ -76,7 +76,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 				string text3 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Prefix).ToString();
 				string text4 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Name).ToString();
 				string text5 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Suffix).ToString();
-				for (int j = 0; j < materials.Length; j++)
+				for (int j = 0; j < list.Count; j++)
 				{
 					string text6 = text2 + text3 + text4 + text5 + list[j];
 					foreach (KeyValuePair<string, string> current in this.correspondence)
