@@ -64,6 +64,10 @@ namespace Cyrotor.Unity.View.Mapping.Xml
 				{
 					method2.Invoke(this, parameters);
 				}
+				catch (TargetInvocationException)
+				{
+					throw;
+				}
 				catch
 				{
 				}
@@ -89,7 +93,10 @@ namespace Cyrotor.Unity.View.Mapping.Xml
 				for (int i = 0; i < nodes.Length; i++)
 				{
 					XmlNode node2 = nodes[i];
-					this.Traverse(node2);
+					if (node2 != null)
+					{
+						this.Traverse(ref node2);
+					}
 				}
 			}
 			if (!string.IsNullOrEmpty(node.Type))
