@@ -1,4 +1,5 @@
 using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Game;
 using Cyrotor.Unity.View;
 
 using UnityEngine;
@@ -28,6 +29,14 @@ namespace Cyrotor.Tests.View
 			Assert.False(menu.IsActive || menu.IsFocused);
 			Assert.Equal(new object[] { "north" }, world.Parameters);
 			Assert.Same(world.CameraController, Services.GetService<ICameraService>().CameraController);
+
+			Object.Destroy(menu.gameObject);
+			EngineLoop.Run(1);
+			GameManager gameManager = viewManager.transform.parent.GetComponentInChildren<GameManager>();
+			gameManager.CreateGame();
+			EngineLoop.Run(20);
+			Assert.Same(gameManager.Game, world.Game);
+			Assert.Null(menu.Game);
 		}
 
 		[Fact]

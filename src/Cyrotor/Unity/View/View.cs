@@ -185,6 +185,15 @@ namespace Cyrotor.Unity.View
 		{
 		}
 
+		protected virtual void OnDestroy()
+		{
+			IGameService gameService = Services.GetService<IGameService>();
+			if (gameService != null)
+			{
+				gameService.GameChange -= this.GameService_GameChange;
+			}
+		}
+
 		private void GameService_GameChange(object sender, GameChangeEventArgs e)
 		{
 			switch (e.Action)
