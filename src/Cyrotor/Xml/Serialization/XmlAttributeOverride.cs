@@ -47,13 +47,13 @@ namespace Cyrotor.Xml.Serialization
 				}
 				else
 				{
-					return this.DataType.ToString();
+					return this.DataType.AssemblyQualifiedName;
 				}
 			}
 			set
 			{
-				// If GetType throws, e.g. for a null value, the empty catch swallows it and
-				// DataType keeps its earlier value.
+				// If GetType throws, e.g. for a null value, the error is logged and
+				// DataType is cleared.
 				try
 				{
 					// Without an assembly-qualified name, Type.GetType searches only the calling
@@ -68,7 +68,15 @@ namespace Cyrotor.Xml.Serialization
 						{
 							// Every loaded assembly is checked for the name, and each match is
 							// logged with its assembly-qualified name.
-							Type matchingType = assembly.GetType(value);
+							Type matchingType = null;
+							try
+							{
+								matchingType = assembly.GetType(value);
+							}
+							catch (Exception e)
+							{
+								Diagnostics.LogError("Data type '{0}' lookup failed in assembly {1}: {2}", value, assembly.FullName, e.Message);
+							}
 							if (matchingType != null)
 							{
 								Diagnostics.LogError("Data type '{0}' could not be resolved. However a matching data type was found in another assembly, try using the assembly qualified name: {1}.", value, matchingType.AssemblyQualifiedName);
@@ -76,7 +84,11 @@ namespace Cyrotor.Xml.Serialization
 						}
 					}
 				}
-				catch { }
+				catch (Exception e)
+				{
+					this.DataType = null;
+					Diagnostics.LogError("Data type '{0}' could not be resolved: {1}", value, e.Message);
+				}
 			}
 		}
 
