@@ -39,7 +39,7 @@ namespace Cyrotor.Xml.Serialization
 				}
 				else
 				{
-					return this.DataType.ToString();
+					return this.DataType.AssemblyQualifiedName;
 				}
 			}
 			set
@@ -66,7 +66,11 @@ namespace Cyrotor.Xml.Serialization
 						}
 					}
 				}
-				catch { }
+				catch (Exception e)
+				{
+					this.DataType = null;
+					Diagnostics.LogError("Data type '{0}' could not be resolved: {1}", value, e.Message);
+				}
 			}
 		}
 
