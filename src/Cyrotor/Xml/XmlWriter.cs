@@ -292,7 +292,7 @@ namespace Cyrotor.Xml
 
 		private void Dispose(bool disposing)
 		{
-			if (this.writer != null)
+			if (disposing && this.writer != null)
 			{
 				// Flushing before Close pushes buffered output to the stream. With CloseOutput
 				// left false, the stream itself stays open.
