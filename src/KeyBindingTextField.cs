@@ -47,6 +47,7 @@ public class KeyBindingTextField : AgeControlTextField
         {
             this.OnKeyDownObject.SendMessage(this.OnKeyDownMethod, base.gameObject, SendMessageOptions.RequireReceiver);
         }
+        base.StopCoroutine("TriggerKeyUp");
         base.StartCoroutine("TriggerKeyUp");
     }
 
