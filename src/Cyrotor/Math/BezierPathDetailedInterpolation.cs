@@ -152,7 +152,7 @@ public class BezierPathDetailedInterpolation : BezierPathDetailed {
 
         float currentLength = 0.0f;
         for (int i = 0; i < subCurves.Length; i++) {
-            if (distance <= currentLength + subCurves[i].CurveLength) {
+            if (distance < currentLength + subCurves[i].CurveLength) {
                 // referenceArc comes back from whichever subcurve answered, so its Index and
                 // AccumulatedLength are local to that subcurve.
                 return subCurves[i].GetCurvePositionAndRotation(distance - currentLength, ref referenceArc, out position, out rotation);
@@ -160,7 +160,7 @@ public class BezierPathDetailedInterpolation : BezierPathDetailed {
             currentLength += subCurves[i].CurveLength;
         }
 
-        // Past the total length this overload clamps to the end pose of the last subcurve, unlike
+        // At or past the total length this overload clamps to the end pose of the last subcurve, unlike
         // the overload without a reference arc.
         return subCurves[subCurves.Length - 1].GetCurvePositionAndRotation(subCurves[subCurves.Length - 1].CurveLength, ref referenceArc, out position, out rotation);
     }

@@ -111,6 +111,8 @@ namespace Cyrotor.Tests.Core
             float junction = curve.GetArcByIndex(4).AccumulatedLength;
             Assert.True(curve.GetCurvePositionAndRotation(junction, out position, out rotation));
             Near(new Vector3(10f, 0f, 0f), position);
+            reference = null;
+            Assert.True(curve.GetCurvePositionAndRotation(junction, ref reference, out position, out rotation));
         }
 
         [Fact]
