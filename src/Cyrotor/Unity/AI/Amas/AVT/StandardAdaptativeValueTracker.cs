@@ -40,8 +40,8 @@ namespace Cyrotor.Unity.AI.Amas.AVT
             this.UpdateDelta(feedback);
             if (feedback != AdaptativeValueTrackerFeedback.Good)
             {
-                float num = (float)(this.value + (this.DeltaManager.Delta * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1f)));
-                this.value = Math.Min((float)this.upperBound, Math.Max((float)this.lowerBound, num));
+                double num = this.value + (this.DeltaManager.Delta * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1));
+                this.value = Math.Min(this.upperBound, Math.Max(this.lowerBound, num));
             }
         }
 
@@ -51,8 +51,8 @@ namespace Cyrotor.Unity.AI.Amas.AVT
             double num2 = this.DeltaManager.AdvancedDeltaManager.GetDeltaIf(new DeltaManagerDirection?(this.GetDirectionFromFreedback(feedback)));
             if (feedback != AdaptativeValueTrackerFeedback.Good)
             {
-                float num3 = (float)(num + (num2 * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1f)));
-                num = Math.Min((float)this.upperBound, Math.Max((float)this.lowerBound, num3));
+                double num3 = num + (num2 * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1));
+                num = Math.Min(this.upperBound, Math.Max(this.lowerBound, num3));
             }
             return num;
         }
