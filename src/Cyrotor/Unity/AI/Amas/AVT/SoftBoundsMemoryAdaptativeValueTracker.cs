@@ -22,7 +22,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
             this.UpdateDelta(feedback);
             if (feedback != AdaptativeValueTrackerFeedback.Good)
             {
-                this.value = (float)(this.value + (this.DeltaManager.Delta * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1)));
+                this.value = this.value + (this.DeltaManager.Delta * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1));
             }
             this.RegisterNewValueAndUpdateBounds(this.value);
         }
@@ -33,7 +33,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
             double num2 = this.DeltaManager.AdvancedDeltaManager.GetDeltaIf(new DeltaManagerDirection?(this.GetDirectionFromFreedback(feedback)));
             if (feedback != AdaptativeValueTrackerFeedback.Good)
             {
-                num = (float)(num + (num2 * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1)));
+                num = num + (num2 * (feedback == AdaptativeValueTrackerFeedback.Greater ? 1 : -1));
             }
             return num;
         }
