@@ -101,7 +101,7 @@ namespace Cyrotor.Unity.Simulation
                     return string.Empty;
                 }
 
-                return this.MaxValue.ToString();
+                return this.MaxValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
             set
@@ -115,7 +115,7 @@ namespace Cyrotor.Unity.Simulation
                     // If TryParse fails, maxValue stays 0, so an unparsable attribute caps the
                     // property at 0.
                     float maxValue = 0f;
-                    float.TryParse(value, out maxValue);
+                    float.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out maxValue);
                     this.MaxValue = maxValue;
                 }
             }
