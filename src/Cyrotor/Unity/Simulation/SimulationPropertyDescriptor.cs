@@ -81,7 +81,7 @@ namespace Cyrotor.Unity.Simulation
         [XmlAttribute(AttributeName = "Name")]
         public string XmlSerializableName
         {
-            get { return this.Name.ToString(); }
+            get { return this.Name == null ? null : this.Name.ToString(); }
             set { this.Name = new StaticString(value); }
         }
 
