@@ -214,7 +214,7 @@ public class AgeControlScrollView : AgeControl
 			{
 				VirtualArea.X += 5f * increment * (VirtualArea.ChildWidth + VirtualArea.HorizontalSpacing);
 			}
-			else
+			else if (VirtualArea != null)
 			{
 				VirtualArea.X += 5f * increment * 10f;
 			}
