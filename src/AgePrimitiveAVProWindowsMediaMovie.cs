@@ -16,6 +16,8 @@ public class AgePrimitiveAVProWindowsMediaMovie : AgePrimitiveMovie
 
 	private AVProWindowsMediaManager movieManager;
 
+	private bool playbackCompleteSent;
+
 	public override Texture Texture
 	{
 		get
@@ -64,6 +66,7 @@ public class AgePrimitiveAVProWindowsMediaMovie : AgePrimitiveMovie
 			string moviePath = System.IO.Path.Combine(Application.streamingAssetsPath, movieName);
 			if (this.moviePlayer.StartVideo(moviePath, this.Looping, this.AVProAllowNativeFormat, this.AVProUseBT709))
 			{
+				this.playbackCompleteSent = false;
 				this.moviePlayer.Play();
 				IAudioService service = Services.GetService<IAudioService>();
 				if (service != null)
@@ -100,8 +103,9 @@ public class AgePrimitiveAVProWindowsMediaMovie : AgePrimitiveMovie
 		if (this.moviePlayer != null)
 		{
 			this.moviePlayer.Update(false);
-			if (this.moviePlayer.IsFinishedPlaying)
+			if (this.moviePlayer.IsFinishedPlaying && !this.playbackCompleteSent)
 			{
+				this.playbackCompleteSent = true;
 				base.gameObject.SendMessage("OnMoviePlaybackComplete", this);
 			}
 		}

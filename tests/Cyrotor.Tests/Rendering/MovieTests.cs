@@ -37,8 +37,8 @@ namespace Cyrotor.Tests.Rendering
 
 			Assert.Equal(20, ((Color32)((Texture2D)movie.Texture).GetPixels(0, 0, 1, 1)[0]).r);
 			Assert.Equal(0, end.Count);
-			EngineLoop.Run(2);
-			Assert.True(end.Count > 0);
+			EngineLoop.Run(3);
+			Assert.Equal(1, end.Count);
 		}
 
 		[Fact]
