@@ -100,7 +100,7 @@ namespace Cyrotor.Unity.Audio
             }
 
             Vector3 position = this.ParentTransform.position;
-            Vector3 vector = (position - this.lastPosition) / Time.deltaTime;
+            Vector3 vector = ((Time.deltaTime > 0f) ? ((position - this.lastPosition) / Time.deltaTime) : Vector3.zero);
             float magnitude = vector.magnitude;
             if (!string.IsNullOrEmpty(this.TeleportEventName) && magnitude > this.MaximumVelocityMagnitude)
             {
