@@ -46,10 +46,10 @@ namespace Cyrotor.Unity.Achievement
                 {
                     this.SteamCallbacks.Bind(Steamworks.SteamAPI.RegisterUserStatsReceivedDelegate(SteamClientCallbacks.UserStatsReceived, false));
                 }
-                catch (DllNotFoundException exception)
+                catch (DllNotFoundException)
                 {
                     this.SetLastError(-1, "Exception caught! check with the console log for details.");
-                    throw exception;
+                    throw;
                 }
                 catch
                 {
