@@ -49,7 +49,10 @@ namespace Cyrotor.Unity.Steam
             }
             finally
             {
-                this.handle.Free();
+                if (this.handle.IsAllocated)
+                {
+                    this.handle.Free();
+                }
             }
             return returnResult;
         }
