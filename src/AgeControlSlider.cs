@@ -234,10 +234,10 @@ public class AgeControlSlider : AgeControl
 	protected virtual void ApplyValue()
 	{
 		base.AgeTransform.X = (currentValue - MinValue) / (MaxValue - MinValue) * base.AgeTransform.GetParent().Width - 0.5f * base.AgeTransform.Width;
-		float num = currentValue;
+		float displayedValue = currentValue;
 		if (Increment > 0f)
 		{
-			num = MinValue + Increment * Mathf.Round((currentValue - MinValue) / Increment);
+			displayedValue = MinValue + Increment * Mathf.Round((currentValue - MinValue) / Increment);
 		}
 		if (UnityEngine.Application.isPlaying)
 		{
@@ -246,11 +246,11 @@ public class AgeControlSlider : AgeControl
 			{
 				if (string.IsNullOrEmpty(ValueFormat))
 				{
-					list[i].gameObject.SendMessage("OnApplyText", num.ToString("######0"), SendMessageOptions.DontRequireReceiver);
+					list[i].gameObject.SendMessage("OnApplyText", displayedValue.ToString("######0"), SendMessageOptions.DontRequireReceiver);
 				}
 				else
 				{
-					list[i].gameObject.SendMessage("OnApplyText", num.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
+					list[i].gameObject.SendMessage("OnApplyText", displayedValue.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			return;
@@ -259,11 +259,11 @@ public class AgeControlSlider : AgeControl
 		{
 			if (string.IsNullOrEmpty(ValueFormat))
 			{
-				item.SendMessage("OnApplyText", num.ToString("######0"), SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnApplyText", displayedValue.ToString("######0"), SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{
-				item.SendMessage("OnApplyText", num.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnApplyText", displayedValue.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

@@ -91,23 +91,23 @@ public class AgeControlSliderLineRadial : AgeControl
 			localCursorPos.y -= base.AgeTransform.Y + 0.5f * base.AgeTransform.Height;
 			localCursorPos.x /= base.AgeTransform.Width * 0.5f;
 			localCursorPos.y /= base.AgeTransform.Height * 0.5f;
-			float num = Mathf.Sqrt(localCursorPos.x * localCursorPos.x + localCursorPos.y * localCursorPos.y);
-			if (num >= MinRadius && num <= MaxRadius && num <= 1f)
+			float radius = Mathf.Sqrt(localCursorPos.x * localCursorPos.x + localCursorPos.y * localCursorPos.y);
+			if (radius >= MinRadius && radius <= MaxRadius && radius <= 1f)
 			{
-				float num2 = Mathf.Acos((0f - localCursorPos.y) / num);
+				float angle = Mathf.Acos((0f - localCursorPos.y) / radius);
 				if (localCursorPos.x < 0f)
 				{
-					num2 = 0f - num2;
+					angle = 0f - angle;
 				}
-				num2 *= 57.29578f;
-				if (num2 >= MinAngle && num2 <= MaxAngle)
+				angle *= 57.29578f;
+				if (angle >= MinAngle && angle <= MaxAngle)
 				{
 					return true;
 				}
-				if (num2 < 0f)
+				if (angle < 0f)
 				{
-					num2 += 360f;
-					if (num2 >= MinAngle && num2 <= MaxAngle)
+					angle += 360f;
+					if (angle >= MinAngle && angle <= MaxAngle)
 					{
 						return true;
 					}
@@ -148,10 +148,10 @@ public class AgeControlSliderLineRadial : AgeControl
 			cursor.y -= rect.y + 0.5f * base.AgeTransform.Height;
 			cursor.x /= base.AgeTransform.Width * 0.5f;
 			cursor.y /= base.AgeTransform.Height * 0.5f;
-			float num = Mathf.Sqrt(cursor.x * cursor.x + cursor.y * cursor.y);
-			if (num >= MinRadius && num <= MaxRadius && num <= 1f)
+			float radius = Mathf.Sqrt(cursor.x * cursor.x + cursor.y * cursor.y);
+			if (radius >= MinRadius && radius <= MaxRadius && radius <= 1f)
 			{
-				ClickedRadius = num;
+				ClickedRadius = radius;
 				if ((bool)OnLineClickObject && !string.IsNullOrEmpty(OnLineClickMethod))
 				{
 					OnLineClickObject.SendMessage(OnLineClickMethod, base.gameObject, SendMessageOptions.RequireReceiver);

@@ -60,16 +60,16 @@ public class AgeControlSliderRadial : AgeControlSlider
 	{
 		if (Armed)
 		{
-			float num = 0.5f * base.AgeTransform.GetParent().Width;
-			float num2 = 0.5f * base.AgeTransform.GetParent().Height;
-			float num3 = (base.AgeTransform.X - num + 0.5f * base.AgeTransform.Width) / num;
-			float num4 = (base.AgeTransform.Y - num2 + 0.5f * base.AgeTransform.Height) / num2;
-			float num5 = Mathf.Sqrt(num3 * num3 + num4 * num4);
-			offset.x /= num;
-			offset.y /= num2;
-			float num6 = offset.x * Mathf.Cos((float)Math.PI / 180f * (90f - Angle)) - offset.y * Mathf.Sin((float)Math.PI / 180f * (90f - Angle));
-			num5 += num6;
-			CurrentValue = MinValue + (num5 - MinRadius) / (MaxRadius - MinRadius) * (MaxValue - MinValue);
+			float halfWidth = 0.5f * base.AgeTransform.GetParent().Width;
+			float halfHeight = 0.5f * base.AgeTransform.GetParent().Height;
+			float relativeX = (base.AgeTransform.X - halfWidth + 0.5f * base.AgeTransform.Width) / halfWidth;
+			float relativeY = (base.AgeTransform.Y - halfHeight + 0.5f * base.AgeTransform.Height) / halfHeight;
+			float radius = Mathf.Sqrt(relativeX * relativeX + relativeY * relativeY);
+			offset.x /= halfWidth;
+			offset.y /= halfHeight;
+			float radialOffset = offset.x * Mathf.Cos((float)Math.PI / 180f * (90f - Angle)) - offset.y * Mathf.Sin((float)Math.PI / 180f * (90f - Angle));
+			radius += radialOffset;
+			CurrentValue = MinValue + (radius - MinRadius) / (MaxRadius - MinRadius) * (MaxValue - MinValue);
 			if ((bool)OnDragObject && !string.IsNullOrEmpty(OnDragMethod))
 			{
 				OnDragObject.SendMessage(OnDragMethod, base.gameObject, SendMessageOptions.RequireReceiver);
@@ -79,15 +79,15 @@ public class AgeControlSliderRadial : AgeControlSlider
 
 	protected override void ApplyValue()
 	{
-		float num = (CurrentValue - MinValue) / (MaxValue - MinValue) * (MaxRadius - MinRadius) + MinRadius;
-		float num2 = 0.5f * base.AgeTransform.GetParent().Width;
-		float num3 = 0.5f * base.AgeTransform.GetParent().Height;
-		base.AgeTransform.X = num2 + num2 * num * Mathf.Cos((float)Math.PI / 180f * (90f - Angle)) - 0.5f * base.AgeTransform.Width;
-		base.AgeTransform.Y = num3 - num3 * num * Mathf.Sin((float)Math.PI / 180f * (90f - Angle)) - 0.5f * base.AgeTransform.Height;
-		float num4 = CurrentValue;
+		float radius = (CurrentValue - MinValue) / (MaxValue - MinValue) * (MaxRadius - MinRadius) + MinRadius;
+		float halfWidth = 0.5f * base.AgeTransform.GetParent().Width;
+		float halfHeight = 0.5f * base.AgeTransform.GetParent().Height;
+		base.AgeTransform.X = halfWidth + halfWidth * radius * Mathf.Cos((float)Math.PI / 180f * (90f - Angle)) - 0.5f * base.AgeTransform.Width;
+		base.AgeTransform.Y = halfHeight - halfHeight * radius * Mathf.Sin((float)Math.PI / 180f * (90f - Angle)) - 0.5f * base.AgeTransform.Height;
+		float displayedValue = CurrentValue;
 		if (Increment > 0f)
 		{
-			num4 = MinValue + Increment * Mathf.Round((CurrentValue - MinValue) / Increment);
+			displayedValue = MinValue + Increment * Mathf.Round((CurrentValue - MinValue) / Increment);
 		}
 		if (UnityEngine.Application.isPlaying)
 		{
@@ -96,11 +96,11 @@ public class AgeControlSliderRadial : AgeControlSlider
 			{
 				if (string.IsNullOrEmpty(ValueFormat))
 				{
-					list[i].gameObject.SendMessage("OnApplyText", num4.ToString("######0"), SendMessageOptions.DontRequireReceiver);
+					list[i].gameObject.SendMessage("OnApplyText", displayedValue.ToString("######0"), SendMessageOptions.DontRequireReceiver);
 				}
 				else
 				{
-					list[i].gameObject.SendMessage("OnApplyText", num4.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
+					list[i].gameObject.SendMessage("OnApplyText", displayedValue.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			return;
@@ -109,11 +109,11 @@ public class AgeControlSliderRadial : AgeControlSlider
 		{
 			if (string.IsNullOrEmpty(ValueFormat))
 			{
-				item.SendMessage("OnApplyText", num4.ToString("######0"), SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnApplyText", displayedValue.ToString("######0"), SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{
-				item.SendMessage("OnApplyText", num4.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
+				item.SendMessage("OnApplyText", displayedValue.ToString(ValueFormat), SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

@@ -157,12 +157,12 @@ public class AgeControlTextField : AgeControlTextArea
                 {
                     this.cursorPositionInText = str.Length;
                 }
-                string text = str.Substring(0, this.cursorPositionInText);
+                string textBeforeCursor = str.Substring(0, this.cursorPositionInText);
                 if (this.AgePrimitiveLabel.ForceCaps)
                 {
-                    text = this.AgePrimitiveLabel.RaiseCaps(text);
+                    textBeforeCursor = this.AgePrimitiveLabel.RaiseCaps(textBeforeCursor);
                 }
-                this.cursorPosition.x = this.cursorPosition.x + this.AgePrimitiveLabel.Font.ComputeTextWidth(text, false, false);
+                this.cursorPosition.x = this.cursorPosition.x + this.AgePrimitiveLabel.Font.ComputeTextWidth(textBeforeCursor, false, false);
             }
         }
         this.NotifyCursorChanged();
@@ -175,16 +175,16 @@ public class AgeControlTextField : AgeControlTextArea
 
     protected override void HandleTextIfLarger()
     {
-        float num;
+        float textWidth;
         if (this.AgePrimitiveLabel.DontFormatSymbols)
         {
-            num = this.AgePrimitiveLabel.Font.ComputeTextWidth(this.AgePrimitiveLabel.Text, this.AgePrimitiveLabel.ForceCaps, false);
+            textWidth = this.AgePrimitiveLabel.Font.ComputeTextWidth(this.AgePrimitiveLabel.Text, this.AgePrimitiveLabel.ForceCaps, false);
         }
         else
         {
             AgeUtils.CleanLine(this.AgePrimitiveLabel.Text, ref this.tmpStringBuilder);
-            num = this.AgePrimitiveLabel.Font.ComputeTextWidth(this.tmpStringBuilder.ToString(), this.AgePrimitiveLabel.ForceCaps, false);
+            textWidth = this.AgePrimitiveLabel.Font.ComputeTextWidth(this.tmpStringBuilder.ToString(), this.AgePrimitiveLabel.ForceCaps, false);
         }
-        this.AgePrimitiveLabel.AgeTransform.Width = Mathf.Max(num, this.initialAgePrimitiveLabelWidth);
+        this.AgePrimitiveLabel.AgeTransform.Width = Mathf.Max(textWidth, this.initialAgePrimitiveLabelWidth);
     }
 }

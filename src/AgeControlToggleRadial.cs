@@ -15,23 +15,23 @@ public class AgeControlToggleRadial : AgeControlToggle
                 localCursorPos.y -= (this.AgeTransform.Y + this.ReferenceSector.AgeTransform.Y + 0.5f * this.ReferenceSector.AgeTransform.Height);
                 localCursorPos.x /= this.ReferenceSector.AgeTransform.Width * 0.5f;
                 localCursorPos.y /= this.ReferenceSector.AgeTransform.Height * 0.5f;
-                float num = Mathf.Sqrt(localCursorPos.x * localCursorPos.x + localCursorPos.y * localCursorPos.y);
-                if (num >= this.ReferenceSector.MinRadius && num <= this.ReferenceSector.MaxRadius)
+                float radius = Mathf.Sqrt(localCursorPos.x * localCursorPos.x + localCursorPos.y * localCursorPos.y);
+                if (radius >= this.ReferenceSector.MinRadius && radius <= this.ReferenceSector.MaxRadius)
                 {
-                    float num2 = Mathf.Acos(-localCursorPos.y / num);
+                    float angle = Mathf.Acos(-localCursorPos.y / radius);
                     if (localCursorPos.x < 0f)
                     {
-                        num2 = -num2;
+                        angle = -angle;
                     }
-                    num2 *= 57.29578f;
-                    if (num2 >= this.ReferenceSector.MinAngle && num2 <= this.ReferenceSector.MaxAngle)
+                    angle *= 57.29578f;
+                    if (angle >= this.ReferenceSector.MinAngle && angle <= this.ReferenceSector.MaxAngle)
                     {
                         return true;
                     }
-                    if (num2 < 0f)
+                    if (angle < 0f)
                     {
-                        num2 += 360f;
-                        if (num2 >= this.ReferenceSector.MinAngle && num2 <= this.ReferenceSector.MaxAngle)
+                        angle += 360f;
+                        if (angle >= this.ReferenceSector.MinAngle && angle <= this.ReferenceSector.MaxAngle)
                         {
                             return true;
                         }
