@@ -100,14 +100,14 @@ namespace Cyrotor.Unity.Audio
             }
 
             Vector3 position = this.ParentTransform.position;
-            Vector3 vector = ((Time.deltaTime > 0f) ? ((position - this.lastPosition) / Time.deltaTime) : Vector3.zero);
-            float magnitude = vector.magnitude;
+            Vector3 velocity = ((Time.deltaTime > 0f) ? ((position - this.lastPosition) / Time.deltaTime) : Vector3.zero);
+            float magnitude = velocity.magnitude;
             if (!string.IsNullOrEmpty(this.TeleportEventName) && magnitude > this.MaximumVelocityMagnitude)
             {
                 this.audioService.Play2DEvent((StaticString)this.TeleportEventName);
             }
 
-            this.ComputePosition(ref position, ref vector, ref magnitude);
+            this.ComputePosition(ref position, ref velocity, ref magnitude);
             if (this.AutoFade)
             {
                 this.FadeDuringTeleport(magnitude);
@@ -115,14 +115,14 @@ namespace Cyrotor.Unity.Audio
 
             if (magnitude > this.MaximumVelocityMagnitude)
             {
-                vector = Vector3.zero;
+                velocity = Vector3.zero;
             }
 
             if (this.audioListenerState != AudioListenerState.FadeOut)
             {
                 Diagnostics.Assert(this.audioService != null);
                 Diagnostics.Assert(this.ParentTransform != null);
-                this.audioService.Set3DListenerAttributes(this.Id, position, vector, this.ParentTransform.forward, this.ParentTransform.up);
+                this.audioService.Set3DListenerAttributes(this.Id, position, velocity, this.ParentTransform.forward, this.ParentTransform.up);
                 this.lastPosition = position;
             }
         }
@@ -136,16 +136,16 @@ namespace Cyrotor.Unity.Audio
 
             if (velocityMagnitude > this.lastVelocityMagnitude + this.MaximumAccelerationMagnitude)
             {
-                float num = (this.lastVelocityMagnitude + this.MaximumAccelerationMagnitude) / velocityMagnitude;
-                position = this.lastPosition + (velocity * num * Time.deltaTime);
+                float scale = (this.lastVelocityMagnitude + this.MaximumAccelerationMagnitude) / velocityMagnitude;
+                position = this.lastPosition + (velocity * scale * Time.deltaTime);
                 velocity = (position - this.lastPosition) / Time.deltaTime;
                 velocityMagnitude = velocity.magnitude;
             }
             else if (velocityMagnitude > 0f && velocityMagnitude < this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude)
             {
-                float num2 = (this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude) / velocityMagnitude;
-                num2 = (num2 > 0f) ? num2 : 0f;
-                position = this.lastPosition + (velocity * num2 * Time.deltaTime);
+                float scale = (this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude) / velocityMagnitude;
+                scale = (scale > 0f) ? scale : 0f;
+                position = this.lastPosition + (velocity * scale * Time.deltaTime);
                 velocity = (position - this.lastPosition) / Time.deltaTime;
                 velocityMagnitude = velocity.magnitude;
             }

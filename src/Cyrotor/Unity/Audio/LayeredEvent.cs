@@ -141,11 +141,11 @@ namespace Cyrotor.Unity.Audio
             }
 
             EventParameter eventParameter = new EventParameter();
-            RESULT rESULT = this.fmodEventCurrentTheme.getParameterByIndex(-1, ref eventParameter);
-            if (rESULT == RESULT.OK && eventParameter != null)
+            RESULT result = this.fmodEventCurrentTheme.getParameterByIndex(-1, ref eventParameter);
+            if (result == RESULT.OK && eventParameter != null)
             {
-                rESULT = eventParameter.keyOff();
-                if (rESULT != RESULT.OK)
+                result = eventParameter.keyOff();
+                if (result != RESULT.OK)
                 {
                     Diagnostics.LogError("Failed to key off the parameter.");
                 }
@@ -211,16 +211,16 @@ namespace Cyrotor.Unity.Audio
         {
             if (this.fmodEventCurrentTheme != null)
             {
-                EVENT_STATE eVENT_STATE = EVENT_STATE.ERROR;
-                RESULT state = this.fmodEventCurrentTheme.getState(ref eVENT_STATE);
-                bool flag = false;
+                EVENT_STATE eventState = EVENT_STATE.ERROR;
+                RESULT state = this.fmodEventCurrentTheme.getState(ref eventState);
+                bool isActive = false;
                 if (state == RESULT.OK)
                 {
-                    flag = true;
+                    isActive = true;
                 }
                 else if (state == RESULT.ERR_INVALID_HANDLE)
                 {
-                    flag = false;
+                    isActive = false;
                 }
                 else
                 {
@@ -234,7 +234,7 @@ namespace Cyrotor.Unity.Audio
                     }));
                 }
 
-                if (!flag)
+                if (!isActive)
                 {
                     Diagnostics.LogError("Layered event instance {0} is not active. fmod event name: {1}.", new object[]
                     {
@@ -312,8 +312,8 @@ namespace Cyrotor.Unity.Audio
             Diagnostics.Assert(this.definition != null);
             EVENT_INFO evt_info = default(EVENT_INFO);
             IntPtr eventNamePointer = IntPtr.Zero;
-            int num = 0;
-            RESULT info = this.fmodEventCurrentTheme.getInfo(ref num, ref eventNamePointer, ref evt_info);
+            int eventIndex = 0;
+            RESULT info = this.fmodEventCurrentTheme.getInfo(ref eventIndex, ref eventNamePointer, ref evt_info);
             if (info == RESULT.OK || info == RESULT.ERR_EVENT_FAILED)
             {
                 if (evt_info.lengthms == -1)
@@ -322,14 +322,14 @@ namespace Cyrotor.Unity.Audio
                 }
                 else
                 {
-                    float num2 = (float)evt_info.lengthms / 1000f;
+                    float eventLength = (float)evt_info.lengthms / 1000f;
                     if (float.IsNaN(this.nextIntervalDuration))
                     {
-                        this.nextEventStartTime = num2 + UnityEngine.Random.Range(this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
+                        this.nextEventStartTime = eventLength + UnityEngine.Random.Range(this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
                     }
                     else
                     {
-                        this.nextEventStartTime = num2 + this.nextIntervalDuration;
+                        this.nextEventStartTime = eventLength + this.nextIntervalDuration;
                         this.nextIntervalDuration = float.NaN;
                     }
                 }

@@ -15,12 +15,12 @@ namespace Cyrotor.Unity.Gui
 
         public void Clear()
         {
-            int num = 0;
-            while (num < this.GuiNotifications.Count)
+            int index = 0;
+            while (index < this.GuiNotifications.Count)
             {
-                this.GuiNotifications[num].ReleaseEvent();
-                this.OnGuiNotificationCollectionChange(this.GuiNotifications[num], CollectionChangeAction.Remove);
-                num++;
+                this.GuiNotifications[index].ReleaseEvent();
+                this.OnGuiNotificationCollectionChange(this.GuiNotifications[index], CollectionChangeAction.Remove);
+                index++;
             }
             this.GuiNotifications.Clear();
         }
@@ -138,15 +138,15 @@ namespace Cyrotor.Unity.Gui
             int index = 0;
             Dictionary<GuiNotification, int> indexedNotifications = this.GuiNotifications.ToDictionary<GuiNotification, GuiNotification, int>(notif => notif, notif => index++);
             this.GuiNotifications.Sort(delegate (GuiNotification a, GuiNotification b) {
-                int num = b.Open.CompareTo(a.Open);
-                if (num != 0)
+                int comparison = b.Open.CompareTo(a.Open);
+                if (comparison != 0)
                 {
-                    return num;
+                    return comparison;
                 }
-                num = b.Priority.CompareTo(a.Priority);
-                if (num != 0)
+                comparison = b.Priority.CompareTo(a.Priority);
+                if (comparison != 0)
                 {
-                    return num;
+                    return comparison;
                 }
                 return indexedNotifications[a].CompareTo(indexedNotifications[b]);
             });

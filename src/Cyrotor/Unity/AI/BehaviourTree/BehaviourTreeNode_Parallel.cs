@@ -32,8 +32,8 @@ namespace Cyrotor.Unity.AI.BehaviourTree
         public override State Execute(BehaviourTree behaviourTree, params object[] parameters)
         {
             State state = State.Running;
-            int num = this.RunningNodes.Count((bool match) => match == true);
-            if (num == 0)
+            int runningCount = this.RunningNodes.Count((bool match) => match == true);
+            if (runningCount == 0)
             {
                 state = State.Success;
             }
@@ -44,21 +44,21 @@ namespace Cyrotor.Unity.AI.BehaviourTree
                     if (this.RunningNodes[i])
                     {
                         BehaviourTreeNode node = this.Children[i];
-                        State state2 = node.Execute(behaviourTree, parameters);
-                        if (state2 == State.Success)
+                        State childState = node.Execute(behaviourTree, parameters);
+                        if (childState == State.Success)
                         {
                             this.RunningNodes[i] = false;
                         }
 
-                        state = this.Evaluate(state2);
+                        state = this.Evaluate(childState);
                     }
                 }
             }
 
             if (state == State.Running)
             {
-                num = this.RunningNodes.Count((bool match) => match == true);
-                if (num == 0)
+                runningCount = this.RunningNodes.Count((bool match) => match == true);
+                if (runningCount == 0)
                 {
                     state = State.Success;
                 }

@@ -102,29 +102,29 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			Diagnostics.Assert(this.interpreterContext != null);
 			this.interpreterContext.SimulationObject = this.contextSimulationObject;
 			Diagnostics.Assert(this.definition != null);
-			float num = this.ComputeValue(this.interpreterContext, this.definition.ValueInit);
-			float num2 = this.ComputeValue(this.interpreterContext, this.definition.MaximumValue);
-			float num3 = this.ComputeValue(this.interpreterContext, this.definition.MinimumValue);
-			float num4 = num2 - num3;
-			this.MinimumValue = num3;
-			this.MaximumValue = num2;
-			if (System.Math.Abs(num4) <= float.Epsilon)
+			float initValue = this.ComputeValue(this.interpreterContext, this.definition.ValueInit);
+			float maximumValue = this.ComputeValue(this.interpreterContext, this.definition.MaximumValue);
+			float minimumValue = this.ComputeValue(this.interpreterContext, this.definition.MinimumValue);
+			float range = maximumValue - minimumValue;
+			this.MinimumValue = minimumValue;
+			this.MaximumValue = maximumValue;
+			if (System.Math.Abs(range) <= float.Epsilon)
 			{
 				this.ValueInit = this.MinimumValue;
 				return;
 			}
-			float num5 = (num - num3) / num4;
-			if (num5 < this.ValueMin || num5 > this.ValueMax)
+			float normalizedInitValue = (initValue - minimumValue) / range;
+			if (normalizedInitValue < this.ValueMin || normalizedInitValue > this.ValueMax)
 			{
 				Diagnostics.LogWarning("The agent {3} init value is out of agent range {0} not in [{1},{2}]. it will be clamped.", new object[]
 				{
-					num5,
+					normalizedInitValue,
 					this.ValueMin,
 					this.ValueMax,
 					this.definition.Name
 				});
 			}
-			this.ValueInit = UnityEngine.Mathf.Clamp(num5, this.ValueMin, this.ValueMax);
+			this.ValueInit = UnityEngine.Mathf.Clamp(normalizedInitValue, this.ValueMin, this.ValueMax);
 		}
 		
 		protected float ComputeValue(InterpreterContext context, SimulationInterpreterValueDefinition simulationInterpreterValueDefinition)
@@ -134,7 +134,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			{
 				return 0f;
 			}
-			float num = 0f;
+			float value = 0f;
 			if (simulationInterpreterValueDefinition.SimulationPath != null)
 			{
 				SimulationObject[] validatedObjects = simulationInterpreterValueDefinition.SimulationPath.GetValidatedObjects(context.SimulationObject, Cyrotor.Path.PathNavigatorSemantic.WriteModifier);
@@ -144,7 +144,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 					{
 						Diagnostics.Assert(this.workingContext != null);
 						this.workingContext.SimulationObject = validatedObjects[i];
-						num += this.ComputeSimulationValue(this.workingContext, simulationInterpreterValueDefinition);
+						value += this.ComputeSimulationValue(this.workingContext, simulationInterpreterValueDefinition);
 					}
 				}
 			}
@@ -175,15 +175,15 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 						{
 							this.workingContext.Register("Input", agent.Value);
 						}
-						num += this.ComputeSimulationValue(this.workingContext, simulationInterpreterValueDefinition);
+						value += this.ComputeSimulationValue(this.workingContext, simulationInterpreterValueDefinition);
 					}
 				}
 			}
 			else
 			{
-				num = this.ComputeSimulationValue(context, simulationInterpreterValueDefinition);
+				value = this.ComputeSimulationValue(context, simulationInterpreterValueDefinition);
 			}
-			return num;
+			return value;
 		}
 		
 		protected float ComputeSimulationValue(InterpreterContext context, SimulationInterpreterValueDefinition simulationInterpreterValueDefinition)
@@ -194,8 +194,8 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			{
 				return 0f;
 			}
-			object obj = Cyrotor.Unity.Simulation.Advanced.Interpreter.Execute(simulationInterpreterValueDefinition.InterpreterTokensValue, context);
-			if (obj == null || !(obj is float))
+			object result = Cyrotor.Unity.Simulation.Advanced.Interpreter.Execute(simulationInterpreterValueDefinition.InterpreterTokensValue, context);
+			if (result == null || !(result is float))
 			{
 				Diagnostics.LogWarning("The interpreter has return an incorrect value. InitialValue={0}.", new object[]
 				{
@@ -203,23 +203,23 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 				});
 				return 0f;
 			}
-			return (float)obj;
+			return (float)result;
 		}
 		
 		protected float ComputeUnnormalizedValue(float normalizedValue)
 		{
-			float num = this.MaximumValue - this.MinimumValue;
-			if (num <= 0f)
+			float unnormalizedRange = this.MaximumValue - this.MinimumValue;
+			if (unnormalizedRange <= 0f)
 			{
 				return this.MinimumValue - this.ValueMin;
 			}
-			float num2 = this.ValueMax - this.ValueMin;
-			if (num2 <= 0f)
+			float normalizedRange = this.ValueMax - this.ValueMin;
+			if (normalizedRange <= 0f)
 			{
 				return this.MinimumValue - this.ValueMin;
 			}
-			float num3 = num / num2;
-			return this.MinimumValue - this.ValueMin + normalizedValue * num3;
+			float scale = unnormalizedRange / normalizedRange;
+			return this.MinimumValue - this.ValueMin + normalizedValue * scale;
 		}
 	}
 }

@@ -32,25 +32,25 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			}
 			Diagnostics.Assert(this.interpreterContext.SimulationObject == this.contextSimulationObject);
 			Diagnostics.Assert(this.agentDefinition != null);
-			float num = this.ComputeValue(this.interpreterContext, this.agentDefinition.Value);
-			float num2 = this.MaximumValue - this.MinimumValue;
-			if (System.Math.Abs(num2) <= float.Epsilon)
+			float value = this.ComputeValue(this.interpreterContext, this.agentDefinition.Value);
+			float range = this.MaximumValue - this.MinimumValue;
+			if (System.Math.Abs(range) <= float.Epsilon)
 			{
 				this.Value = this.ValueInit;
 				return;
 			}
-			float num3 = (num - this.MinimumValue) / num2;
-			if (num3 < this.ValueMin || num3 > this.ValueMax)
+			float normalizedValue = (value - this.MinimumValue) / range;
+			if (normalizedValue < this.ValueMin || normalizedValue > this.ValueMax)
 			{
 				Diagnostics.Log("The agent {3} value is out of agent range {0} not in [{1},{2}]. it will be clamped.", new object[]
 				{
-					num3,
+					normalizedValue,
 					this.ValueMin,
 					this.ValueMax,
 					this.definition.Name
 				});
 			}
-			this.Value = UnityEngine.Mathf.Clamp(num3, this.ValueMin, this.ValueMax);
+			this.Value = UnityEngine.Mathf.Clamp(normalizedValue, this.ValueMin, this.ValueMax);
 		}
 	}
 }

@@ -13,12 +13,12 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 
 		public static string ToVariation(int value)
 		{
-			string text = string.Empty + (char)(value % 26 + 65);
+			string variation = string.Empty + (char)(value % 26 + 65);
 			if (value >= 26)
 			{
-				text = text.Insert(0, VariationAddIn.ToVariation(value / 26));
+				variation = variation.Insert(0, VariationAddIn.ToVariation(value / 26));
 			}
-			return text;
+			return variation;
 		}
 
 		public override void OnEnter(XmlNode node, ref GameObject gameObject, ISimulationObjectTraversal traversal)
@@ -33,31 +33,31 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 
 				if (xmlVariationNode.Weights.Length > 0)
 				{
-					int num = UnityEngine.Random.Range(0, xmlVariationNode.Weight);
+					int pick = UnityEngine.Random.Range(0, xmlVariationNode.Weight);
 					for (int i = 0; i < xmlVariationNode.Weights.Length; i++)
 					{
-						if (num < xmlVariationNode.Weights[i])
+						if (pick < xmlVariationNode.Weights[i])
 						{
-							string text = null;
+							string variation = null;
 							if (xmlVariationNode.Values != null && i < xmlVariationNode.Values.Length)
 							{
-								text = xmlVariationNode.Values[i];
+								variation = xmlVariationNode.Values[i];
 							}
-							if (text == null)
+							if (variation == null)
 							{
-								text = VariationAddIn.ToVariation(i);
+								variation = VariationAddIn.ToVariation(i);
 							}
 							if (string.IsNullOrEmpty(VariationName))
 							{
-								traversal.InterpreterContext.Register("Variation", text);
+								traversal.InterpreterContext.Register("Variation", variation);
 							}
 							else
 							{
-								traversal.InterpreterContext.Register(VariationName, text);
+								traversal.InterpreterContext.Register(VariationName, variation);
 							}
 							return;
 						}
-						num -= xmlVariationNode.Weights[i];
+						pick -= xmlVariationNode.Weights[i];
 					}
 				}
 

@@ -59,16 +59,16 @@ namespace Cyrotor.Unity.View.Mapping.Xml.Advanced
 				this.xmlSerializableWeights = value;
 				if (!string.IsNullOrEmpty(this.xmlSerializableWeights))
 				{
-					string[] array = this.xmlSerializableWeights.Split(Cyrotor.String.Separators, StringSplitOptions.None);
+					string[] weights = this.xmlSerializableWeights.Split(Cyrotor.String.Separators, StringSplitOptions.None);
 					this.Weight = 0;
-					this.Weights = new int[array.Length];
-					int num;
-					for (int i = 0; i < array.Length; i++)
+					this.Weights = new int[weights.Length];
+					int weight;
+					for (int i = 0; i < weights.Length; i++)
 					{
-						num = 0;
-						int.TryParse(array[i], out num);
-						this.Weight += num;
-						this.Weights[i] = num;
+						weight = 0;
+						int.TryParse(weights[i], out weight);
+						this.Weight += weight;
+						this.Weights[i] = weight;
 					}
 				}
 				else
