@@ -67,7 +67,7 @@ public class AgeControlSliderRadial : AgeControlSlider
 			float radius = Mathf.Sqrt(relativeX * relativeX + relativeY * relativeY);
 			offset.x /= halfWidth;
 			offset.y /= halfHeight;
-			float radialOffset = offset.x * Mathf.Cos((float)Math.PI / 180f * (90f - Angle)) - offset.y * Mathf.Sin((float)Math.PI / 180f * (90f - Angle));
+			float radialOffset = offset.x * Mathf.Cos(Mathf.Deg2Rad * (90f - Angle)) - offset.y * Mathf.Sin(Mathf.Deg2Rad * (90f - Angle));
 			radius += radialOffset;
 			CurrentValue = MinValue + (radius - MinRadius) / (MaxRadius - MinRadius) * (MaxValue - MinValue);
 			if ((bool)OnDragObject && !string.IsNullOrEmpty(OnDragMethod))
@@ -82,8 +82,8 @@ public class AgeControlSliderRadial : AgeControlSlider
 		float radius = (CurrentValue - MinValue) / (MaxValue - MinValue) * (MaxRadius - MinRadius) + MinRadius;
 		float halfWidth = 0.5f * base.AgeTransform.GetParent().Width;
 		float halfHeight = 0.5f * base.AgeTransform.GetParent().Height;
-		base.AgeTransform.X = halfWidth + halfWidth * radius * Mathf.Cos((float)Math.PI / 180f * (90f - Angle)) - 0.5f * base.AgeTransform.Width;
-		base.AgeTransform.Y = halfHeight - halfHeight * radius * Mathf.Sin((float)Math.PI / 180f * (90f - Angle)) - 0.5f * base.AgeTransform.Height;
+		base.AgeTransform.X = halfWidth + halfWidth * radius * Mathf.Cos(Mathf.Deg2Rad * (90f - Angle)) - 0.5f * base.AgeTransform.Width;
+		base.AgeTransform.Y = halfHeight - halfHeight * radius * Mathf.Sin(Mathf.Deg2Rad * (90f - Angle)) - 0.5f * base.AgeTransform.Height;
 		float displayedValue = CurrentValue;
 		if (Increment > 0f)
 		{

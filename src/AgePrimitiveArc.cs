@@ -242,14 +242,14 @@ public class AgePrimitiveArc : AgePrimitive
 			}
 			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 			{
-				angle = 0.0174532924f * (90f - (this.MinAngle + (float)i * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)i * segmentAngle));
 				float x = center.x + innerRadius.x * Mathf.Cos(angle);
 				float y = center.y + innerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
-				angle = 0.0174532924f * (90f - (this.MinAngle + (float)(i + 1) * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)(i + 1) * segmentAngle));
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
@@ -291,14 +291,14 @@ public class AgePrimitiveArc : AgePrimitive
 			}
 			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 			{
-				angle = 0.0174532924f * (90f - (this.MinAngle + (float)i * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)i * segmentAngle));
 				float x = center.x + innerRadius.x * Mathf.Cos(angle);
 				float y = center.y + innerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);
-				angle = 0.0174532924f * (90f - (this.MinAngle + (float)(i + 1) * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)(i + 1) * segmentAngle));
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);

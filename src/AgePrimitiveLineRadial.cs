@@ -116,7 +116,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		// Vertices
 		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 		{
-			float	angleRad = 0.0174532925f * (90.0f - this.Angle);
+			float	angleRad = Mathf.Deg2Rad * (90.0f - this.Angle);
 			float	cosAngle = Mathf.Cos(angleRad);
 			float	sinAngle = Mathf.Sin(angleRad);
 			float	px = center.x + minPoint.x * cosAngle - this.Thickness * sinAngle;
@@ -161,7 +161,7 @@ public class AgePrimitiveLineRadial : AgePrimitiveLine
 		// Uv2
 		if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 		{
-			float	angleRad = 0.0174532925f * (90.0f - this.Angle);
+			float	angleRad = Mathf.Deg2Rad * (90.0f - this.Angle);
 			float	cosAngle = Mathf.Cos(angleRad);
 			float	sinAngle = Mathf.Sin(angleRad);
 			float	px = center.x + minPoint.x * cosAngle - this.Thickness * sinAngle;

@@ -265,14 +265,14 @@ public class AgePrimitiveSector : AgePrimitive
             }
             if ((this.AgeMesh.DirtyFlags & 2) != 0)
             {
-                float angle = 0.017453292f * (90f - (this.MinAngle + (i * angleStep)));
+                float angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
                 float x = center.x + (innerRadius.x * Mathf.Cos(angle));
                 float y = center.y + (innerRadius.y * Mathf.Sin(angle));
                 this.RenderVertex(renderInfo, vertexList, x, y, z);
                 x = center.x + (outerRadius.x * Mathf.Cos(angle));
                 y = center.y + (outerRadius.y * Mathf.Sin(angle));
                 this.RenderVertex(renderInfo, vertexList, x, y, z);
-                angle = 0.017453292f * (90f - (this.MinAngle + ((i + 1) * angleStep)));
+                angle = Mathf.Deg2Rad * (90f - (this.MinAngle + ((i + 1) * angleStep)));
                 x = center.x + (outerRadius.x * Mathf.Cos(angle));
                 y = center.y + (outerRadius.y * Mathf.Sin(angle));
                 this.RenderVertex(renderInfo, vertexList, x, y, z);
@@ -283,7 +283,7 @@ public class AgePrimitiveSector : AgePrimitive
             if ((this.AgeMesh.DirtyFlags & 8) != 0)
             {
                 Vector2 uv = Vector2.zero;
-                float angle = 0.017453292f * (90f - (this.MinAngle + (i * angleStep)));
+                float angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
                 if (this.MappingMode == AgeSectorMappingMode.RECT)
                 {
                     if (i == 0)
@@ -317,12 +317,12 @@ public class AgePrimitiveSector : AgePrimitive
                 }
                 else
                 {
-                    angle = 0.017453292f * (90f - (this.MinAngle + (i * angleStep)));
+                    angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
                     uv.Set(0.5f * (textureCoords.xMin + textureCoords.xMax) + (((this.MinRadius * 0.5f) * (textureCoords.width - texelOffset)) * Mathf.Cos(angle)), 0.5f * (textureCoords.yMin + textureCoords.yMax) + (((this.MinRadius * 0.5f) * (textureCoords.height - texelOffset)) * Mathf.Sin(angle)));
                     uvList.Add(uv);
                     uv.Set(0.5f * (textureCoords.xMin + textureCoords.xMax) + (((this.MaxRadius * 0.5f) * (textureCoords.width - texelOffset)) * Mathf.Cos(angle)), 0.5f * (textureCoords.yMin + textureCoords.yMax) + (((this.MaxRadius * 0.5f) * (textureCoords.height - texelOffset)) * Mathf.Sin(angle)));
                     uvList.Add(uv);
-                    angle = 0.017453292f * (90f - (this.MinAngle + ((i + 1) * angleStep)));
+                    angle = Mathf.Deg2Rad * (90f - (this.MinAngle + ((i + 1) * angleStep)));
                     uv.Set(0.5f * (textureCoords.xMin + textureCoords.xMax) + (((this.MaxRadius * 0.5f) * (textureCoords.width - texelOffset)) * Mathf.Cos(angle)), 0.5f * (textureCoords.yMin + textureCoords.yMax) + (((this.MaxRadius * 0.5f) * (textureCoords.height - texelOffset)) * Mathf.Sin(angle)));
                     uvList.Add(uv);
                     uv.Set(0.5f * (textureCoords.xMin + textureCoords.xMax) + (((this.MinRadius * 0.5f) * (textureCoords.width - texelOffset)) * Mathf.Cos(angle)), 0.5f * (textureCoords.yMin + textureCoords.yMax) + (((this.MinRadius * 0.5f) * (textureCoords.height - texelOffset)) * Mathf.Sin(angle)));
@@ -331,14 +331,14 @@ public class AgePrimitiveSector : AgePrimitive
             }
             if ((this.AgeMesh.DirtyFlags & 0x10) != 0)
             {
-                float angle = 0.017453292f * (90f - (this.MinAngle + (i * angleStep)));
+                float angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
                 float xPos = center.x + (innerRadius.x * Mathf.Cos(angle));
                 float yPos = center.y + (innerRadius.y * Mathf.Sin(angle));
                 this.RenderUv2(renderInfo, uv2List, xPos, yPos);
                 xPos = center.x + (outerRadius.x * Mathf.Cos(angle));
                 yPos = center.y + (outerRadius.y * Mathf.Sin(angle));
                 this.RenderUv2(renderInfo, uv2List, xPos, yPos);
-                angle = 0.017453292f * (90f - (this.MinAngle + ((i + 1) * angleStep)));
+                angle = Mathf.Deg2Rad * (90f - (this.MinAngle + ((i + 1) * angleStep)));
                 xPos = center.x + (outerRadius.x * Mathf.Cos(angle));
                 yPos = center.y + (outerRadius.y * Mathf.Sin(angle));
                 this.RenderUv2(renderInfo, uv2List, xPos, yPos);
