@@ -115,10 +115,10 @@ namespace Cyrotor.Unity.Audio
         {
             Diagnostics.Assert(this.definition != null);
             Diagnostics.Assert(this.remainingThemes != null);
-            int index2 = Mathf.Clamp(index, 0, this.remainingThemes.Count);
-            if (this.AllowEventsToBePlayedTwice || index2 >= this.remainingThemes.Count || this.remainingThemes[index2] != eventName)
+            int clampedIndex = Mathf.Clamp(index, 0, this.remainingThemes.Count);
+            if (this.AllowEventsToBePlayedTwice || clampedIndex >= this.remainingThemes.Count || this.remainingThemes[clampedIndex] != eventName)
             {
-                this.remainingThemes.Insert(index2, eventName);
+                this.remainingThemes.Insert(clampedIndex, eventName);
             }
 
             this.nextIntervalDuration = silenceIntervalDuration;
@@ -285,15 +285,15 @@ namespace Cyrotor.Unity.Audio
             }
 
             int index = 0;
-            StaticString staticString = this.remainingThemes[index];
-            this.FmodEventCurrentThemeName = staticString;
-            this.fmodEventCurrentTheme = audioEventService.Get2DEvent(staticString, EVENT_MODE.NONBLOCKING);
+            StaticString theme = this.remainingThemes[index];
+            this.FmodEventCurrentThemeName = theme;
+            this.fmodEventCurrentTheme = audioEventService.Get2DEvent(theme, EVENT_MODE.NONBLOCKING);
             if (this.fmodEventCurrentTheme == null)
             {
                 Diagnostics.Assert(this.definition != null);
                 Diagnostics.LogError("Can't load music event <{0}> from layered music {1}.", new object[]
                 {
-                    staticString,
+                    theme,
                     this.definition.Name
                 });
                 return false;
@@ -369,15 +369,15 @@ namespace Cyrotor.Unity.Audio
 
             for (int i = 0; i < this.remainingThemes.Count - 1; i++)
             {
-                StaticString staticString = this.remainingThemes[i];
-                StaticString staticString2 = this.remainingThemes[i + 1];
-                if (staticString2 == staticString)
+                StaticString theme = this.remainingThemes[i];
+                StaticString nextTheme = this.remainingThemes[i + 1];
+                if (nextTheme == theme)
                 {
                     this.remainingThemes.RemoveAt(i + 1);
                     i--;
-                    if (this.remainingThemes[this.remainingThemes.Count - 1] != staticString2)
+                    if (this.remainingThemes[this.remainingThemes.Count - 1] != nextTheme)
                     {
-                        this.remainingThemes.Add(staticString2);
+                        this.remainingThemes.Add(nextTheme);
                     }
                 }
             }

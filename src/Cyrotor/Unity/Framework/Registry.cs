@@ -21,19 +21,19 @@ namespace Cyrotor.Unity.Framework
 
 		public T GetValue<T>(StaticString key, T defaultValue)
 		{
-			string text;
-			if (key == null || !this.values.TryGetValue(key.ToString(), out text))
+			string storedValue;
+			if (key == null || !this.values.TryGetValue(key.ToString(), out storedValue))
 			{
 				return defaultValue;
 			}
 
 			try
 			{
-				return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
+				return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(storedValue);
 			}
 			catch (Exception)
 			{
-				Diagnostics.LogWarning("Registry value '{0}' of key '{1}' is not a {2}.", text, key, typeof(T).Name);
+				Diagnostics.LogWarning("Registry value '{0}' of key '{1}' is not a {2}.", storedValue, key, typeof(T).Name);
 				return defaultValue;
 			}
 		}

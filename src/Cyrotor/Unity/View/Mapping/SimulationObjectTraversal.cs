@@ -95,8 +95,8 @@ namespace Cyrotor.Unity.View.Mapping
 			object[] infixTransformedCondition = node.InfixTransformedCondition;
 			if (infixTransformedCondition != null)
 			{
-				object obj = Interpreter.Execute(infixTransformedCondition, this.context);
-				return (bool)Convert.ChangeType(obj, typeof(bool));
+				object result = Interpreter.Execute(infixTransformedCondition, this.context);
+				return (bool)Convert.ChangeType(result, typeof(bool));
 			}
 			return false;
 		}
