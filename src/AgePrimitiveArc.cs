@@ -219,12 +219,12 @@ public class AgePrimitiveArc : AgePrimitive
 		}
 		else
 		{
-			segmentCount = 1 + (int)((float)this.SegmentsPerRevolution * angleRange / 360f);
+			segmentCount = 1 + (int)(this.SegmentsPerRevolution * angleRange / 360f);
 		}
 		Color tintColor = this.TintColor;
 		float angle;
-		float segmentAngle = angleRange / (float)segmentCount;
-		center.y = (float)renderInfo.RenderArea.height + 1f - center.y;
+		float segmentAngle = angleRange / segmentCount;
+		center.y = renderInfo.RenderArea.height + 1f - center.y;
 		List<Vector3> vertexList = base.AgeMesh.VertexList;
 		List<Color> colorList = base.AgeMesh.ColorList;
 		List<Vector2> uvList = base.AgeMesh.UvList;
@@ -242,14 +242,14 @@ public class AgePrimitiveArc : AgePrimitive
 			}
 			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
 			{
-				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)i * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + i * segmentAngle));
 				float x = center.x + innerRadius.x * Mathf.Cos(angle);
 				float y = center.y + innerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
-				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)(i + 1) * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i + 1) * segmentAngle));
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderVertex(renderInfo, vertexList, x, y, z);
@@ -269,9 +269,9 @@ public class AgePrimitiveArc : AgePrimitive
 				}
 				else
 				{
-					uv.Set(textureCoords.xMin + textureCoords.width * (float)i / (float)segmentCount, textureCoords.yMin);
+					uv.Set(textureCoords.xMin + textureCoords.width * i / segmentCount, textureCoords.yMin);
 					uvList.Add(uv);
-					uv.Set(textureCoords.xMin + textureCoords.width * (float)i / (float)segmentCount, textureCoords.yMax);
+					uv.Set(textureCoords.xMin + textureCoords.width * i / segmentCount, textureCoords.yMax);
 					uvList.Add(uv);
 				}
 				if (i == segmentCount - 1)
@@ -283,22 +283,22 @@ public class AgePrimitiveArc : AgePrimitive
 				}
 				else
 				{
-					uv.Set(textureCoords.xMin + textureCoords.width * (float)(i + 1) / (float)segmentCount, textureCoords.yMax);
+					uv.Set(textureCoords.xMin + textureCoords.width * (i + 1) / segmentCount, textureCoords.yMax);
 					uvList.Add(uv);
-					uv.Set(textureCoords.xMin + textureCoords.width * (float)(i + 1) / (float)segmentCount, textureCoords.yMin);
+					uv.Set(textureCoords.xMin + textureCoords.width * (i + 1) / segmentCount, textureCoords.yMin);
 					uvList.Add(uv);
 				}
 			}
 			if ((base.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
 			{
-				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)i * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + i * segmentAngle));
 				float x = center.x + innerRadius.x * Mathf.Cos(angle);
 				float y = center.y + innerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);
-				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (float)(i + 1) * segmentAngle));
+				angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i + 1) * segmentAngle));
 				x = center.x + outerRadius.x * Mathf.Cos(angle);
 				y = center.y + outerRadius.y * Mathf.Sin(angle);
 				base.RenderUv2(renderInfo, uv2List, x, y);

@@ -246,7 +246,7 @@ public class AgePrimitiveSector : AgePrimitive
             segmentCount = 0x400;
         }
         Color tintColor = this.TintColor;
-        float angleStep = angleRange / ((float)segmentCount);
+        float angleStep = angleRange / segmentCount;
         center.y = renderInfo.RenderArea.height + 1f - center.y;
         List<Vector3> vertexList = this.AgeMesh.VertexList;
         List<Color> colorList = this.AgeMesh.ColorList;
@@ -295,9 +295,9 @@ public class AgePrimitiveSector : AgePrimitive
                     }
                     else
                     {
-                        uv.Set(textureCoords.xMin + ((textureCoords.width * i) / ((float)segmentCount)), textureCoords.yMin);
+                        uv.Set(textureCoords.xMin + ((textureCoords.width * i) / segmentCount), textureCoords.yMin);
                         uvList.Add(uv);
-                        uv.Set(textureCoords.xMin + ((textureCoords.width * i) / ((float)segmentCount)), textureCoords.yMax);
+                        uv.Set(textureCoords.xMin + ((textureCoords.width * i) / segmentCount), textureCoords.yMax);
                         uvList.Add(uv);
                     }
                     if (i == (segmentCount - 1))
@@ -309,9 +309,9 @@ public class AgePrimitiveSector : AgePrimitive
                     }
                     else
                     {
-                        uv.Set(textureCoords.xMin + ((textureCoords.width * (i + 1)) / ((float)segmentCount)), textureCoords.yMax);
+                        uv.Set(textureCoords.xMin + ((textureCoords.width * (i + 1)) / segmentCount), textureCoords.yMax);
                         uvList.Add(uv);
-                        uv.Set(textureCoords.xMin + ((textureCoords.width * (i + 1)) / ((float)segmentCount)), textureCoords.yMin);
+                        uv.Set(textureCoords.xMin + ((textureCoords.width * (i + 1)) / segmentCount), textureCoords.yMin);
                         uvList.Add(uv);
                     }
                 }

@@ -322,7 +322,7 @@ namespace Cyrotor.Unity.Audio
                 }
                 else
                 {
-                    float eventLength = (float)evt_info.lengthms / 1000f;
+                    float eventLength = evt_info.lengthms / 1000f;
                     if (float.IsNaN(this.nextIntervalDuration))
                     {
                         this.nextEventStartTime = eventLength + UnityEngine.Random.Range(this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
