@@ -94,10 +94,10 @@ public class AgeControlSliderLineRadial : AgeControl
 			float radius = Mathf.Sqrt(localCursorPos.x * localCursorPos.x + localCursorPos.y * localCursorPos.y);
 			if (radius >= MinRadius && radius <= MaxRadius && radius <= 1f)
 			{
-				float angle = Mathf.Acos((0f - localCursorPos.y) / radius);
+				float angle = Mathf.Acos(-localCursorPos.y / radius);
 				if (localCursorPos.x < 0f)
 				{
-					angle = 0f - angle;
+					angle = -angle;
 				}
 				angle *= 57.29578f;
 				if (angle >= MinAngle && angle <= MaxAngle)
