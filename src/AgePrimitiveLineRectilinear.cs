@@ -53,7 +53,7 @@ public class AgePrimitiveLineRectilinear : AgePrimitiveLine
         List<Vector2> uvList = this.AgeMesh.UvList;
         List<Vector2> uv2List = this.AgeMesh.Uv2List;
         List<int> quadList = this.AgeMesh.QuadList;
-        if ((this.AgeMesh.DirtyFlags & 4) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
         {
             tintColor.a = this.TintColor.a * alpha;
             colorList.Add(tintColor);
@@ -61,7 +61,7 @@ public class AgePrimitiveLineRectilinear : AgePrimitiveLine
             colorList.Add(tintColor);
             colorList.Add(tintColor);
         }
-        if ((this.AgeMesh.DirtyFlags & 2) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
         {
             Vector2 normal = new Vector2(-(end.y - start.y), end.x - start.x);
             normal.Normalize();
@@ -79,7 +79,7 @@ public class AgePrimitiveLineRectilinear : AgePrimitiveLine
             y = end.y - normal.y;
             this.RenderVertex(renderInfo, vertexList, x, y, z);
         }
-        if ((this.AgeMesh.DirtyFlags & 8) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
         {
             Vector2 uv = Vector2.zero;
             uv.Set(textureCoords.xMin + texelOffset, textureCoords.yMin + texelOffset);
@@ -91,7 +91,7 @@ public class AgePrimitiveLineRectilinear : AgePrimitiveLine
             uv.Set(textureCoords.xMax - texelOffset, textureCoords.yMin + texelOffset);
             uvList.Add(uv);
         }
-        if ((this.AgeMesh.DirtyFlags & 0x10) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
         {
             Vector2 normal = new Vector2(-(end.y - start.y), end.x - start.x);
             normal.Normalize();
@@ -109,7 +109,7 @@ public class AgePrimitiveLineRectilinear : AgePrimitiveLine
             yPos = end.y - normal.y;
             this.RenderUv2(renderInfo, uv2List, xPos, yPos);
         }
-        if ((this.AgeMesh.DirtyFlags & 1) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
         {
             int index = vertexList.Count - 4;
             quadList.Add(index);

@@ -255,7 +255,7 @@ public class AgePrimitiveSector : AgePrimitive
         List<int> quadList = this.AgeMesh.QuadList;
         for (int i = 0; i < segmentCount; i++)
         {
-            if ((this.AgeMesh.DirtyFlags & 4) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
             {
                 tintColor.a = this.TintColor.a * alpha;
                 colorList.Add(tintColor);
@@ -263,7 +263,7 @@ public class AgePrimitiveSector : AgePrimitive
                 colorList.Add(tintColor);
                 colorList.Add(tintColor);
             }
-            if ((this.AgeMesh.DirtyFlags & 2) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
             {
                 float angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
                 float x = center.x + (innerRadius.x * Mathf.Cos(angle));
@@ -280,7 +280,7 @@ public class AgePrimitiveSector : AgePrimitive
                 y = center.y + (innerRadius.y * Mathf.Sin(angle));
                 this.RenderVertex(renderInfo, vertexList, x, y, z);
             }
-            if ((this.AgeMesh.DirtyFlags & 8) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
             {
                 Vector2 uv = Vector2.zero;
                 float angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
@@ -329,7 +329,7 @@ public class AgePrimitiveSector : AgePrimitive
                     uvList.Add(uv);
                 }
             }
-            if ((this.AgeMesh.DirtyFlags & 0x10) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
             {
                 float angle = Mathf.Deg2Rad * (90f - (this.MinAngle + (i * angleStep)));
                 float xPos = center.x + (innerRadius.x * Mathf.Cos(angle));
@@ -346,7 +346,7 @@ public class AgePrimitiveSector : AgePrimitive
                 yPos = center.y + (innerRadius.y * Mathf.Sin(angle));
                 this.RenderUv2(renderInfo, uv2List, xPos, yPos);
             }
-            if ((this.AgeMesh.DirtyFlags & 1) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
             {
                 int index = vertexList.Count - 4;
                 quadList.Add(index);
@@ -358,14 +358,14 @@ public class AgePrimitiveSector : AgePrimitive
         tintColor.a = 0f;
         for (int j = segmentCount; j < this.SegmentsPerRevolution; j++)
         {
-            if ((this.AgeMesh.DirtyFlags & 4) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
             {
                 colorList.Add(tintColor);
                 colorList.Add(tintColor);
                 colorList.Add(tintColor);
                 colorList.Add(tintColor);
             }
-            if ((this.AgeMesh.DirtyFlags & 2) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
             {
                 Vector3 item = Vector3.zero;
                 vertexList.Add(item);
@@ -373,7 +373,7 @@ public class AgePrimitiveSector : AgePrimitive
                 vertexList.Add(item);
                 vertexList.Add(item);
             }
-            if ((this.AgeMesh.DirtyFlags & 8) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
             {
                 Vector2 zeroUv = Vector2.zero;
                 uvList.Add(zeroUv);
@@ -381,7 +381,7 @@ public class AgePrimitiveSector : AgePrimitive
                 uvList.Add(zeroUv);
                 uvList.Add(zeroUv);
             }
-            if ((this.AgeMesh.DirtyFlags & 0x10) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
             {
                 Vector2 zeroUv2 = Vector2.zero;
                 uv2List.Add(zeroUv2);
@@ -389,7 +389,7 @@ public class AgePrimitiveSector : AgePrimitive
                 uv2List.Add(zeroUv2);
                 uv2List.Add(zeroUv2);
             }
-            if ((this.AgeMesh.DirtyFlags & 1) != 0)
+            if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
             {
                 int index = vertexList.Count - 4;
                 quadList.Add(index);
