@@ -20,8 +20,8 @@ namespace Cyrotor.Collections
         /// Only indices below count hold items; the array is replaced whenever capacity changes, so
         /// a reference to it held across adds or inserts can go out of date.
         /// </summary>
-        public T[] Data = new T[4];
-        protected int capacity = 4;
+        public T[] Data = new T[FastList<T>.DefaultSize];
+        protected int capacity = FastList<T>.DefaultSize;
 
         public FastList(int capacity = -1)
         {
