@@ -81,10 +81,10 @@ namespace Cyrotor.Unity.Audio
             }
             else
             {
-                float num = deltaTime / this.definition.FadeDuration * this.range;
+                float fadeStep = deltaTime / this.definition.FadeDuration * this.range;
                 if (this.targetParameterValue > this.parameterValue)
                 {
-                    this.parameterValue += num;
+                    this.parameterValue += fadeStep;
                     if (this.parameterValue > this.targetParameterValue)
                     {
                         this.parameterValue = this.targetParameterValue;
@@ -92,7 +92,7 @@ namespace Cyrotor.Unity.Audio
                 }
                 else if (this.targetParameterValue < this.parameterValue)
                 {
-                    this.parameterValue -= num;
+                    this.parameterValue -= fadeStep;
                     if (this.parameterValue < this.targetParameterValue)
                     {
                         this.parameterValue = this.targetParameterValue;
@@ -114,9 +114,9 @@ namespace Cyrotor.Unity.Audio
             {
                 EVENT_INFO evt_info = default(EVENT_INFO);
                 IntPtr eventNamePointer = IntPtr.Zero;
-                int num2 = 0;
-                RESULT rESULT = fmodEvent.getInfo(ref num2, ref eventNamePointer, ref evt_info);
-                if (rESULT == RESULT.OK || rESULT == RESULT.ERR_EVENT_FAILED)
+                int eventIndex = 0;
+                RESULT result = fmodEvent.getInfo(ref eventIndex, ref eventNamePointer, ref evt_info);
+                if (result == RESULT.OK || result == RESULT.ERR_EVENT_FAILED)
                 {
                     Diagnostics.LogWarning("Can't find event layer parameter {0} on layer {1} from event {2}", new object[]
                     {

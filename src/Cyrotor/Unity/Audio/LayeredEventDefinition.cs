@@ -36,15 +36,15 @@ namespace Cyrotor.Unity.Audio
                     return;
                 }
 
-                float value2 = 0f;
-                if (float.TryParse(array[0], NumberStyles.Any, CultureInfo.InvariantCulture, out value2))
+                float duration = 0f;
+                if (float.TryParse(array[0], NumberStyles.Any, CultureInfo.InvariantCulture, out duration))
                 {
-                    this.MinimumEventIntervalDuration = value2;
+                    this.MinimumEventIntervalDuration = duration;
                 }
 
-                if (float.TryParse(array[1], NumberStyles.Any, CultureInfo.InvariantCulture, out value2))
+                if (float.TryParse(array[1], NumberStyles.Any, CultureInfo.InvariantCulture, out duration))
                 {
-                    this.MaximumEventIntervalDuration = value2;
+                    this.MaximumEventIntervalDuration = duration;
                 }
             }
         }

@@ -36,12 +36,12 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 			}
 			this.linkedAgentDefinition = (this.definition as SimulationNormalizedLinkedAgentDefinition);
 			Diagnostics.Assert(this.linkedAgentDefinition != null);
-			int num = (this.linkedAgentDefinition.LinkedAgentReferences != null) ? this.linkedAgentDefinition.LinkedAgentReferences.Length : 0;
-			if (this.linkedAgents == null || this.linkedAgents.Length != num)
+			int linkedAgentCount = (this.linkedAgentDefinition.LinkedAgentReferences != null) ? this.linkedAgentDefinition.LinkedAgentReferences.Length : 0;
+			if (this.linkedAgents == null || this.linkedAgents.Length != linkedAgentCount)
 			{
-				this.linkedAgents = new Agent[num];
+				this.linkedAgents = new Agent[linkedAgentCount];
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < linkedAgentCount; i++)
 			{
 				Diagnostics.Assert(this.linkedAgentDefinition.LinkedAgentReferences != null);
 				XmlNamedReference xmlNamedReference = this.linkedAgentDefinition.LinkedAgentReferences[i];
@@ -67,7 +67,7 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 				return;
 			}
 			Diagnostics.Assert(this.linkedAgents != null);
-			float num = 0f;
+			float agentValueSum = 0f;
 			for (int i = 0; i < this.linkedAgents.Length; i++)
 			{
 				Agent agent = this.linkedAgents[i];
@@ -76,11 +76,11 @@ namespace Cyrotor.Unity.AI.Amas.Simulation
 				{
 					continue;
 				}
-				num += agent.Value;
+				agentValueSum += agent.Value;
 			}
 			Diagnostics.Assert(this.interpreterContext != null && this.interpreterContext.SimulationObject == this.contextSimulationObject);
-			float num2 = this.ComputeValue(this.interpreterContext, this.linkedAgentDefinition.LinkedAgentValueSum) / (this.MaximumValue - this.MinimumValue);
-			this.Value = num2 - num;
+			float normalizedValueSum = this.ComputeValue(this.interpreterContext, this.linkedAgentDefinition.LinkedAgentValueSum) / (this.MaximumValue - this.MinimumValue);
+			this.Value = normalizedValueSum - agentValueSum;
 		}
 	}
 }

@@ -29,12 +29,12 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 				XmlGameObjectMaterialNode xmlGameObjectMaterialNode = node as XmlGameObjectMaterialNode;
 				
 				Material[] materials = component.materials;
-				List<string> list = new List<string>(materials.Length);
+				List<string> materialNames = new List<string>(materials.Length);
 				
 				if (!string.IsNullOrEmpty(xmlGameObjectMaterialNode.ShaderName))
 				{
-					string text = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.ShaderName).ToString();
-					Shader shader = UnityEngine.Resources.Load(text) as Shader;
+					string shaderName = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.ShaderName).ToString();
+					Shader shader = UnityEngine.Resources.Load(shaderName) as Shader;
 					if (shader != null)
 					{
 						for (int i = 0; i < materials.Length; i++)
@@ -58,36 +58,36 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
 								}
 							}
 							
-							list.Add(name);
+							materialNames.Add(name);
 						}
 						
 					}
 				}
 				
-				string text2 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Path).ToString();
-				if (!text2.Equals(string.Empty))
+				string directory = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Path).ToString();
+				if (!directory.Equals(string.Empty))
 				{
-					text2 = text2.Replace('\\', '/');
-					if (!text2.EndsWith("/"))
+					directory = directory.Replace('\\', '/');
+					if (!directory.EndsWith("/"))
 					{
-						text2 += '/';
+						directory += '/';
 					}
 				}
-				string text3 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Prefix).ToString();
-				string text4 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Name).ToString();
-				string text5 = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Suffix).ToString();
-				for (int j = 0; j < list.Count; j++)
+				string prefix = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Prefix).ToString();
+				string baseName = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Name).ToString();
+				string suffix = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.Suffix).ToString();
+				for (int j = 0; j < materialNames.Count; j++)
 				{
-					string text6 = text2 + text3 + text4 + text5 + list[j];
+					string textureName = directory + prefix + baseName + suffix + materialNames[j];
 					foreach (KeyValuePair<string, string> current in this.correspondence)
 					{
-						if (!this.SetTexture(ref materials[j], text6 + current.Key, current.Value))
+						if (!this.SetTexture(ref materials[j], textureName + current.Key, current.Value))
 						{
-							string text7 = text2 + text3 + text4 + list[j];
-							if (!this.SetTexture(ref materials[j], text7 + current.Key, current.Value))
+							string fallbackTextureName = directory + prefix + baseName + materialNames[j];
+							if (!this.SetTexture(ref materials[j], fallbackTextureName + current.Key, current.Value))
 							{
-								text7 = text2 + text3 + text4 + "_a" + list[j];
-								this.SetTexture(ref materials[j], text7 + current.Key, current.Value);
+								fallbackTextureName = directory + prefix + baseName + "_a" + materialNames[j];
+								this.SetTexture(ref materials[j], fallbackTextureName + current.Key, current.Value);
 							}
 						}
 					}
