@@ -109,7 +109,7 @@ public class AgePrimitiveTexture : AgePrimitive
         List<Vector2> uvList = this.AgeMesh.UvList;
         List<Vector2> uv2List = this.AgeMesh.Uv2List;
         List<int> quadList = this.AgeMesh.QuadList;
-        if ((this.AgeMesh.DirtyFlags & 4) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyColor) != 0)
         {
             Color tintColor = this.TintColor;
             tintColor.a *= alpha;
@@ -118,7 +118,7 @@ public class AgePrimitiveTexture : AgePrimitive
             colorList.Add(tintColor);
             colorList.Add(tintColor);
         }
-        if ((this.AgeMesh.DirtyFlags & 8) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv) != 0)
         {
             if (!this.flipVertical)
             {
@@ -145,21 +145,21 @@ public class AgePrimitiveTexture : AgePrimitive
                 uvList.Add(uv);
             }
         }
-        if ((this.AgeMesh.DirtyFlags & 2) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyVertex) != 0)
         {
             this.RenderVertex(renderInfo, vertexList, xMin, yMax, z);
             this.RenderVertex(renderInfo, vertexList, xMin, yMin, z);
             this.RenderVertex(renderInfo, vertexList, xMax, yMin, z);
             this.RenderVertex(renderInfo, vertexList, xMax, yMax, z);
         }
-        if ((this.AgeMesh.DirtyFlags & 0x10) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyUv2) != 0)
         {
             this.RenderUv2(renderInfo, uv2List, xMin, yMax);
             this.RenderUv2(renderInfo, uv2List, xMin, yMin);
             this.RenderUv2(renderInfo, uv2List, xMax, yMin);
             this.RenderUv2(renderInfo, uv2List, xMax, yMax);
         }
-        if ((this.AgeMesh.DirtyFlags & 1) != 0)
+        if ((this.AgeMesh.DirtyFlags & AgeMesh.DirtyStructure) != 0)
         {
             int index = vertexList.Count - 4;
             quadList.Add(index);
