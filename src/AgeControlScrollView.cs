@@ -204,7 +204,7 @@ public class AgeControlScrollView : AgeControl
 			}
 			else if (VirtualArea != null)
 			{
-				VirtualArea.Y += 30f * increment * 10f;
+				VirtualArea.Y += 30f * increment * ScrollWheelIncrement;
 			}
 			ConstraintAndPlace();
 		}
@@ -216,7 +216,7 @@ public class AgeControlScrollView : AgeControl
 			}
 			else if (VirtualArea != null)
 			{
-				VirtualArea.X += 5f * increment * 10f;
+				VirtualArea.X += 5f * increment * ScrollWheelIncrement;
 			}
 			ConstraintAndPlace();
 		}

@@ -394,7 +394,7 @@ namespace Cyrotor.Unity.Debug
 				float deltaTheta = (float)(2 * Math.PI) / horizontalStepCount;
 				float cosDeltaTheta = (float)Math.Cos(deltaTheta);
 				float sinDeltaTheta = (float)Math.Sin(deltaTheta);
-				float deltaPhi = (float)Math.PI / verticalStepCount;
+				float deltaPhi = Mathf.PI / verticalStepCount;
 				float cosDeltaPhi = (float)Math.Cos(deltaPhi);
 				float sinDeltaPhi = (float)Math.Sin(deltaPhi);
 				// Create game object
@@ -480,7 +480,7 @@ namespace Cyrotor.Unity.Debug
 				float deltaTheta = (float)(2 * Math.PI) / horizontalStepCount;
 				float cosDeltaTheta = (float)Math.Cos(deltaTheta);
 				float sinDeltaTheta = (float)Math.Sin(deltaTheta);
-				float deltaPhi = (float)Math.PI / verticalStepCount;
+				float deltaPhi = Mathf.PI / verticalStepCount;
 				float cosDeltaPhi = (float)Math.Cos(deltaPhi);
 				float sinDeltaPhi = (float)Math.Sin(deltaPhi);
 				// Create game object

@@ -409,7 +409,7 @@ namespace Cyrotor.Unity.Gui
 								format.Append(elem.SymbolString);
 							}
 
-							format.Append("#REVERT#");
+							format.Append(AgeUtils.ColorFormatRevert);
 							formattedsymbol = format.ToString();
 							symbolStrings.Add(symbol, formattedsymbol);
 							return true;
