@@ -172,13 +172,13 @@ namespace Cyrotor {
 
             lock (handles) {
 
-            int index;
-            if (handles.TryGetValue(x, out index)) {
-                this.Handle = index;
-            } else {
-                this.Handle = strings.Count;
-                strings.Add(x);
-                handles.Add(x, this.Handle);
+                int index;
+                if (handles.TryGetValue(x, out index)) {
+                    this.Handle = index;
+                } else {
+                    this.Handle = strings.Count;
+                    strings.Add(x);
+                    handles.Add(x, this.Handle);
             }
             }
 

@@ -306,14 +306,14 @@ namespace Cyrotor.Threading
 		{
 			lock (this.ExceptionsHandled)
 			{
-			for (int i = 0; i < this.ExceptionsHandled.Count; i++)
-			{
-				// Each kept exception is logged with the thread name, its message and its stack
-				// trace.
-				Diagnostics.LogError("Exception thrown in thread \"{0}\" : {1}.\n{2}", this.Name, this.ExceptionsHandled[i].Message, this.ExceptionsHandled[i].StackTrace);
-			}
-			// The list is emptied, so a second call logs nothing already reported.
-			this.ExceptionsHandled.Clear();
+				for (int i = 0; i < this.ExceptionsHandled.Count; i++)
+				{
+					// Each kept exception is logged with the thread name, its message and its stack
+					// trace.
+					Diagnostics.LogError("Exception thrown in thread \"{0}\" : {1}.\n{2}", this.Name, this.ExceptionsHandled[i].Message, this.ExceptionsHandled[i].StackTrace);
+				}
+				// The list is emptied, so a second call logs nothing already reported.
+				this.ExceptionsHandled.Clear();
 			}
 		}
 

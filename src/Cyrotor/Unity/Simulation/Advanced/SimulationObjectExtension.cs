@@ -62,57 +62,30 @@ namespace Cyrotor.Unity.Simulation.Advanced
 			try
 			{
 
-			Diagnostics.Assert(simulationObject != null);
+				Diagnostics.Assert(simulationObject != null);
 
-			//copy tags
-			CopyTags(simulationObject, simulationObjectModel);
+				//copy tags
+				CopyTags(simulationObject, simulationObjectModel);
 
-			//create simulation properties
-			if (simulationObjectModel.Properties != null)
-			{
-
-				// Both objects are refreshed so that the model's values and the target's property
-				// list are current before comparing.
-				simulationObjectModel.Unsafe_Refresh();
-
-				simulationObject.Unsafe_Refresh();
-
-				var count  = simulationObjectModel.Properties.Count;
-				for (int index = 0; index < count ; index++)
+				//create simulation properties
+				if (simulationObjectModel.Properties != null)
 				{
-					SimulationProperty simulationPropertyModel = simulationObjectModel.Properties.Data[index];
-					Diagnostics.Assert(simulationPropertyModel != null);
 
-					// Properties are kept sorted by name. A negative result is the complement of
-					// the insertion point, so adding there keeps the order. Target properties the
-					// model lacks are left untouched.
-					int propertyIndex = simulationObject.Properties.BinarySearch(simulationPropertyModel.PropertyDescriptor.Name);
-					if (propertyIndex < 0)
-					{
-						propertyIndex = ~propertyIndex;
+					// Both objects are refreshed so that the model's values and the target's property
+					// list are current before comparing.
+					simulationObjectModel.Unsafe_Refresh();
 
+					simulationObject.Unsafe_Refresh();
 
-						simulationObject.Unsafe_AddProperty(propertyIndex, SimulationHelpers.CreateSimulationProperty(simulationPropertyModel.PropertyDescriptor, simulationObject));
-					}
-
-				} // for index
-
-				// copy value
-				
-				// we try to copy at most once per property
-				bool mustMinAgain;
-				int step = 0;
-				// Setting one base value and refreshing can shift other computed values, so passes
-				// repeat while any base changed. Passes are capped at the model's property count,
-				// so one property means a single pass.
-				do
-				{
-					mustMinAgain = false;
-					for (int index = 0; index < count; index++)
+					var count  = simulationObjectModel.Properties.Count;
+					for (int index = 0; index < count ; index++)
 					{
 						SimulationProperty simulationPropertyModel = simulationObjectModel.Properties.Data[index];
 						Diagnostics.Assert(simulationPropertyModel != null);
 
+						// Properties are kept sorted by name. A negative result is the complement of
+						// the insertion point, so adding there keeps the order. Target properties the
+						// model lacks are left untouched.
 						int propertyIndex = simulationObject.Properties.BinarySearch(simulationPropertyModel.PropertyDescriptor.Name);
 						if (propertyIndex < 0)
 						{
@@ -122,73 +95,100 @@ namespace Cyrotor.Unity.Simulation.Advanced
 							simulationObject.Unsafe_AddProperty(propertyIndex, SimulationHelpers.CreateSimulationProperty(simulationPropertyModel.PropertyDescriptor, simulationObject));
 						}
 
-						if (simulationPropertyModel.PropertyDescriptor is SimulationPropertyDescriptor_Proportional)
+					} // for index
+
+					// copy value
+				
+					// we try to copy at most once per property
+					bool mustMinAgain;
+					int step = 0;
+					// Setting one base value and refreshing can shift other computed values, so passes
+					// repeat while any base changed. Passes are capped at the model's property count,
+					// so one property means a single pass.
+					do
+					{
+						mustMinAgain = false;
+						for (int index = 0; index < count; index++)
 						{
-							// Proportional properties are matched by sharing the model's Ratio,
-							// not by solving for a base value.
-							SimulationProperty_Proportional simPropertySimObjects = simulationObject.Properties.Data[propertyIndex] as SimulationProperty_Proportional;
-							SimulationProperty_Proportional simPropertyModel = simulationPropertyModel as SimulationProperty_Proportional;
-							simPropertySimObjects.Ratio = simPropertyModel.Ratio;
-						}	
-						else
-						{
-							var modeleValue = simulationPropertyModel.Value;
-							float localSimValue = simulationObject.Properties.Data[propertyIndex].ComputedValue;
+							SimulationProperty simulationPropertyModel = simulationObjectModel.Properties.Data[index];
+							Diagnostics.Assert(simulationPropertyModel != null);
 
-							// The model's Value is compared with the target's ComputedValue, and
-							// properties already within Epsilon are skipped.
-							if (Math.Abs(modeleValue - localSimValue) < Epsilon)
-								continue; // no need to copy
-
-							//set the simulation property value equal to 0 and refresh the simobject to get the data about composition and the default value without simulation descriptor effects
-							simulationObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, 0f);
-							simulationObject.Unsafe_Refresh();
-
-							// With the base at zero, this is what descriptors and defaults alone
-							// produce. For example, a model value of 12 and a remainder of 5 give
-							// a base of 7.
-							localSimValue = simulationObject.Properties.Data[propertyIndex].ComputedValue;
-
-							//calculate the value to set
-							var newBaseValue = modeleValue - localSimValue;
-							if (Math.Abs(newBaseValue) > Epsilon)
+							int propertyIndex = simulationObject.Properties.BinarySearch(simulationPropertyModel.PropertyDescriptor.Name);
+							if (propertyIndex < 0)
 							{
-								//set the new value
-								simulationObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, newBaseValue);
-								mustMinAgain = true; //an other pass to really copy the min value
+								propertyIndex = ~propertyIndex;
+
+
+								simulationObject.Unsafe_AddProperty(propertyIndex, SimulationHelpers.CreateSimulationProperty(simulationPropertyModel.PropertyDescriptor, simulationObject));
+							}
+
+							if (simulationPropertyModel.PropertyDescriptor is SimulationPropertyDescriptor_Proportional)
+							{
+								// Proportional properties are matched by sharing the model's Ratio,
+								// not by solving for a base value.
+								SimulationProperty_Proportional simPropertySimObjects = simulationObject.Properties.Data[propertyIndex] as SimulationProperty_Proportional;
+								SimulationProperty_Proportional simPropertyModel = simulationPropertyModel as SimulationProperty_Proportional;
+								simPropertySimObjects.Ratio = simPropertyModel.Ratio;
+							}	
+							else
+							{
+								var modeleValue = simulationPropertyModel.Value;
+								float localSimValue = simulationObject.Properties.Data[propertyIndex].ComputedValue;
+
+								// The model's Value is compared with the target's ComputedValue, and
+								// properties already within Epsilon are skipped.
+								if (Math.Abs(modeleValue - localSimValue) < Epsilon)
+									continue; // no need to copy
+
+								//set the simulation property value equal to 0 and refresh the simobject to get the data about composition and the default value without simulation descriptor effects
+								simulationObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, 0f);
+								simulationObject.Unsafe_Refresh();
+
+								// With the base at zero, this is what descriptors and defaults alone
+								// produce. For example, a model value of 12 and a remainder of 5 give
+								// a base of 7.
+								localSimValue = simulationObject.Properties.Data[propertyIndex].ComputedValue;
+
+								//calculate the value to set
+								var newBaseValue = modeleValue - localSimValue;
+								if (Math.Abs(newBaseValue) > Epsilon)
+								{
+									//set the new value
+									simulationObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, newBaseValue);
+									mustMinAgain = true; //an other pass to really copy the min value
+								}
 							}
 						}
-					}
-					simulationObject.Unsafe_Refresh();
-					step++;
-				} while (mustMinAgain && step < count);
-			}
+						simulationObject.Unsafe_Refresh();
+						step++;
+					} while (mustMinAgain && step < count);
+				}
 
-			// check
-			if (simulationObjectModel.Properties != null)
-			{
-
-				//check duplication
-				for (int index = 0; index < simulationObjectModel.Properties.Count; index++)
+				// check
+				if (simulationObjectModel.Properties != null)
 				{
-					SimulationProperty simulationPropertyModel = simulationObjectModel.Properties.Data[index];
-					Diagnostics.Assert(simulationPropertyModel != null);
 
-					StaticString propertyName = simulationPropertyModel.Name;
-					var modelValue = simulationObjectModel.Unsafe_GetPropertyValue(propertyName);
-					var simValue = simulationObject.Unsafe_GetPropertyValue(propertyName);
-
-					if ((Math.Abs(modelValue - simValue) > Epsilon))
+					//check duplication
+					for (int index = 0; index < simulationObjectModel.Properties.Count; index++)
 					{
-						// Only properties whose composition is Unknown are logged here; a mismatch
-						// on any other composition passes silently.
-						if (simulationPropertyModel.PropertyDescriptor.Composition == SimulationPropertyComposition.None)
+						SimulationProperty simulationPropertyModel = simulationObjectModel.Properties.Data[index];
+						Diagnostics.Assert(simulationPropertyModel != null);
+
+						StaticString propertyName = simulationPropertyModel.Name;
+						var modelValue = simulationObjectModel.Unsafe_GetPropertyValue(propertyName);
+						var simValue = simulationObject.Unsafe_GetPropertyValue(propertyName);
+
+						if ((Math.Abs(modelValue - simValue) > Epsilon))
 						{
-							Diagnostics.LogError("Simulation object {0} flat copy failed for property {1}: copied value={2} origin value={3}.", simulationObjectModel.Name, propertyName, simValue, modelValue);
+							// Only properties whose composition is Unknown are logged here; a mismatch
+							// on any other composition passes silently.
+							if (simulationPropertyModel.PropertyDescriptor.Composition == SimulationPropertyComposition.None)
+							{
+								Diagnostics.LogError("Simulation object {0} flat copy failed for property {1}: copied value={2} origin value={3}.", simulationObjectModel.Name, propertyName, simValue, modelValue);
+							}
 						}
-					}
-				} // for index
-			}
+					} // for index
+				}
 			}
 			finally
 			{
@@ -206,43 +206,21 @@ namespace Cyrotor.Unity.Simulation.Advanced
 			while (!SimulationObject.Mutex.WaitOne()){};
 			try
 			{
-			Diagnostics.Assert(simulationObject != null);
+				Diagnostics.Assert(simulationObject != null);
 
-			simulationObject.Unsafe_Refresh();
+				simulationObject.Unsafe_Refresh();
 
-			//New simulation object
-			var InvisibleSimObject = new SimulationObject(objectName);
+				//New simulation object
+				var InvisibleSimObject = new SimulationObject(objectName);
 
-			//copy tags
-			CopyTags(InvisibleSimObject, simulationObject);
+				//copy tags
+				CopyTags(InvisibleSimObject, simulationObject);
 
-			//create simulation properties
-			if (simulationObject.Properties != null)
-			{
-
-				int count = simulationObject.Properties.Count;
-				for (int index = 0; index < count; index++)
+				//create simulation properties
+				if (simulationObject.Properties != null)
 				{
-					SimulationProperty simulationPropertyModel = simulationObject.Properties.Data[index];
-					Diagnostics.Assert(simulationPropertyModel != null);
 
-					int propertyIndex = InvisibleSimObject.Properties.BinarySearch(simulationPropertyModel.PropertyDescriptor.Name);
-					if (propertyIndex < 0)
-					{
-						propertyIndex = ~propertyIndex;
-						
-						InvisibleSimObject.Unsafe_AddProperty(propertyIndex, SimulationHelpers.CreateSimulationProperty(simulationPropertyModel.PropertyDescriptor, InvisibleSimObject));
-					}
-				} // for index
-
-				// copy value
-
-				// we try to copy at most once per property
-				bool mustMinAgain;
-				int step = 0;
-				do
-				{
-					mustMinAgain = false;
+					int count = simulationObject.Properties.Count;
 					for (int index = 0; index < count; index++)
 					{
 						SimulationProperty simulationPropertyModel = simulationObject.Properties.Data[index];
@@ -252,78 +230,100 @@ namespace Cyrotor.Unity.Simulation.Advanced
 						if (propertyIndex < 0)
 						{
 							propertyIndex = ~propertyIndex;
-
-
+						
 							InvisibleSimObject.Unsafe_AddProperty(propertyIndex, SimulationHelpers.CreateSimulationProperty(simulationPropertyModel.PropertyDescriptor, InvisibleSimObject));
 						}
+					} // for index
 
-						if (simulationPropertyModel.PropertyDescriptor is SimulationPropertyDescriptor_Proportional)
+					// copy value
+
+					// we try to copy at most once per property
+					bool mustMinAgain;
+					int step = 0;
+					do
+					{
+						mustMinAgain = false;
+						for (int index = 0; index < count; index++)
 						{
-							SimulationProperty_Proportional simPropertySimObjects = InvisibleSimObject.Properties.Data[propertyIndex] as SimulationProperty_Proportional;
-							SimulationProperty_Proportional simPropertyModel = simulationPropertyModel as SimulationProperty_Proportional;
-							simPropertySimObjects.Ratio = simPropertyModel.Ratio;
-						}
-						else
-						{
-							var modeleValue = simulationPropertyModel.Value;
-							float localSimValue = InvisibleSimObject.Properties.Data[propertyIndex].ComputedValue;
+							SimulationProperty simulationPropertyModel = simulationObject.Properties.Data[index];
+							Diagnostics.Assert(simulationPropertyModel != null);
 
-							if (Math.Abs(modeleValue - localSimValue) < Epsilon)
-								continue; // no need to copy
-
-							//set the simulation property value equal to 0 and refresh the simobject to get the data about composition and the default value without simulation descriptor effects
-							InvisibleSimObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, 0f);
-							InvisibleSimObject.Unsafe_Refresh();
-
-							localSimValue = InvisibleSimObject.Properties.Data[propertyIndex].ComputedValue;
-
-							//calculate the value to set
-							var newBaseValue = modeleValue - localSimValue;
-							if (Math.Abs(newBaseValue) > Epsilon)
+							int propertyIndex = InvisibleSimObject.Properties.BinarySearch(simulationPropertyModel.PropertyDescriptor.Name);
+							if (propertyIndex < 0)
 							{
-								//set the new value
-								InvisibleSimObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, newBaseValue);
-								mustMinAgain = true; //an other pass to really copy the min value
+								propertyIndex = ~propertyIndex;
+
+
+								InvisibleSimObject.Unsafe_AddProperty(propertyIndex, SimulationHelpers.CreateSimulationProperty(simulationPropertyModel.PropertyDescriptor, InvisibleSimObject));
+							}
+
+							if (simulationPropertyModel.PropertyDescriptor is SimulationPropertyDescriptor_Proportional)
+							{
+								SimulationProperty_Proportional simPropertySimObjects = InvisibleSimObject.Properties.Data[propertyIndex] as SimulationProperty_Proportional;
+								SimulationProperty_Proportional simPropertyModel = simulationPropertyModel as SimulationProperty_Proportional;
+								simPropertySimObjects.Ratio = simPropertyModel.Ratio;
+							}
+							else
+							{
+								var modeleValue = simulationPropertyModel.Value;
+								float localSimValue = InvisibleSimObject.Properties.Data[propertyIndex].ComputedValue;
+
+								if (Math.Abs(modeleValue - localSimValue) < Epsilon)
+									continue; // no need to copy
+
+								//set the simulation property value equal to 0 and refresh the simobject to get the data about composition and the default value without simulation descriptor effects
+								InvisibleSimObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, 0f);
+								InvisibleSimObject.Unsafe_Refresh();
+
+								localSimValue = InvisibleSimObject.Properties.Data[propertyIndex].ComputedValue;
+
+								//calculate the value to set
+								var newBaseValue = modeleValue - localSimValue;
+								if (Math.Abs(newBaseValue) > Epsilon)
+								{
+									//set the new value
+									InvisibleSimObject.Unsafe_SetPropertyBaseValue((string)simulationPropertyModel.Name, newBaseValue);
+									mustMinAgain = true; //an other pass to really copy the min value
+								}
 							}
 						}
-					}
-					InvisibleSimObject.Unsafe_Refresh();
-					step++;
-				} while (mustMinAgain && step < count);
-			}
+						InvisibleSimObject.Unsafe_Refresh();
+						step++;
+					} while (mustMinAgain && step < count);
+				}
 
-			// check
-			if (simulationObject.Properties != null)
-			{
-				InvisibleSimObject.Unsafe_Refresh();
-
-				//check duplication
-				for (int index = 0; index < simulationObject.Properties.Count; index++)
+				// check
+				if (simulationObject.Properties != null)
 				{
-					SimulationProperty simulationPropertyModel = simulationObject.Properties.Data[index];
-					Diagnostics.Assert(simulationPropertyModel != null);
+					InvisibleSimObject.Unsafe_Refresh();
 
-					StaticString propertyName = simulationPropertyModel.Name;
-					var modelValue = simulationObject.Unsafe_GetPropertyValue(propertyName);
-					var simValue = InvisibleSimObject.Unsafe_GetPropertyValue(propertyName);
-
-					if ((Math.Abs(modelValue - simValue) > Epsilon))
+					//check duplication
+					for (int index = 0; index < simulationObject.Properties.Count; index++)
 					{
-						if (simulationPropertyModel.PropertyDescriptor.Composition == SimulationPropertyComposition.None)
-						{
-							Diagnostics.LogError("Simulation object flat duplication failed for property {0}: copied value={1} origin value={2}.", propertyName, simValue, modelValue);
-						}
-						else
-						{
-							// Unlike CopyFlat, a mismatch on a known composition is reported as a
-							// warning naming that composition.
-							Diagnostics.LogWarning("Simulation object flat duplication failed for property {0} because composition {1} is not supported by this function.", propertyName, simulationPropertyModel.PropertyDescriptor.Composition);
-                        }
-					}
-				} // for index
-			}
+						SimulationProperty simulationPropertyModel = simulationObject.Properties.Data[index];
+						Diagnostics.Assert(simulationPropertyModel != null);
 
-			return InvisibleSimObject;
+						StaticString propertyName = simulationPropertyModel.Name;
+						var modelValue = simulationObject.Unsafe_GetPropertyValue(propertyName);
+						var simValue = InvisibleSimObject.Unsafe_GetPropertyValue(propertyName);
+
+						if ((Math.Abs(modelValue - simValue) > Epsilon))
+						{
+							if (simulationPropertyModel.PropertyDescriptor.Composition == SimulationPropertyComposition.None)
+							{
+								Diagnostics.LogError("Simulation object flat duplication failed for property {0}: copied value={1} origin value={2}.", propertyName, simValue, modelValue);
+							}
+							else
+							{
+								// Unlike CopyFlat, a mismatch on a known composition is reported as a
+								// warning naming that composition.
+								Diagnostics.LogWarning("Simulation object flat duplication failed for property {0} because composition {1} is not supported by this function.", propertyName, simulationPropertyModel.PropertyDescriptor.Composition);
+	                        }
+						}
+					} // for index
+				}
+
+				return InvisibleSimObject;
 			}
 			finally
 			{
