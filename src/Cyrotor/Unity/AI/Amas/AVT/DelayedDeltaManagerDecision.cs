@@ -36,12 +36,12 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 		{
 			get
 			{
-				int num = this.decreaseRequestCount;
-				if (num <= this.decreaseDelay)
+				int requestCount = this.decreaseRequestCount;
+				if (requestCount <= this.decreaseDelay)
 				{
-					num++;
+					requestCount++;
 				}
-				return num > this.decreaseDelay;
+				return requestCount > this.decreaseDelay;
 			}
 		}
 		
@@ -62,12 +62,12 @@ namespace Cyrotor.Unity.AI.Amas.AVT
 		{
 			get
 			{
-				int num = this.increaseRequestCount;
-				if (num <= this.increaseDelay)
+				int requestCount = this.increaseRequestCount;
+				if (requestCount <= this.increaseDelay)
 				{
-					num++;
+					requestCount++;
 				}
-				return num > this.increaseDelay;
+				return requestCount > this.increaseDelay;
 			}
 		}
 		

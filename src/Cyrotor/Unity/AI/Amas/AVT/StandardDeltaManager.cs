@@ -215,8 +215,7 @@ namespace Cyrotor.Unity.AI.Amas.AVT
         {
             get
             {
-                double num = this.deltaEvolution.GetDecreasedDelta(this.delta);
-                return num;
+                return this.deltaEvolution.GetDecreasedDelta(this.delta);
             }
         }
 
@@ -305,16 +304,16 @@ namespace Cyrotor.Unity.AI.Amas.AVT
         {
             get
             {
-                double num = this.deltaEvolution.GetIncreasedDelta(this.delta);
-                if (num < this.deltaMin)
+                double increasedDelta = this.deltaEvolution.GetIncreasedDelta(this.delta);
+                if (increasedDelta < this.deltaMin)
                 {
                     return this.deltaMin;
                 }
-                if (num > this.deltaMax)
+                if (increasedDelta > this.deltaMax)
                 {
-                    num = this.deltaMax;
+                    increasedDelta = this.deltaMax;
                 }
-                return num;
+                return increasedDelta;
             }
         }
 
