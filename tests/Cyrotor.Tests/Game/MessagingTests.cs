@@ -86,6 +86,31 @@ namespace Cyrotor.Tests.Game
 			Assert.Equal(0, received);
 		}
 
+		[Fact]
+		public void AStringIsReadFromAStreamThatCannotSeekAndALengthPastItsBytesEndsTheStream()
+		{
+			string text = new string('x', 10000);
+			System.IO.MemoryStream written = new System.IO.MemoryStream();
+			new BinaryWriter(written).Write(text);
+			Assert.Equal(text, new BinaryReader(new UnseekableStream(written.ToArray())).ReadString());
+
+			BinaryReader reader = new BinaryReader(new UnseekableStream(new byte[] { 0x7F, 0xFF, 0xFF, 0xFF, 0x61 }));
+			Assert.Throws<System.IO.EndOfStreamException>(() => reader.ReadString());
+		}
+
+		public class UnseekableStream : System.IO.MemoryStream
+		{
+			public UnseekableStream(byte[] bytes)
+				: base(bytes)
+			{
+			}
+
+			public override bool CanSeek
+			{
+				get { return false; }
+			}
+		}
+
 		public class ChatMessage : Message
 		{
 			public ChatMessage()

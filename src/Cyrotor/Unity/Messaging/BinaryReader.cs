@@ -101,7 +101,7 @@ namespace Cyrotor.Unity.Messaging
                     throw new EndOfStreamException();
                 }
 
-                if (length >= buffer.Length)
+                if (length >= buffer.Length && this.BaseStream.CanSeek)
                 {
                     int coef = length/BufferAllocationBlocSize;
                     int newLength = (coef*BufferAllocationBlocSize) + BufferAllocationBlocSize;
@@ -143,7 +143,12 @@ namespace Cyrotor.Unity.Messaging
             int offset = 0;
             while (offset < count)
             {
-                int read = this.Read(buffer, offset, count - offset);
+                if (offset == buffer.Length)
+                {
+                    Array.Resize(ref buffer, offset + System.Math.Min(count - offset, offset));
+                }
+
+                int read = this.Read(buffer, offset, System.Math.Min(count, buffer.Length) - offset);
                 if (read == 0)
                 {
                     throw new EndOfStreamException();
