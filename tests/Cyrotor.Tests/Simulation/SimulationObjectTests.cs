@@ -69,6 +69,25 @@ namespace Cyrotor.Tests.Simulation
         }
 
         [Fact]
+        public void DebugFlagsStayWithTheirPropertiesAsPropertiesComeAndGo()
+        {
+            var city = SimulationData.Object("City", "ClassCity");
+            city.DebugInfo = new SimulationObjectDebugInfo(city);
+            city.DebugInfo.SetPropertyContent(city.Properties.BinarySearch("Population"), true);
+            city.DebugInfo.SetPropertyModifier(city.Properties.BinarySearch("Food"), true);
+
+            city.AddDescriptor(SimulationData.Descriptor("ClassEmpire"));
+            city.RemoveDescriptorByName("ClassEmpire");
+            city.AddDescriptor(SimulationData.Descriptor("ClassEmpire"));
+
+            for (int i = 0; i < city.Properties.Count; i++)
+            {
+                Assert.Equal(city.Properties.Data[i].Name == "Population", city.DebugInfo.DisplayPropertyContent(i));
+                Assert.Equal(city.Properties.Data[i].Name == "Food", city.DebugInfo.DisplayPropertyModifier(i));
+            }
+        }
+
+        [Fact]
         public void ProportionalPropertyKeepsItsRatioOfItsBounds()
         {
             var city = SimulationData.Object("City", "ClassCity");

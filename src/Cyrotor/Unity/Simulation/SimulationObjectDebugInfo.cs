@@ -82,32 +82,32 @@ namespace Cyrotor.Unity.Simulation
         }
 
         /// <summary>
-        /// Works on whole bytes: every byte from position propertyIndex onward takes the value of
-        /// the next one, and the last byte is zeroed.
+        /// Every bit from position propertyIndex onward takes the value of the next one, and the
+        /// last bit is cleared.
         /// </summary>
         internal void RemovePropertyAt(int propertyIndex)
         {
-            for (int i = propertyIndex; i < this.displayPropertyContent.Length; i++)
+            for (int i = propertyIndex; i < this.displayPropertyContent.Length * 8; i++)
             {
-                if (i + 1 < this.displayPropertyContent.Length)
+                if (i + 1 < this.displayPropertyContent.Length * 8)
                 {
-                    this.displayPropertyContent[i] = this.displayPropertyContent[i + 1];
-                    this.displayPropertyModifiers[i] = this.displayPropertyModifiers[i + 1];
+                    this.SetBit(i, this.GetBit(i + 1, this.displayPropertyContent), this.displayPropertyContent);
+                    this.SetBit(i, this.GetBit(i + 1, this.displayPropertyModifiers), this.displayPropertyModifiers);
                 }
                 else
                 {
-                    this.displayPropertyContent[i] = 0;
-                    this.displayPropertyModifiers[i] = 0;
+                    this.SetBit(i, false, this.displayPropertyContent);
+                    this.SetBit(i, false, this.displayPropertyModifiers);
                 }
             }
         }
 
         /// <summary>
         /// Starting at propertyIndex, bits are moved one place up. In the first byte, bits from
-        /// indexBit upward are shifted left and OR-ed back in; each later byte is shifted left and
-        /// takes the previous byte's top bit as its bit 0. For index 10 (byte 1, bit 2) with byte
-        /// 0b00000100, the mask 0b11111100 keeps 0b00000100, which shifts to 0b00001000, and the OR
-        /// gives 0b00001100.
+        /// indexBit upward are shifted left and replace the old ones, leaving the new bit clear;
+        /// each later byte is shifted left and takes the previous byte's top bit as its bit 0. For
+        /// index 10 (byte 1, bit 2) with byte 0b00000101, the mask 0b11111100 keeps 0b00000100,
+        /// which shifts to 0b00001000, and with the low bits kept the byte is 0b00001001.
         /// </summary>
         private void Algo(int propertyIndex, ref byte[] array)
         {
@@ -118,7 +118,7 @@ namespace Cyrotor.Unity.Simulation
             byte leftShiftMask = (byte)(255 << indexBit);
             leftShiftMask = (byte)(array[indexArray] & leftShiftMask);
             leftShiftMask <<= 1;
-            array[indexArray] = (byte)(array[indexArray] | leftShiftMask);
+            array[indexArray] = (byte)((array[indexArray] & ~(255 << indexBit)) | leftShiftMask);
             int saveLeftMostBit2 = 0;
             indexArray++;
             for (; indexArray < array.Length; indexArray++)
