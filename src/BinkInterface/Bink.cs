@@ -8,23 +8,23 @@ namespace Cyrotor.Interop.Bink
 
         private static BINKSNDSYSOPEN soundSystemOpen;
 
-        public static int BinkSoundUseDirectSound(uint lpDS)
+        public static int BinkSoundUseDirectSound(UIntPtr lpDS)
         {
             return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenDirectSound), lpDS);
         }
         public static int BinkSoundUseWaveOut(uint lpDS)
         {
-            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenWaveOut), lpDS);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenWaveOut), (UIntPtr)lpDS);
         }
 
         public static int BinkSoundUseCoreAudio()
         {
-            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenRADSS), 0);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(BinkOpenRADSS), UIntPtr.Zero);
         }
 
         public static int BinkSoundUseOpenAL()
         {
-            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(Bink_OpenRADSS), 0);
+            return BinkSetSoundSystem(soundSystemOpen = new BINKSNDSYSOPEN(Bink_OpenRADSS), UIntPtr.Zero);
         }
         //====================================
         //Bink platform specific common calls
@@ -52,7 +52,7 @@ namespace Cyrotor.Interop.Bink
         
         public delegate int BINKSNDOPEN(IntPtr BnkSnd, UInt32 freq, Int32 bits, Int32 chans, UInt32 flags, IntPtr bink);
         
-        public delegate BINKSNDOPEN BINKSNDSYSOPEN(UInt32 param);
+        public delegate BINKSNDOPEN BINKSNDSYSOPEN(UIntPtr param);
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         public struct BINKSUMMARY
@@ -341,15 +341,15 @@ namespace Cyrotor.Interop.Bink
         //Open a custom track of a Bink we need to decompress
 
         [DllImport("binkw64", EntryPoint = "BinkOpenTrack")]
-        public static extern void BinkOpenTrack(IntPtr bnk, UInt32 trackindex);
+        public static extern IntPtr BinkOpenTrack(IntPtr bnk, UInt32 trackindex);
 
         //Closes the custom decoder for this track
         [DllImport("binkw64", EntryPoint = "BinkCloseTrack")]
-        public static extern void BinkCloseTrack(ref BINKTRACK bnkt);
+        public static extern void BinkCloseTrack(IntPtr bnkt);
 
         //Gets the decompressed data for a custom track (dest must be at least BinkGetTrackMaxSize big), the amount copied to the buffer is returned
         [DllImport("binkw64", EntryPoint = "BinkGetTrackData")]
-        public static extern UInt32 BinkGetTrackData(ref BINKTRACK bnkt, byte[] dest);
+        public static extern UInt32 BinkGetTrackData(IntPtr bnkt, byte[] dest);
 
 
         //Get the type of a specific track - this assumes you already have bink open and know what track index you want to test and returns NULL (aka 0) if the track is not a "utf8" track.
@@ -398,7 +398,7 @@ namespace Cyrotor.Interop.Bink
 
         //This will modify the sound system - open used during BinkOpen calls
         [DllImport("binkw64", EntryPoint = "BinkSetSoundSystem")]
-        public static extern Int32 BinkSetSoundSystem(BINKSNDSYSOPEN open, UInt32 param);
+        public static extern Int32 BinkSetSoundSystem(BINKSNDSYSOPEN open, UIntPtr param);
 
         //This controls use of various CPU features+instruction sets on all platforms - value in "use" to require their use, value in "don't" to prevent their use
         [DllImport("binkw64", EntryPoint = "BinkControlPlatformFeatures")]
@@ -412,19 +412,19 @@ namespace Cyrotor.Interop.Bink
 
         //Open the direct sound device on the passed direct sound object - this method is NOT thread safe depending on how DirectSound is used in your program - do not ever call UNLESS you are using a single-threaded system and only open BINK on one thread
         [DllImport("binkw64", EntryPoint = "BinkOpenDirectSound")]
-        public static extern BINKSNDOPEN BinkOpenDirectSound(UInt32 param);
+        public static extern BINKSNDOPEN BinkOpenDirectSound(UIntPtr param);
 
         //Open a Wave Out device on the WIN32 platform (call with "parm" being audio buffer time in milliseconds, or 0)
         [DllImport("binkw64", EntryPoint = "BinkOpenWaveOut")]
-        public static extern BINKSNDOPEN BinkOpenWaveOut(UInt32 param);
+        public static extern BINKSNDOPEN BinkOpenWaveOut(UIntPtr param);
 
         //Open the Apple CoreAudio audio output device on OSX
         [DllImport("binkw64", EntryPoint = "BinkOpenRADSS")]
-        public static extern BINKSNDOPEN BinkOpenRADSS(UInt32 param);
+        public static extern BINKSNDOPEN BinkOpenRADSS(UIntPtr param);
 
         //Open the OpenAL audio output device on OSX
         [DllImport("binkw64", EntryPoint = "Bink_OpenRADSS")]
-        public static extern BINKSNDOPEN Bink_OpenRADSS(UInt32 param);
+        public static extern BINKSNDOPEN Bink_OpenRADSS(UIntPtr param);
 
         //(Optional) use the built-in Telemetry library, or the library of your choice, to generate traces for Telemetry
         [DllImport("binkw64", EntryPoint = "BinkUseTelemetry")]

@@ -127,12 +127,12 @@ void BinkSetVolume(BINK *bink, uint32_t trackid, int32_t volume)
 }
 
 /* No sound system: the one given is accepted and never opened. */
-int32_t BinkSetSoundSystem(void *open, uint32_t param)
+int32_t BinkSetSoundSystem(void *open, uintptr_t param)
 {
 	return 1;
 }
 
-void *BinkOpenDirectSound(uint32_t param)
+void *BinkOpenDirectSound(uintptr_t param)
 {
 	return NULL;
 }

@@ -244,7 +244,7 @@ public class BinkMovie : MonoBehaviour
     {
         if (!BinkInitialized)
         {
-            Cyrotor.Interop.Bink.Bink.BinkSoundUseDirectSound(0);
+            Cyrotor.Interop.Bink.Bink.BinkSoundUseDirectSound(UIntPtr.Zero);
             BinkRenderQueueInit(1, 64);
             BinkInitialized = true;
         }
