@@ -51,6 +51,10 @@ namespace Cyrotor.Tests.Audio
 			AudioReceiver head = new GameObject("Head").AddComponent<AudioReceiver>();
 			head.CategoryNames = new string[] { "music" };
 			head.TeleportEventName = "Sfx/Teleport";
+			AudioReceiver ears = new GameObject("Ears").AddComponent<AudioReceiver>();
+			ears.CategoryNames = new string[] { "music" };
+			ears.TeleportEventName = "Sfx/Shot";
+			ears.FixedMaxAcceleration = false;
 			EngineLoop.Run(2);
 			EventCategory music = null;
 			eventSystem.getCategory("music", ref music);
@@ -59,23 +63,26 @@ namespace Cyrotor.Tests.Audio
 			// Ten steps of half a unit, then a stop.
 			for (int frame = 1; frame <= 11; frame++)
 			{
-				AudioTests.MoveTo(Mathf.Min(frame, 10) * 0.5f, camera, head);
+				AudioTests.MoveTo(Mathf.Min(frame, 10) * 0.5f, camera, head, ears);
 			}
 
 			Assert.Equal(5f, AudioTests.Listener(eventSystem, camera.Id));
 			Assert.Equal(5f, AudioTests.Listener(eventSystem, head.Id));
 
-			AudioTests.MoveTo(1000f, camera, head);
+			// Without the acceleration limit, the teleport's sound plays once while the listener fades out.
+			AudioTests.MoveTo(1000f, camera, head, ears);
 			Assert.Contains("Sfx/Teleport", AudioTests.Playing(eventSystem));
-			EngineLoop.Run(30);
+			EngineLoop.Run(5);
+			Assert.Single(AudioTests.Playing(eventSystem), "Sfx/Shot");
 			music.getVolume(ref volume);
 			Assert.True(volume < 1f);
 
-			EngineLoop.Run(300);
+			EngineLoop.Run(325);
 			music.getVolume(ref volume);
 			Assert.Equal(1f, volume);
 			Assert.Equal(1000f, AudioTests.Listener(eventSystem, camera.Id));
 			Assert.Equal(1000f, AudioTests.Listener(eventSystem, head.Id));
+			Assert.Equal(1000f, AudioTests.Listener(eventSystem, ears.Id));
 		}
 
 		[Fact]

@@ -123,8 +123,9 @@ namespace Cyrotor.Unity.Audio
                 Diagnostics.Assert(this.audioService != null);
                 Diagnostics.Assert(this.ParentTransform != null);
                 this.audioService.Set3DListenerAttributes(this.Id, position, velocity, this.ParentTransform.forward, this.ParentTransform.up);
-                this.lastPosition = position;
             }
+
+            this.lastPosition = position;
         }
 
         private void ComputePosition(ref Vector3 position, ref Vector3 velocity, ref float velocityMagnitude)
