@@ -99,6 +99,7 @@ namespace Cyrotor.Tests.Simulation
             context.SimulationObject = cityB;
             Assert.Equal("Walls", context.Evaluate("$Descriptor(CityImprovement)"));
             Assert.Equal(false, Run("$HasDescriptor(EmpireBonus)", context));
+            Assert.Equal(string.Empty, context.Evaluate("$Descriptor(ClassUnit:Class)"));
             Assert.Equal("Walls of 5", context.Evaluate("Walls of $Property(Population)"));
         }
     }

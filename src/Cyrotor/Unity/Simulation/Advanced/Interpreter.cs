@@ -770,7 +770,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
                     {
                         simulationObject = simulationPath.GetFirstValidatedObject(simulationObject, PathNavigatorSemantic.CheckValidity);
                     }
-                    SimulationDescriptor simulationDescriptor = simulationObject.GetDescriptorFromType(descriptorType);
+                    SimulationDescriptor simulationDescriptor = (simulationObject != null) ? simulationObject.GetDescriptorFromType(descriptorType) : null;
                     if (simulationDescriptor != null)
                     {
                         string result = (string)simulationDescriptor.Name;
